@@ -1,0 +1,4 @@
+internal static class ClueConsts
+{
+	public const int NumberOfCluesWeWantToKeepOnTheDevice = 10;
+}

@@ -1,0 +1,6 @@
+using RenneVan;
+using DaltaZo;
+using UnityEngine;
+
+public class GameInfosWindow : DaltaZo.Window {
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class IncorrectTextCallbacks : MonoBehaviour
+{
+    public ShowQuestionWindow m_ShowQuestionWindow;
+
+    public void LoseStreak()
+    {
+        m_ShowQuestionWindow.LoseStreak();
+    }
+}

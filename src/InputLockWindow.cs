@@ -1,0 +1,6 @@
+using UnityEngine;
+using DaltaZo;
+
+public class InputLockWindow : Window
+{
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MenuButtonCallback : MonoBehaviour
+{
+    public void EnableMenuButton(int _type)
+    {
+
+    }
+}

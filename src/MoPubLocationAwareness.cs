@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum MoPubLocationAwareness : int
+{
+	TRUNCATED,
+	DISABLED,
+	NORMAL
+};

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class NewBestStreakTextCallbacks : MonoBehaviour
+{
+    public ShowQuestionWindow m_ShowQuestionWindow;
+
+    public void CheckMoveForBestStreak()
+    {
+    }
+}

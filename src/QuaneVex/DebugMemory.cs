@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace QuaneVex
+{
+    public class DebugMemory : MonoBehaviour
+    {
+
+    }
+}

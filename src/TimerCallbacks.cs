@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TimerCallbacks : MonoBehaviour
+{
+    public ShowQuestionWindow m_ShowQuestionWindow;
+}
