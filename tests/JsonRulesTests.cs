@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Globalization;
+using DRAVATRO.MiniJSON;
 using Xunit;
 
 // Rules the game's scripts depend on in JSONObject, DRAVATRO.MiniJSON and DravatroSerialization.
@@ -97,5 +99,37 @@ public class JsonRulesTests
         Assert.Null(o.GetField("error"));
         Assert.False(o.HasField("error"));
         Assert.Null(JSONObject.Create("[1,2]").GetField("a"));
+    }
+
+    // ---- (b) MiniJSON ----
+
+    [Fact]
+    public void MiniJson_GivesMiniJsonResultTypes()
+    {
+        var data = (Dictionary<string, object>)Json.Deserialize("{\"Quantity\":2,\"Price\":0.99,\"list\":[true,null,\"x\"],\"sub\":{\"rank\":-4}}");
+        Assert.IsType<long>(data["Quantity"]);
+        Assert.Equal(2L, (long)data["Quantity"]);
+        Assert.IsType<double>(data["Price"]);
+        Assert.Equal(0.99, (double)data["Price"]);
+        Assert.Equal(new List<object> { true, null, "x" }, (List<object>)data["list"]);
+        Assert.Equal(-4L, ((Dictionary<string, object>)data["sub"])["rank"]);
+    }
+
+    [Fact]
+    public void MiniJson_DecodesEscapes()
+    {
+        var data = (Dictionary<string, object>)Json.Deserialize("{\"name\":\"O\\\"Neil \\\\ \\/ \\u00e9\\n\"}");
+        Assert.Equal("O\"Neil \\ / \u00e9\n", data["name"]);
+        Assert.Equal(data["name"], Json.Deserialize(Json.Serialize(data["name"])));
+    }
+
+    [Fact]
+    public void MiniJson_ResultToIntAcceptsLongDoubleAndString()
+    {
+        Assert.Equal(5, ((object)5L).ResultToInt());
+        Assert.Equal(5, ((object)5.0).ResultToInt());
+        Assert.Equal(5, ((object)"5").ResultToInt());
+        Assert.Equal(4, ((Dictionary<string, object>)Json.Deserialize("{\"rank\":3}"))["rank"].ResultToInt() + 1);
+        Assert.Equal("123", ((object)123L).ResultToString());
     }
 }
