@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using DRAVATRO.MiniJSON;
+using DravatroSerialization;
 using Xunit;
 
 // Rules the game's scripts depend on in JSONObject, DRAVATRO.MiniJSON and DravatroSerialization.
@@ -131,5 +133,67 @@ public class JsonRulesTests
         Assert.Equal(5, ((object)"5").ResultToInt());
         Assert.Equal(4, ((Dictionary<string, object>)Json.Deserialize("{\"rank\":3}"))["rank"].ResultToInt() + 1);
         Assert.Equal("123", ((object)123L).ResultToString());
+    }
+
+    // ---- (c) DravatroSerialization ----
+
+    private class Options : IDravatroSerializable
+    {
+        public bool m_Sound = true;
+        public int m_Volume;
+
+        public void Clean() { }
+        public void ResetData() { m_Sound = true; m_Volume = 10; }
+        public IDravatroSerializable ReadBinary(BinaryReader aInput)
+        {
+            DravatroSerializer<bool>.Read(aInput, ref m_Sound);
+            DravatroSerializer<int>.Read(aInput, ref m_Volume);
+            return this;
+        }
+        public void WriteBinary(BinaryWriter aOutput)
+        {
+            DravatroSerializer<bool>.Write(aOutput, m_Sound);
+            DravatroSerializer<int>.Write(aOutput, m_Volume);
+        }
+    }
+
+    [Fact]
+    public void DravatroSerializer_RoundTripsOneStream()
+    {
+        MemoryStream stream = new MemoryStream();
+        BinaryWriter writer = new BinaryWriter(stream);
+        DravatroSerializer<bool>.Write(writer, true);
+        DravatroSerializer<int>.Write(writer, -42);
+        DravatroSerializer<List<bool>, bool>.Write(writer, new List<bool> { true, false, true });
+        DravatroSerializer<List<string>, string>.Write(writer, new List<string> { "streak-1", "", "é\"x" });
+        DravatroSerializer<Dictionary<string, string>, string, string>.Write(writer, new Dictionary<string, string> { { "id_Play", "Play" }, { "id_Quit", "Quit" } });
+        DravatroSerializerClass<Options>.Write(writer, new Options { m_Sound = false, m_Volume = 3 });
+        DravatroSerializer<int>.Write(writer, 7);
+
+        stream.Position = 0;
+        BinaryReader reader = new BinaryReader(stream);
+        bool flag = false;
+        int number = 0, last = 0;
+        List<bool> answered = new List<bool> { false };
+        List<string> streaks = null;
+        Dictionary<string, string> texts = new Dictionary<string, string> { { "stale", "x" } };
+        Options options;
+        DravatroSerializer<bool>.Read(reader, ref flag);
+        DravatroSerializer<int>.Read(reader, ref number);
+        DravatroSerializer<List<bool>, bool>.Read(reader, ref answered);
+        DravatroSerializer<List<string>, string>.Read(reader, ref streaks);
+        DravatroSerializer<Dictionary<string, string>, string, string>.Read(reader, ref texts);
+        DravatroSerializerClass<Options>.Read(reader, out options);
+        DravatroSerializer<int>.Read(reader, ref last);
+
+        Assert.True(flag);
+        Assert.Equal(-42, number);
+        Assert.Equal(new List<bool> { true, false, true }, answered);
+        Assert.Equal(new List<string> { "streak-1", "", "é\"x" }, streaks);
+        Assert.Equal(new Dictionary<string, string> { { "id_Play", "Play" }, { "id_Quit", "Quit" } }, texts);
+        Assert.False(options.m_Sound);
+        Assert.Equal(3, options.m_Volume);
+        Assert.Equal(7, last);
+        Assert.Equal(stream.Length, stream.Position);
     }
 }
