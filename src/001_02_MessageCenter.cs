@@ -1,4 +1,3 @@
-using UnityEngine;
 
 public delegate void MessageCallback();
 public delegate void MessageCallback<T>( T arg1 );
