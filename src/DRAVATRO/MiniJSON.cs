@@ -219,7 +219,7 @@ namespace DRAVATRO.MiniJSON
             }
             else if (value is float || value is double || value is decimal)
                 sb.Append(Convert.ToDouble(value, CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture));
-            else if (value is IConvertible && !(value is Enum))
+            else if (value.GetType().IsPrimitive) // the integer types (bool, char and floats are handled above)
                 sb.Append(Convert.ToString(value, CultureInfo.InvariantCulture));
             else
                 SerializeString(sb, value.ToString());
