@@ -1,3 +1,4 @@
+using UnityEngine;
 
 public delegate void MessageCallback();
 public delegate void MessageCallback<T>( T arg1 );
