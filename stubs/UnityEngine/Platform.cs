@@ -1,0 +1,139 @@
+// Part of the stand-in for Unity: the platform (Application, Input, SystemInfo, PlayerPrefs, Debug, Android bridge).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using EngineRuntime;
+
+namespace UnityEngine
+{
+    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+
+    public static class Application
+    {
+        public static NetworkReachability internetReachability
+        {
+            get { return Player.Offline ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
+        }
+
+        public static string persistentDataPath
+        {
+            get { string p = Player.PersistentDataPath; Directory.CreateDirectory(p); return p; }
+        }
+
+        public static string dataPath { get { return Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory); } }
+
+        public static void OpenURL(string url) { Player.OpenedUrls.Add(url); }
+        public static void Quit() { Player.QuitRequested = true; }
+    }
+
+    public static class SystemInfo
+    {
+        public static string deviceModel { get { return "Stand-in device"; } }
+        public static string operatingSystem { get { return System.Runtime.InteropServices.RuntimeInformation.OSDescription; } }
+    }
+
+    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32 }
+
+    public static class Input
+    {
+        public static bool multiTouchEnabled { get; set; } = true;
+
+        // True during the one frame the start (Player.PressBack) pressed the key in.
+        public static bool GetKeyDown(KeyCode key) { return Loop.s_KeysDown.Contains(key); }
+    }
+
+    // Kept in PlayerPrefs.json under Player.PersistentDataPath, written on each change.
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, object> s_Values;
+        static string s_LoadedFrom;
+
+        static string FilePath { get { return Path.Combine(Player.PersistentDataPath, "PlayerPrefs.json"); } }
+
+        static Dictionary<string, object> Values
+        {
+            get
+            {
+                string path = FilePath;
+                if (s_Values != null && s_LoadedFrom == path) return s_Values;
+                s_Values = new Dictionary<string, object>();
+                s_LoadedFrom = path;
+                if (File.Exists(path))
+                {
+                    using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(path)))
+                    {
+                        foreach (JsonProperty kind in doc.RootElement.EnumerateObject())
+                            foreach (JsonProperty p in kind.Value.EnumerateObject())
+                            {
+                                if (kind.Name == "int") s_Values[p.Name] = p.Value.GetInt32();
+                                else if (kind.Name == "float") s_Values[p.Name] = p.Value.GetSingle();
+                                else s_Values[p.Name] = p.Value.GetString();
+                            }
+                    }
+                }
+                return s_Values;
+            }
+        }
+
+        internal static void Reload() { s_Values = null; }
+
+        static void Write()
+        {
+            Dictionary<string, Dictionary<string, object>> byKind = new Dictionary<string, Dictionary<string, object>>
+            {
+                { "int", new Dictionary<string, object>() }, { "float", new Dictionary<string, object>() }, { "string", new Dictionary<string, object>() }
+            };
+            foreach (KeyValuePair<string, object> kv in s_Values)
+                byKind[kv.Value is int ? "int" : kv.Value is float ? "float" : "string"][kv.Key] = kv.Value;
+            Directory.CreateDirectory(Player.PersistentDataPath);
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(byKind, new JsonSerializerOptions { WriteIndented = true }));
+        }
+
+        static void Set(string key, object value) { Values[key] = value; Write(); }
+        static T Get<T>(string key, T defaultValue) { object v; return Values.TryGetValue(key, out v) && v is T t ? t : defaultValue; }
+
+        public static bool HasKey(string key) { return Values.ContainsKey(key); }
+        public static void SetInt(string key, int value) { Set(key, value); }
+        public static void SetFloat(string key, float value) { Set(key, value); }
+        public static void SetString(string key, string value) { Set(key, value ?? ""); }
+        public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
+        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
+        public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
+        public static void DeleteKey(string key) { if (Values.Remove(key)) Write(); }
+        public static void DeleteAll() { Values.Clear(); Write(); }
+        public static void Save() { }
+    }
+
+    // Writes to stderr: stdout is the start's screen.
+    public static class Debug
+    {
+        public static void Log(object message) { Console.Error.WriteLine(message); }
+        public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
+
+        public static void LogError(object message)
+        {
+            Player.LoggedErrors.Add(message == null ? "Null" : message.ToString());
+            Console.Error.WriteLine("Error: " + message);
+        }
+
+        public static void LogException(Exception exception) { Console.Error.WriteLine(exception); }
+    }
+
+    // There is no Java here: every call answers null or default, nothing throws.
+    public class AndroidJavaObject : IDisposable
+    {
+        public AndroidJavaObject(string className, params object[] args) { }
+
+        public void Call(string methodName, params object[] args) { }
+        public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+        public void CallStatic(string methodName, params object[] args) { }
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+        public void Dispose() { }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+}
