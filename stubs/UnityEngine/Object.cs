@@ -11,15 +11,15 @@ namespace UnityEngine
 
     public class Object
     {
-        internal string m_Name = "";
+        internal string m_ObjectName = "";
         internal bool m_Destroyed;
         internal bool m_IsAsset;            // loaded by Resources (a prefab's objects included): not destroyable
         internal bool m_Placeholder;        // stands for art or layout a prefab file leaves out: Destroy ignores it
 
         public string name
         {
-            get { Component c = this as Component; return c != null && (object)c.m_GameObject != null ? c.m_GameObject.m_Name : m_Name; }
-            set { Component c = this as Component; if (c != null && (object)c.m_GameObject != null) c.m_GameObject.m_Name = value; else m_Name = value; }
+            get { Component c = this as Component; return c != null && (object)c.m_GameObject != null ? c.m_GameObject.m_ObjectName : m_ObjectName; }
+            set { Component c = this as Component; if (c != null && (object)c.m_GameObject != null) c.m_GameObject.m_ObjectName = value; else m_ObjectName = value; }
         }
 
         internal static bool IsNull(Object o) { return (object)o == null || o.m_Destroyed; }
@@ -85,7 +85,7 @@ namespace UnityEngine
 
         internal GameObject(string name, bool rect, bool scene)
         {
-            m_Name = name ?? "";
+            m_ObjectName = name ?? "";
             m_Scene = scene;
             m_Transform = rect ? new RectTransform() : new Transform();
             m_Transform.m_GameObject = this;

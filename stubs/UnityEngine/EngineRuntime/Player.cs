@@ -63,7 +63,7 @@ namespace EngineRuntime
             GameObject target = null;
             foreach (GameObject root in Loop.s_Roots.ToArray())
                 foreach (GameObject g in Loop.Subtree(root, new List<GameObject>()))
-                    if (g.m_Name == name && IsTappable(g)) target = g;
+                    if (g.m_ObjectName == name && IsTappable(g)) target = g;
             if ((object)target == null) return false;
             PointerEventData data = new PointerEventData();
             Send<IPointerEnterHandler>(target, h => h.OnPointerEnter(data));
@@ -96,7 +96,7 @@ namespace EngineRuntime
             List<string> names = new List<string>();
             if (root == null) return names;
             foreach (GameObject g in Loop.Subtree(root, new List<GameObject>()))
-                if (IsTappable(g)) names.Add(g.m_Name);
+                if (IsTappable(g)) names.Add(g.m_ObjectName);
             return names;
         }
 

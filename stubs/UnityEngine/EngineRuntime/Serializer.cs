@@ -77,7 +77,7 @@ namespace EngineRuntime
                 UObject copy = original.CloneAsset();
                 copy.m_IsAsset = false;
                 copy.m_Placeholder = false;
-                copy.m_Name = original.m_Name + "(Clone)";
+                copy.m_ObjectName = original.m_ObjectName + "(Clone)";
                 return (T)copy;
             }
             Vector3 position = source.m_Transform.position;
@@ -85,7 +85,7 @@ namespace EngineRuntime
             GameObject clone = Build(source, map);
             foreach (KeyValuePair<UObject, UObject> pair in map.ToArray())
                 if (pair.Key is Component from) CopyFields(from, pair.Value, map, 0);
-            clone.m_Name = source.m_Name + "(Clone)";
+            clone.m_ObjectName = source.m_ObjectName + "(Clone)";
             clone.m_Transform.localPosition = position;
             clone.m_Transform.localRotation = rotation;
             Loop.s_Roots.Add(clone);
@@ -95,7 +95,7 @@ namespace EngineRuntime
 
         static GameObject Build(GameObject source, Dictionary<UObject, UObject> map)
         {
-            GameObject g = new GameObject(source.m_Name, source.m_Transform is RectTransform, false);
+            GameObject g = new GameObject(source.m_ObjectName, source.m_Transform is RectTransform, false);
             g.m_Scene = true;
             g.m_ActiveSelf = source.m_ActiveSelf;
             map[source] = g;
@@ -211,7 +211,7 @@ namespace EngineRuntime
                 return c;
             }
             UObject o = (UObject)Activator.CreateInstance(concrete, true);
-            o.m_Name = name;
+            o.m_ObjectName = name;
             o.m_Placeholder = true;
             FillDefaults(o, level, explicitNull);
             return o;
