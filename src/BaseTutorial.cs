@@ -177,3 +177,16 @@ public class SingleTutorial : BaseTutorial
         return false;
     }
 }
+
+public class AllTutorials : BaseTutorial
+{
+    public override TutorialManager.TutorialPrefabInfoLinker HasIntroTutorial() { return null; }
+    public override TutorialManager.TutorialPrefabInfoLinker CheckForTutorialCheat() { return null; }
+    public override TutorialManager.TutorialPrefabInfoLinker GetTutorialInfoForIndex(int tutorialIndex) { return null; }
+    public override TutorialManager.TutorialPrefabInfoLinker HasInstantTutorial() { return null; }
+    public override int GetNextTutorialIndex() { return int.MaxValue; }
+    public override bool IsThereTutorialEventRemaining() { return false; }
+    public override bool CheckForTrigger(TutorialManager.TutorialTrigger trigger) { return false; }
+    public override void OnTutorialFinish(int tutorialIndex) { }
+    public override bool IsTutorialDone(int tutorialIndex) { return true; }
+}

@@ -172,7 +172,7 @@ public class EventDetailsWindow : Window
 			};
 				
 			if (Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_CluesSinceLastAd >= GameConstants.ints["ADS_DISPLAY_FREQUENCY"] && 
-				GameConstants.ints["ADS_DISPLAY_PLACEMENT"] == (int) AdPlacement.BetweenRounds){
+				GameConstants.ints["ADS_DISPLAY_PLACEMENT"] == (int) AdLocation.PLAY){
 				Sony.Advertising.RequestInterstitial(AdLocation.PLAY, action);
 				Sony.Advertising.ShowInterstitial();
 			}   else{

@@ -326,7 +326,7 @@ public class EventPanel : MonoBehaviour
                     {
                             if(Application.internetReachability == NetworkReachability.NotReachable || !FacebookManager.Instance.IsUserLoggedIn() )
                             {
-                                if (GameDataManager.Instance.m_SavedGameInfos.m_GameType == GameDataManager.SavedGameInfos.GameType.SOLO)
+                                if (GameDataManager.Instance.m_SavedGameInfos.m_GameType == GameDataManager.GAME_TYPE.SOLO)
                                 {
                                     WindowManager.Instance.AddWindow(WindowID.ID.ResumeSavePopup);
                                     (WindowManager.Instance.GetWindow(WindowID.ID.ResumeSavePopup) as ResumeSavePopup).Setup(WindowID.ID.MainMenuWindow);

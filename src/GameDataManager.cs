@@ -13,6 +13,8 @@ public class GameDataManager : Singleton<GameDataManager>
         CHALLENGE = 2
     }
 
+    public enum GAME_PROGRESS { IN_PROGRESS = 0, END = 1 }
+
     public const string m_SavedGamePath = "/SavedGame";
 
     #region SERIAL'd JSON KEY NAMES
@@ -1299,13 +1301,13 @@ public class GameDataManager : Singleton<GameDataManager>
                     tempEvent.DollarGained = int.Parse(dollarGainedJson.Print(false));
                 }
 
-                JSONObject timeRemaining = eventInfosJson.GetField(TokenTimeRemaining);
+                timeRemaining = eventInfosJson.GetField(TokenTimeRemaining);
                 if(timeRemaining != null)
                 {
                     tGameInfo.m_TimeRemaining = float.Parse(timeRemaining.Print(false));
                 }
 
-                JSONObject gameTimer = eventInfosJson.GetField(TokenGameTimer);
+                gameTimer = eventInfosJson.GetField(TokenGameTimer);
                 if(gameTimer != null)
                 {
                     tGameInfo.m_GameTimer = float.Parse(gameTimer.Print(false));

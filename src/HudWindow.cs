@@ -1,4 +1,3 @@
-using I2.Loc;
 using Sony;
 using DaltaZo;
 using System;
@@ -111,7 +110,7 @@ public class HudWindow : Window
         m_SocialValue.text = string.Empty;
         m_SwapValue.text = string.Empty;
 
-        for(int i=0;i<(int)HudManager.ButtonId.Count;++i)
+        for(int i=0;i<(int)HudManager.ButtonId.AMOUNT;++i)
         {
             m_ButtonsShown.Add(false);
         }
@@ -285,7 +284,7 @@ public class HudWindow : Window
     public void BackToMainMenu()
     {
         bool saveSuccessful = false;
-        if(Singleton<GameDataManager>.Instance.m_CurrentGameInfos.m_GameType == LD_Match.LD_Types.GameType.SP)
+        if(Singleton<GameDataManager>.Instance.m_CurrentGameInfos.m_GameType == GameDataManager.GAME_TYPE.SOLO)
         {  
             if(Singleton<GameplayManager>.Instance.m_LastCheckpointStreak > Singleton<GameplayManager>.Instance.m_StartingCheckpointStreak)
             {
@@ -520,7 +519,7 @@ public class HudWindow : Window
         Singleton<GameplayManager>.Instance.EndGame();
         if (Singleton<EventManager>.Instance.ShouldRecordToLeaderboard())
         {
-            Singleton<ServerData>.Instance.RecordToLeaderboard();
+            Singleton<ServerData>.Instance.RecordToLeaderboard(null);
         }
 
         Singleton<ApplicationManager>.Instance.EndStreak(callback);
@@ -674,7 +673,7 @@ public class HudWindow : Window
 
                 LeaveGame(onAdClosed);
             }
-            else if (Singleton<GameDataManager>.Instance.m_CurrentGameInfos.m_GameType != LD_Match.LD_Types.GameType.SP)
+            else if (Singleton<GameDataManager>.Instance.m_CurrentGameInfos.m_GameType != GameDataManager.GAME_TYPE.SOLO)
             {
                 Window pausePopup = Singleton<WindowManager>.Instance.GetWindow(WindowID.ID.PausePopup);
                 if (pausePopup != null)

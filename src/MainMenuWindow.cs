@@ -208,7 +208,7 @@ public class MainMenuWindow : Window
 				if(m_ShowingNewBanner == true)
 				{
 					if(PlayerDataManager.Instance.m_MyPlayerInfos.HasUserPlayedEvent(m_EventPanel[panelIndex].m_Event.m_ID)
-						|| m_EventPanel[panelIndex].m_Event.m_WindowToOpen != EventManager.Event.WindowType.None
+						|| m_EventPanel[panelIndex].m_Event.m_WindowToOpen != WindowID.ID.None
 						|| m_EventPanel[panelIndex].m_Event.GetEventState() == EventManager.Event.EventState.Preview)
 					{
 						m_ShowingNewBanner = false;
@@ -216,7 +216,7 @@ public class MainMenuWindow : Window
 					}
 				}
 				else if(!PlayerDataManager.Instance.m_MyPlayerInfos.HasUserPlayedEvent(m_EventPanel[panelIndex].m_Event.m_ID)
-					&& m_EventPanel[panelIndex].m_Event.m_WindowToOpen == EventManager.Event.WindowType.None
+					&& m_EventPanel[panelIndex].m_Event.m_WindowToOpen == WindowID.ID.None
 					&& m_EventPanel[panelIndex].m_Event.GetEventState() != EventManager.Event.EventState.Preview)
 				{
 					m_ShowingNewBanner = true;

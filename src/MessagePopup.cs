@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DigitalDNA;
 using DaltaZo;
 
 public class MessagePopup : Window

@@ -1,5 +1,3 @@
-using com.ootii.Messages;
-using DigitalDNA;
 using System;
 using TMPro;
 using UnityEngine;

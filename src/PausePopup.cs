@@ -1,5 +1,3 @@
-using com.ootii.Messages;
-using DigitalDNA;
 using System;
 using System.Collections.Generic;
 using TMPro;

@@ -1,5 +1,3 @@
-using AWSRequest;
-using Progress;
 using RenneVan;
 using DaltaZo;
 using System;
@@ -246,7 +244,7 @@ public class RelayPanel : MonoBehaviour
         {
             GameDataManager.Instance.m_CurrentGameInfos.m_UsersInfos.Clear();
             AddGameInformation(i_PlayerInfo);
-            ServerData.Instance.TransferGame(i_PlayerInfo.m_PlayerID, i_PlayerInfo.m_FacebookID, i_PlayerInfo.m_SwrveIDs, false);
+            ServerData.Instance.TransferGame(i_PlayerInfo.m_PlayerID, i_PlayerInfo.m_FacebookID, i_PlayerInfo.m_SwrveIDs, false, null);
  
         }
         else if (m_GameTypeToSend == GameDataManager.GAME_TYPE.TEAM)

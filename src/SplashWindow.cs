@@ -1,5 +1,5 @@
 using DaltaZo;
-using DaltaZo.WindowID;
+using static DaltaZo.WindowID;
 using UnityEngine;
 
 public class SplashWindow : Window

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Sony;
 using Swrve;
-using Swrve.Device;
 using Swrve.Messaging;
 
 public class SwrveMessageListener : ISwrveMessageListener

@@ -5,6 +5,8 @@ namespace DaltaZo
 		public enum ID
 		{
 			None = 0,   // Not a real window
+			Invalid = None,
+			UNDEFINED = None,
 
 			MainMenuWindow = 10,
 			SplashWindow = 11,

@@ -10,6 +10,8 @@ namespace Sony
 {
 	public class DeltaEngagements : MonoBehaviour
 	{
+		public enum TutorialVersion { StandardButSkippable = 2 } // the tutorial group that skips the deltaDNA tutorials
+
 		static bool DEBUG = true;
 
 		static bool holdForEngagement;

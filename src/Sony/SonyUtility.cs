@@ -1,0 +1,27 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+namespace Sony
+{
+	// Runs an action after a delay on the player loop.
+	public class SonyUtility : MonoBehaviour
+	{
+		private static SonyUtility s_Runner;
+
+		public static void Delay(float i_Seconds, Action i_Action)
+		{
+			if (s_Runner == null)
+			{
+				s_Runner = new GameObject("SonyUtility").AddComponent<SonyUtility>();
+			}
+			s_Runner.StartCoroutine(DelayRoutine(i_Seconds, i_Action));
+		}
+
+		private static IEnumerator DelayRoutine(float i_Seconds, Action i_Action)
+		{
+			yield return new WaitForSeconds(i_Seconds);
+			i_Action();
+		}
+	}
+}
