@@ -13,6 +13,9 @@ namespace DaltaZo
 			OUTRO = StateBase.eStateID.ID_OUTRO,
 		}
 
+		// Left by the state machine once the outro has ended
+		private const int STATE_ENDED = -1;
+
 		[SerializeField]
 		protected Animator m_Animator;
 
@@ -24,10 +27,11 @@ namespace DaltaZo
 		protected virtual void Awake()
 		{
 			m_WindowSM = new StateMachine();
-			m_WindowSM.AddState((int)State.NONE, new StateBase(StateNone_Enter, null, null));
+			m_WindowSM.AddState((int)State.NONE, new StateBase(StateNone_Enter, StateNone_Update, StateNone_Exit));
 			m_WindowSM.AddState((int)State.INTRO, new StateBase(StateIntro_Enter, StateIntro_Update, StateIntro_Exit));
 			m_WindowSM.AddState((int)State.IDLE, new StateBase(StateIdle_Enter, StateIdle_Update, StateIdle_Exit));
 			m_WindowSM.AddState((int)State.OUTRO, new StateBase(StateOutro_Enter, StateOutro_Update, StateOutro_Exit));
+			m_WindowSM.SetState((int)State.NONE);
 			Init();
 		}
 
@@ -36,28 +40,32 @@ namespace DaltaZo
 			m_WindowSM.Update();
 		}
 
+		// Starts the intro; does nothing once the window is opening, opened or closing.
 		public void Init()
 		{
-			m_WindowSM.SetState((int)State.INTRO);
+			if (m_WindowSM.CurrentState == (int)State.NONE)
+			{
+				m_WindowSM.SetState((int)State.INTRO);
+			}
 		}
 
+		// Holds the window before its intro until Init.
 		public void SetNone()
 		{
 			m_WindowSM.SetState((int)State.NONE);
 		}
 
+		// Shows the window and lets it take input.
 		public void SetEnable()
 		{
 			gameObject.SetActive(true);
-			if (m_WindowSM.CurrentState == (int)State.NONE)
-			{
-				Init();
-			}
+			Init();
 		}
 
+		// Closes the window: OUTRO, then StateOutro_Exit removes it (at once when instant, else on the next update).
 		public virtual void Close(bool i_Instant = false)
 		{
-			if (m_WindowSM.CurrentState == (int)State.OUTRO || m_WindowSM.CurrentState < 0)
+			if (m_WindowSM.CurrentState == (int)State.OUTRO || m_WindowSM.CurrentState == STATE_ENDED)
 			{
 				return;
 			}
@@ -68,26 +76,29 @@ namespace DaltaZo
 			}
 		}
 
+		// The back key; true when the window used it.
 		public virtual bool OnBackButton()
 		{
 			Close();
 			return true;
 		}
 
+		// Animation event at the end of a fade in.
 		public virtual void OnFadeInComplete()
 		{
 		}
 
-		// The window ends: leave OUTRO (which runs StateOutro_Exit) without entering another state.
 		private void EndOutro()
 		{
 			if (m_WindowSM.CurrentState == (int)State.OUTRO)
 			{
-				m_WindowSM.SetState(-1);
+				m_WindowSM.SetState(STATE_ENDED);
 			}
 		}
 
 		protected virtual void StateNone_Enter() { }
+		protected virtual void StateNone_Update() { }
+		protected virtual void StateNone_Exit() { }
 
 		protected virtual void StateIntro_Enter() { }
 		protected virtual void StateIntro_Update()
@@ -105,6 +116,7 @@ namespace DaltaZo
 		{
 			EndOutro();
 		}
+		// The window is gone: unregistered and destroyed.
 		protected virtual void StateOutro_Exit()
 		{
 			if (WindowManager.Exists())

@@ -10,39 +10,25 @@ namespace DaltaZo
 
 		private List<Window> m_Windows = new List<Window>();
 
-		public override void Awake()
+		// Opens the window at once (its Awake has run on return); an open id or None does nothing.
+		public void AddWindow(WindowID.ID i_ID, object i_Param = null)
 		{
-			base.Awake();
-			if (m_WindowRoot == null)
+			if (i_ID == WindowID.ID.None || GetWindow(i_ID) != null)
 			{
-				m_WindowRoot = new GameObject("WindowRoot").transform;
-			}
-		}
-
-		public Window AddWindow(WindowID.ID i_ID, object i_Param = null)
-		{
-			if (i_ID == WindowID.ID.None)
-			{
-				return null;
-			}
-			Window window = GetWindow(i_ID);
-			if (window != null)
-			{
-				return window;
+				return;
 			}
 			GameObject prefab = Resources.Load<GameObject>("Windows/" + i_ID);
 			if (prefab == null)
 			{
 				Debug.LogError("WindowManager: no prefab Windows/" + i_ID);
-				return null;
+				return;
 			}
 			GameObject go = Instantiate(prefab);
 			go.name = i_ID.ToString();
-			go.transform.SetParent(m_WindowRoot, false);
-			window = go.GetComponent<Window>();
+			Window window = go.GetComponent<Window>();
 			window.m_WindowID = i_ID;
 			m_Windows.Add(window);
-			return window;
+			go.transform.SetParent(m_WindowRoot, false);
 		}
 
 		public Window GetWindow(WindowID.ID i_ID)
@@ -51,6 +37,7 @@ namespace DaltaZo
 			return m_Windows.Find(w => w.m_WindowID == i_ID);
 		}
 
+		// Removes the window at once, without its outro.
 		public void RemoveWindow(WindowID.ID i_ID)
 		{
 			Window window = GetWindow(i_ID);
@@ -70,10 +57,10 @@ namespace DaltaZo
 		{
 			if (Input.GetKeyDown(KeyCode.Escape))
 			{
-				m_Windows.RemoveAll(w => w == null);
-				for (int i = m_Windows.Count - 1; i >= 0; --i)
+				Window[] windows = m_Windows.ToArray();
+				for (int i = windows.Length - 1; i >= 0; --i)
 				{
-					if (m_Windows[i].gameObject.activeInHierarchy && m_Windows[i].OnBackButton())
+					if (windows[i] != null && windows[i].gameObject.activeInHierarchy && windows[i].OnBackButton())
 					{
 						break;
 					}
