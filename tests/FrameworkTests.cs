@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DaltaZo;
+using EngineRuntime;
+using RenneVan;
+using UnityEngine;
+using Xunit;
+
+// The launch to the main menu, the settings, the save file and the window rules the screens rest on.
+public class FrameworkTests
+{
+	// The component on the scene object of that name, active or not.
+	static T Find<T>(string i_Name) where T : Component
+	{
+		Stack<Transform> open = new Stack<Transform>(Player.SceneRoots.Select(r => r.transform));
+		while (open.Count > 0)
+		{
+			Transform t = open.Pop();
+			if (t.name == i_Name && t.GetComponent<T>() != null)
+			{
+				return t.GetComponent<T>();
+			}
+			foreach (Transform child in t)
+			{
+				open.Push(child);
+			}
+		}
+		return null;
+	}
+
+	static readonly Type[] FrameworkTypes =
+	{
+		typeof(Window), typeof(WindowManager), typeof(StateMachine), typeof(ApplicationManager), typeof(SaveGameManager),
+		typeof(LocalizationManager), typeof(AudioManager), typeof(PoolManager), typeof(TransitionManager),
+	};
+
+	static List<EventPanel> MenuPanels()
+	{
+		return WindowManager.Instance.GetWindow(WindowID.ID.MainMenuWindow).GetComponentsInChildren<EventPanel>().ToList();
+	}
+
+	static bool SfxBankMuted()
+	{
+		return Find<AudioEvent>("ui_window_flip").m_Mute;
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void J1_LaunchShowsTheSplashThenTheMenuWithItsEvents(bool i_Offline)
+	{
+		using (GameSession session = new GameSession(i_Offline))
+		{
+			string splash = session.Do("wait 1");
+			Assert.Contains("[SplashWindow]", splash);
+			Assert.DoesNotContain("[MainMenuWindow]", splash);
+
+			string menu = session.Do("wait " + (i_Offline ? 2 : 33));
+			Assert.DoesNotContain("[SplashWindow]", menu);
+			Assert.Contains("[BackGroundWindow]", menu);
+			Assert.Contains("[HudWindow]", menu);
+			Assert.Contains("[MainMenuWindow]", menu);
+			Assert.Contains("BtnSettings", menu);
+			Assert.DoesNotContain(Player.Errors, e => FrameworkTypes.Contains(e.TargetSite.DeclaringType));
+
+			EventManager events = EventManager.Instance;
+			foreach (EventPanel panel in MenuPanels())
+			{
+				if (i_Offline)
+				{
+					Assert.True(events.m_OfflineEvents.Contains(panel.m_Event) || panel.m_Event == events.m_ConnectOnlineEvent);
+				}
+				else
+				{
+					Assert.False(panel.m_Event.m_ShowOffline);
+				}
+			}
+			Assert.Equal(i_Offline, Find<EventButton>("BtnShop").disabled);
+			Assert.Equal(i_Offline, !menu.Contains("LifeIcon(Clone)"));
+			Assert.True(!i_Offline || ApplicationManager.Instance.doPlayTitleAnim);
+		}
+	}
+
+	[Fact]
+	public void J28_LosingAndRegainingTheConnectionIsReportedOnceEach()
+	{
+		using (GameSession session = new GameSession(false))
+		{
+			session.Do("wait 1");
+			int lost = 0, gained = 0;
+			ApplicationManager.Instance.m_DisconnectionCallback += () => lost++;
+			ApplicationManager.Instance.m_ConnectionCallback += () => gained++;
+			EventButton shop = Find<EventButton>("BtnShop");
+
+			Player.Offline = true;
+			session.Do("wait 0.5");
+			Assert.Equal(new[] { 1, 0 }, new[] { lost, gained });
+			Assert.True(shop.disabled);
+
+			Player.Offline = false;
+			session.Do("wait 0.5");
+			Assert.Equal(new[] { 1, 1 }, new[] { lost, gained });
+			Assert.False(shop.disabled);
+		}
+	}
+
+	[Fact]
+	public void J2_BackOnTheMenuAsksToQuitFromTheTopWindowDown()
+	{
+		using (GameSession session = new GameSession(true))
+		{
+			session.Do("wait 3");
+			string popup = session.Do("back");
+			Assert.Contains("[ConfirmationPopup]", popup);
+			Assert.Contains("Do you really want to quit the game?", popup);
+
+			// The popup is on top: the next back closes it and reaches nothing below (the menu asks no second time)
+			string closed = session.Do("back", "wait 0.1");
+			Assert.DoesNotContain("[ConfirmationPopup]", closed);
+			Assert.Contains("[MainMenuWindow]", closed);
+			Assert.Contains("[BackGroundWindow]", closed);
+
+			session.Do("back");
+			Assert.Null(session.Do("click BtnConfirm"));
+			Assert.True(Player.QuitRequested);
+		}
+	}
+
+	[Fact]
+	public void J3_ClickingTheCentredEventOpensItsDetails()
+	{
+		using (GameSession session = new GameSession(true))
+		{
+			EventManager.Event quiz = new EventManager.Event
+			{
+				m_ID = "T1", m_EventTitle = "Test Quiz", m_DescriptionLong = "Ten clues about tests.", m_EventType = "permanent",
+				m_ShowOffline = true, m_WindowToOpen = WindowID.ID.EventDetailsWindow, m_Order = -1,
+				m_PreviewStartTime = DateTime.UtcNow.AddDays(-2), m_StartTime = DateTime.UtcNow.AddDays(-1), m_EndTime = DateTime.UtcNow.AddYears(5),
+			};
+			EventManager.Instance.m_OfflineEvents.Add(quiz);
+			PlayerPrefs.SetInt("SeenTut_" + TutorialType.GAMETYPES, 1);
+
+			session.Do("wait 3");
+			Assert.Same(quiz, MenuPanels()[0].m_Event);
+			string details = session.Do("click BtnPlay", "wait 1");
+			Assert.Contains("[EventDetailsWindow]", details);
+			Assert.Contains("Test Quiz", details);
+			Assert.Contains("Ten clues about tests.", details);
+			Assert.Same(quiz, EventManager.Instance.m_CurrentEvent);
+
+			Assert.Contains("[MainMenuWindow]", session.Do("click BtnBack", "wait 1"));
+		}
+	}
+
+	[Fact]
+	public void J21_SoundToggledTwiceIsUnmutedAndTheMutedStateSurvivesARestart()
+	{
+		string folder;
+		using (GameSession session = new GameSession(true))
+		{
+			folder = session.SaveFolder;
+			session.Do("wait 3", "click BtnSettings", "wait 1");
+			Assert.Contains("sound : <color=#00F4FFFF>Off</color>", session.Do("click BtnSound"));
+			Assert.True(SfxBankMuted());
+			Assert.Contains("sound : <color=#00F4FFFF>On</color>", session.Do("click BtnSound"));
+			Assert.False(GameplayManager.Instance.SfxMuted);
+			Assert.False(SfxBankMuted());
+
+			session.Do("click BtnSound", "back", "wait 1");
+			Assert.Contains("[MainMenuWindow]", session.Launcher.Screen());
+		}
+		using (GameSession session = new GameSession(true, folder))
+		{
+			session.Do("wait 3");
+			Assert.True(GameplayManager.Instance.SfxMuted);
+			Assert.False(GameplayManager.Instance.MusicMuted);
+			Assert.True(SfxBankMuted());
+			Assert.False(Find<AudioEvent>("Music_Menu").m_Mute);
+			Assert.True(AudioManager.Instance.IsPlaying(AudioID_Global.Music_Menu));
+		}
+	}
+
+	[Fact]
+	public void J26_TheRegisteredBlocksAreSavedAndAnOlderFileTakesTheReadersOldBranches()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "jeopardy-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		// Version 1: GameplayManager wrote no ignored streak list (read from 2), GameDataManager one more bool (until 4)
+		using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(folder, SaveGameManager.FILE_NAME))))
+		{
+			writer.Write(1);
+			writer.Write(3);
+			WriteBlock(writer, "GameplayManager", w => { w.Write(true); w.Write(false); });
+			WriteBlock(writer, "GameDataManager", w => { w.Write(7); w.Write(2); w.Write(true); w.Write(false); w.Write(true); });
+			WriteBlock(writer, "OptionsManager", w => { w.Write(true); w.Write(false); w.Write(true); });
+		}
+		using (GameSession session = new GameSession(true, folder))
+		{
+			session.Do("wait 1");
+			Assert.True(GameplayManager.Instance.SfxMuted);
+			Assert.Empty(GameplayManager.Instance.m_StreakIdToIgnore);
+			Assert.False(OptionsManager.Instance.SoundsActive);
+			Assert.True(OptionsManager.Instance.MusicActive);
+
+			GameplayManager.Instance.m_StreakIdToIgnore.Add("S42");
+			SaveGameManager.Instance.SaveAllData();
+		}
+		using (GameSession session = new GameSession(true, folder))
+		{
+			session.Do("wait 1");
+			Assert.Equal(SaveGameManager.CURRENT_FILE_VERSION, SaveGameManager.Instance.GetCurrentFileVersion());
+			Assert.Equal(new[] { "S42" }, GameplayManager.Instance.m_StreakIdToIgnore);
+			Assert.True(GameplayManager.Instance.SfxMuted);
+			Assert.False(OptionsManager.Instance.SoundsActive);
+		}
+	}
+
+	static void WriteBlock(BinaryWriter i_Writer, string i_Name, Action<BinaryWriter> i_Write)
+	{
+		MemoryStream block = new MemoryStream();
+		using (BinaryWriter writer = new BinaryWriter(block))
+		{
+			i_Write(writer);
+		}
+		i_Writer.Write(i_Name);
+		i_Writer.Write(block.ToArray().Length);
+		i_Writer.Write(block.ToArray());
+	}
+
+	[Fact]
+	public void J27_TheEnglishSheetHasATextForEveryIdAndItReachesTheScreen()
+	{
+		using (GameSession session = new GameSession(true))
+		{
+			string menu = session.Do("wait 3");
+			Assert.Contains("  Play\n", menu);
+			foreach (LocID id in Enum.GetValues(typeof(LocID)))
+			{
+				Assert.True(id == LocID.NONE || LocalizationManager.Instance.GetString(id).Length > 0, id.ToString());
+			}
+			Assert.Equal("Expires in 2d", string.Format(LocalizationManager.Instance.GetString(LocID.id_MainMenu_ExpireIn), "2d"));
+			Assert.Equal(string.Empty, LocalizationManager.Instance.GetString("id_Unknown"));
+		}
+	}
+
+	[Fact]
+	public void AddWindowOpensAnIdOnceAndATransitionReplacesTheWindowWithoutDoublingIt()
+	{
+		using (GameSession session = new GameSession(true))
+		{
+			session.Do("wait 3");
+			WindowManager windows = WindowManager.Instance;
+			windows.AddWindow(WindowID.ID.None);
+			windows.RemoveWindow(WindowID.ID.ShopWindow);
+			windows.AddWindow(WindowID.ID.ConfirmationPopup);
+			Window popup = windows.GetWindow(WindowID.ID.ConfirmationPopup);
+			windows.AddWindow(WindowID.ID.ConfirmationPopup);
+			Assert.Same(popup, windows.GetWindow(WindowID.ID.ConfirmationPopup));
+
+			// Removed, then added again in the same frame: a new window
+			windows.RemoveWindow(WindowID.ID.ConfirmationPopup);
+			Assert.Null(windows.GetWindow(WindowID.ID.ConfirmationPopup));
+			windows.AddWindow(WindowID.ID.ConfirmationPopup);
+			Assert.NotSame(popup, windows.GetWindow(WindowID.ID.ConfirmationPopup));
+			windows.GetWindow(WindowID.ID.ConfirmationPopup).Close(false);
+			Assert.DoesNotContain("[ConfirmationPopup]", session.Do("wait 0.1"));
+
+			// As GameplayManager.ResumeGame does: the transition's target is added at once, then again by the popup
+			TransitionManager.Instance.TransitionFromTo(WindowID.ID.MainMenuWindow, WindowID.ID.ProfileWindow);
+			windows.AddWindow(WindowID.ID.ProfileWindow);
+			string after = session.Do("wait 1.5");
+			Assert.DoesNotContain("[MainMenuWindow]", after);
+			Assert.DoesNotContain("[TransitionPopup]", after);
+			Assert.Single(windows.m_WindowRoot.GetComponentsInChildren<Window>(), w => w.name == "ProfileWindow");
+			Assert.Contains("Profile", after);
+		}
+	}
+}
