@@ -179,6 +179,14 @@ public class FrameworkTests
 			Assert.True(SfxBankMuted());
 			Assert.False(Find<AudioEvent>("Music_Menu").m_Mute);
 			Assert.True(AudioManager.Instance.IsPlaying(AudioID_Global.Music_Menu));
+
+			// A bank that registers after its mute was set comes in muted
+			AudioHandler music = Find<AudioHandler>("MUSIC");
+			AudioManager.Instance.Unregister("MUSIC");
+			AudioManager.Instance.MuteBank(AudioBankID.MUSIC, true);
+			Assert.False(Find<AudioEvent>("Music_Menu").m_Mute);
+			AudioManager.Instance.Register("MUSIC", music);
+			Assert.True(Find<AudioEvent>("Music_Menu").m_Mute);
 		}
 	}
 
@@ -275,6 +283,33 @@ public class FrameworkTests
 			Assert.DoesNotContain("[TransitionPopup]", after);
 			Assert.Single(windows.m_WindowRoot.GetComponentsInChildren<Window>(), w => w.name == "ProfileWindow");
 			Assert.Contains("Profile", after);
+		}
+	}
+
+	[Fact]
+	public void ThePoolHandsOutFreeCopiesFirstAndTellsThemTheyStart()
+	{
+		using (GameSession session = new GameSession(true))
+		{
+			session.Do("wait 1");
+			PoolManager pool = PoolManager.Instance;
+			GameObject first = pool.GetObjectForType("LifeIcon");
+			GameObject second = pool.GetObjectForType("LifeIcon", false);
+			Assert.NotSame(first, second);
+			pool.PoolObject(first);
+			Assert.False(first.activeSelf);
+			Assert.Same(first, pool.GetObjectForType("LifeIcon"));
+			Assert.True(first.activeSelf);
+			Assert.Null(pool.GetObjectForType("LifeIcon", true));
+
+			// An audio event's voices: made in advance, only those handed out, the oldest one stolen when all play
+			pool.AddLoadedPrefabToPool(Find<AudioEvent>("ui_window_flip").gameObject, "flip", null, 1);
+			GameObject voice = pool.GetObjectForType("flip", Vector3.one, Quaternion.identity, true);
+			Assert.Contains("Clone", voice.name);
+			Assert.False(voice.GetComponent<AudioEvent>().enabled);
+			Assert.Null(pool.GetObjectForType("flip", Vector3.one, Quaternion.identity, true));
+			Assert.Same(voice, pool.GetUsePoolFirstObject("flip"));
+			Assert.Null(pool.GetUsePoolObject("nothing"));
 		}
 	}
 }
