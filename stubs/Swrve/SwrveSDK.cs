@@ -1,4 +1,4 @@
-// Stand-in for the Swrve SDK (push notifications and in-app messages): accepts what it is given.
+// Stand-in for the Swrve SDK (push notifications and in-app messages): keeps the app it is started for and the events it is given.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -30,5 +30,14 @@ namespace Swrve.Messaging
 
 public class SwrveSDK
 {
-	public void Init(MonoBehaviour container, int appId, string apiKey) { }
+	public int m_AppId;
+	public string m_ApiKey;
+	public MonoBehaviour m_Container;
+
+	public void Init(MonoBehaviour container, int appId, string apiKey)
+	{
+		m_Container = container;
+		m_AppId = appId;
+		m_ApiKey = apiKey;
+	}
 }
