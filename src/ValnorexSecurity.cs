@@ -2,7 +2,8 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 
-// The signature of purchase validation requests; it needs the game's and the system's secret keys.
+// The signature of purchase validation requests; it needs the game's and the system's secret keys, and without them
+// there is no signature: validation refuses.
 public static class ValnorexSecurity
 {
 	private static string s_GameSecretKey = null;
@@ -22,7 +23,7 @@ public static class ValnorexSecurity
 	{
 		if (!IsGameSecretKeySet() || !IsSystemSecretKeySet())
 		{
-			return string.Empty;
+			throw new InvalidOperationException("No secret key set: purchases cannot be validated");
 		}
 		using (HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(s_GameSecretKey + s_SystemSecretKey)))
 		{

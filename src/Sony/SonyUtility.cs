@@ -14,6 +14,7 @@ namespace Sony
 			if (s_Runner == null)
 			{
 				s_Runner = new GameObject("SonyUtility").AddComponent<SonyUtility>();
+				DontDestroyOnLoad(s_Runner.gameObject);
 			}
 			s_Runner.StartCoroutine(DelayRoutine(i_Seconds, i_Action));
 		}
