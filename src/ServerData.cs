@@ -179,8 +179,10 @@ public class ServerData : Singleton<ServerData>
 			if(l_FriendsPlayerIds != string.Empty)
 			{
 				dynamoGameServices.GetLeaderboard(GetFriendLeaderboardCallback, showLeaderBoardWindow, eventId, l_ScoreDirection, l_TieBreakerDirection, l_FriendsPlayerIds);
+				return;
 			}
 		}
+		GetFriendLeaderboardCallback(false, null, true, showLeaderBoardWindow);
 	}
 
 	private void GetFriendLeaderboardCallback(bool success, string info, bool isFriendsLb, bool showLeaderBoardWindow)
@@ -522,6 +524,106 @@ public class ServerData : Singleton<ServerData>
 			return myEventInfos.m_EventTieBreaker;
 		}
 		return 0;
+	}
+	
+	//--------
+	// CONTENT
+	//--------
+	private System.Action<bool, string> onGetEventsComplete     = null;
+	private System.Action<bool, string> onGetEventInfoComplete  = null;
+	private System.Action<bool, string> onGetTOCComplete        = null;
+	private System.Action<bool, string> onGetCluesComplete      = null;
+	private System.Action<bool, string> onGetEventCluesComplete = null;
+
+	public void GetEvents(System.Action<bool, string> onComplete)
+	{
+		onGetEventsComplete = onComplete;
+		dynamoGameServices.GetEvents(GetEventsCallback);
+	}
+
+	private void GetEventsCallback(bool success, string info)
+	{
+		if (onGetEventsComplete != null)
+		{
+			onGetEventsComplete(success, info);
+		}
+	}
+
+	public void GetEventInfo(string eventId, System.Action<bool, string> onComplete)
+	{
+		onGetEventInfoComplete = onComplete;
+		dynamoGameServices.GetEventInfo(GetEventInfoCallback, eventId);
+	}
+
+	private void GetEventInfoCallback(bool success, string info)
+	{
+		if (onGetEventInfoComplete != null)
+		{
+			onGetEventInfoComplete(success, info);
+		}
+	}
+
+	public void GetTOC(System.Action<bool, string> onComplete)
+	{
+		onGetTOCComplete = onComplete;
+		dynamoGameServices.GetTOC(GetTOCCallback);
+	}
+
+	private void GetTOCCallback(bool success, string info)
+	{
+		if (onGetTOCComplete != null)
+		{
+			onGetTOCComplete(success, info);
+		}
+	}
+
+	public void GetClues(int fromIndex, System.Action<bool, string> onComplete)
+	{
+		onGetCluesComplete = onComplete;
+		dynamoGameServices.GetClues(GetCluesCallback, fromIndex);
+	}
+
+	private void GetCluesCallback(bool success, string info)
+	{
+		if (onGetCluesComplete != null)
+		{
+			onGetCluesComplete(success, info);
+		}
+	}
+
+	public void GetEventClues(string eventId, System.Action<bool, string> onComplete)
+	{
+		onGetEventCluesComplete = onComplete;
+		dynamoGameServices.GetEventClues(GetEventCluesCallback, eventId);
+	}
+
+	private void GetEventCluesCallback(bool success, string info)
+	{
+		if (onGetEventCluesComplete != null)
+		{
+			onGetEventCluesComplete(success, info);
+		}
+	}
+	
+	/// <summary>
+	/// Reads a field of a reply record, or the default when it is absent.
+	/// </summary>
+	public static T ReadField<T>(Dictionary<string, object> record, string key, T defaultValue)
+	{
+		object value;
+		if (record == null || !record.TryGetValue(key, out value) || value == null)
+		{
+			return defaultValue;
+		}
+		if (typeof(T) == typeof(DateTime))
+		{
+			return (T)(object)DateTime.Parse(value.ToString(), System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal);
+		}
+		if (value is T)
+		{
+			return (T)value;
+		}
+		return (T)Convert.ChangeType(value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
 	}
 	
 	#endregion // PUBLIC METHODS

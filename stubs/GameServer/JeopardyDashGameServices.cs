@@ -16,4 +16,9 @@ public class JeopardyDashGameServices : MonoBehaviour
 	public void GetLeaderboard(Action<bool, string, bool, bool> cb, bool show, string eventId, string scoreDirection, string tieBreakerDirection, string playerIds) { }
 	public void GetLeaderboardSurrounding(Action<bool, string, bool> cb, int score, int tieBreaker, string eventId, string scoreDirection, string tieBreakerDirection, bool show, int count) { }
 	public void GetTeamLeaderboard(Action<bool, string, bool> cb, string eventId, string scoreDirection, string tieBreakerDirection, bool show) { }
+	public void GetEvents(Action<bool, string> cb) { }
+	public void GetEventInfo(Action<bool, string> cb, string eventId) { }
+	public void GetTOC(Action<bool, string> cb) { }
+	public void GetClues(Action<bool, string> cb, int fromIndex) { }
+	public void GetEventClues(Action<bool, string> cb, string eventId) { }
 }
