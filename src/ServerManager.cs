@@ -30,11 +30,10 @@ public class ServerManager : Singleton<ServerManager>
 		LogError(i_Code, i_Message);
 	}
 
-	// The player's record on the server, and the local save blocks (answered clues, options).
+	// The player's record lives on the server (the local blocks are saved when the application leaves).
 	public void SaveGame()
 	{
 		Singleton<ServerData>.Instance.SavePlayer(null);
-		Singleton<SaveGameManager>.Instance.SaveAllData();
 	}
 
 	// The legacy command API (BaseCommand) has no server any more: the game's calls go through ServerData.

@@ -17,6 +17,7 @@ public sealed class GameSession : IDisposable
 		Player.Reset();
 		Player.PersistentDataPath = SaveFolder;
 		Player.Offline = i_Offline;
+		GameConstants.strings["TUTORIAL_GROUP_CHANCES"] = "100-100"; // every new player in group 0, as the remote config may set it
 		Launcher.Start();
 	}
 
