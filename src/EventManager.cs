@@ -130,7 +130,7 @@ public class EventManager : Singleton<EventManager>
 			DateTime timeNow = Singleton<GameplayManager>.Instance.GetCurrentTime();
 			if (m_StartTime > timeNow)
 			{
-				return string.Format(Singleton<LocalizationManager>.Instance.GetString(LocID.id_Event_UnlocksIn), GetCountdown(m_StartTime - timeNow));
+				return Singleton<LocalizationManager>.Instance.GetString(LocID.id_Event_UnlocksIn) + " " + GetCountdown(m_StartTime - timeNow);
 			}
 			if (m_EndTime <= timeNow)
 			{
