@@ -62,7 +62,7 @@ public class ShowQuestionWindow : Window
 			m_ClueTimeLeft -= Time.deltaTime;
 			m_TimerText.text = Mathf.Ceil(Mathf.Max(m_ClueTimeLeft, 0f)).ToString();
 
-			if (EventManager.Instance.m_TimeLimitInFunction && EventManager.Instance.m_TimeLimitTimer <= 0f)
+			if (EventManager.Instance.CheckEventFailCondition())
 			{
 				EndClue();
 				OpenEventChallengePopup();
@@ -227,18 +227,16 @@ public class ShowQuestionWindow : Window
 		m_IncorrectAnimator.SetTrigger("IN");
 	}
 
-	// The streak or dollar limit of the event is reached: the run is over.
-	private bool IsLimitReached()
+	// The run is over: time is up, or the goal of an event with a streak or dollar limit is reached.
+	private bool IsRunOver()
 	{
 		EventManager.Event.EventRules rules = EventManager.Instance.m_CurrentEvent.m_EventRules;
-		return (rules.m_StreakLimit > 0 && GameplayManager.Instance.m_Streak >= rules.m_StreakLimit)
-			|| (rules.m_DollarLimit > 0 && EventManager.Instance.m_CurrentEvent.DollarGained >= rules.m_DollarLimit)
-			|| (EventManager.Instance.m_TimeLimitInFunction && EventManager.Instance.m_TimeLimitTimer <= 0f);
+		return EventManager.Instance.CheckEventFailCondition() || ((rules.m_StreakLimit > 0 || rules.m_DollarLimit > 0) && EventManager.Instance.CheckIfEventCompleted());
 	}
 
 	private void NextQuestion(bool i_LastQuestionAnsweredCorrectly)
 	{
-		if (IsLimitReached())
+		if (IsRunOver())
 		{
 			OpenEventChallengePopup();
 			return;
