@@ -1467,6 +1467,7 @@ public class GameDataManager : Singleton<GameDataManager>
 		tempJSON.AddField("gameid", m_CurrentGameInfos.m_GameID);
 		tempJSON.AddField("gameover", m_CurrentGameInfos.m_IsGameOver);
         FileInfo tempFileStream = new FileInfo(Application.persistentDataPath + m_SavedGamePath + "/" + "SavedGame.txt");
+        tempFileStream.Directory.Create();
         using (TextWriter tw = tempFileStream.CreateText())
         {
             tw.Write((object)tempJSON);
