@@ -996,7 +996,7 @@ public class GameDataManager : Singleton<GameDataManager>
         tempEventInfos.AddField(TokenEventID, Singleton<EventManager>.Instance.m_CurrentEvent.m_ID);
         tempEventInfos.AddField(TokenSaveUsed, Singleton<EventManager>.Instance.m_CurrentEvent.m_SaveUsed);
         tempEventInfos.AddField(TokenWrongAnswer, Singleton<EventManager>.Instance.m_CurrentEvent.m_WrongAnswerAmount);
-        tempEventInfos.AddField(TokenClueCount, Singleton<EventManager>.Instance.m_CurrentEvent.m_ClueAmount);
+        tempEventInfos.AddField(TokenClueAmount, Singleton<EventManager>.Instance.m_CurrentEvent.m_ClueAmount);
         tempEventInfos.AddField(TokenDollarGained, Singleton<EventManager>.Instance.m_CurrentEvent.DollarGained);
         tempEventInfos.AddField(TokenTimeRemaining, Singleton<EventManager>.Instance.m_TimeLimitTimer);
         tempEventInfos.AddField(TokenGameTimer, Singleton<EventManager>.Instance.m_GameTimer);
@@ -1243,6 +1243,11 @@ public class GameDataManager : Singleton<GameDataManager>
                             {
                                 tGameInfo.m_ClueIds[i] = tempID;
                             }
+                            else
+                            {
+                                tGameInfo.m_QuestionAsked.Add(new Question { m_Category = PlaceClues(tempQuestions[i].GetField(TokenCategory).str), m_Value = int.Parse(tempQuestions[i].GetField(TokenValue).Print(false)),
+                                    m_Clue = PlaceClues(tempQuestions[i].GetField(TokenClue).str), m_Difficulty = int.Parse(tempQuestions[i].GetField(TokenDifficulty).Print(false)) });
+                            }
                         }
                     }
                     catch(Exception)
@@ -1467,6 +1472,7 @@ public class GameDataManager : Singleton<GameDataManager>
 		tempJSON.AddField("gameid", m_CurrentGameInfos.m_GameID);
 		tempJSON.AddField("gameover", m_CurrentGameInfos.m_IsGameOver);
         FileInfo tempFileStream = new FileInfo(Application.persistentDataPath + m_SavedGamePath + "/" + "SavedGame.txt");
+        tempFileStream.Directory.Create();
         using (TextWriter tw = tempFileStream.CreateText())
         {
             tw.Write((object)tempJSON);
@@ -1501,6 +1507,7 @@ public class GameDataManager : Singleton<GameDataManager>
 		if(m_CheckpointSaveState != null && !m_CheckpointSaveState.IsNull)
 		{
 			FileInfo tempFileStream = new FileInfo(Application.persistentDataPath + m_SavedGamePath + "/" + "SavedGame.txt");
+			tempFileStream.Directory.Create();
 			using (TextWriter tw = tempFileStream.CreateText())
 			{
 				tw.Write((object)m_CheckpointSaveState);

@@ -61,6 +61,19 @@ public class DataTests
 			Assert.NotNull(Events.GetEventFromID("E1").m_EventIcon);
 			Assert.Equal(90f, Events.GetEventFromID("E3").m_EventRules.m_TimeLimit);
 
+			// A completed event's details come again from the server; an icon without an address loads nothing and still answers
+			EventManager.Event over = Events.GetEventFromID("E7");
+			over.m_HasBeenLoaded = false;
+			over.m_EventTitle = string.Empty;
+			int downloaded = 0, answered = 0;
+			Events.StartCoroutine(Events.DownloadEventInfo("E7", () => downloaded++));
+			over.m_IconUrl = string.Empty;
+			Events.StartCoroutine(Events.LoadSingleEventGraphic("E7", null, (id, loader, icon) => answered += icon == null && id == "E7" ? 1 : 0));
+			session.Do("wait 0.1");
+			Assert.Equal(new[] { 1, 1 }, new[] { downloaded, answered });
+			Assert.True(over.m_HasBeenLoaded);
+			Assert.Equal("Summer Championship", over.m_EventTitle);
+
 			// The tutorial event's own clues, and the pool with one answered flag per clue
 			Assert.NotEmpty(Events.GetEventFromID("E5").m_EventQuestionList);
 			GameDataManager data = GameDataManager.Instance;
@@ -300,6 +313,36 @@ public class DataTests
 		}
 	}
 
+	[Fact]
+	public void J22_AfterSignInThePlayersAndFriendsRecordsAreReadAndTheFriendsBoardFills()
+	{
+		using (GameSession session = Menu())
+		{
+			bool? connected = null;
+			Me.m_FacebookLogCount = 1;
+			FacebookManager.Instance.LoginSequence(string.Empty, c => connected = c);
+			session.Do("wait 3");
+			Assert.True(connected);
+
+			// The stored record of the signed-in Facebook id wins over the new local player
+			Assert.Equal("P7E57A11C", Me.m_PlayerID);
+			Assert.Equal("10154321000000017", Me.m_FacebookID);
+			Assert.Equal("Los Angeles", Me.m_City);
+			Assert.Equal(106000000000101L, Me.m_LocationID);
+			Assert.Equal(DateTime.MaxValue, Me.m_LifeTime);
+			Assert.Equal(EventManager.Medal.Gold, Events.GetEventMedal("E7"));
+			Assert.Equal(5, LifeManager.Instance.m_MaxLife);
+
+			PlayerDataManager.PlayerInfos maya = PlayerDataManager.Instance.GetFriendFromFacebookID("10154321000000025");
+			Assert.Equal(new object[] { "P3A1F0C21", "Maya", 18, "Seattle" }, new object[] { maya.m_PlayerID, maya.m_FirstName, maya.m_BestSoloGame, maya.m_City });
+
+			Events.DemandLeaderboards(Events.GetEventFromID("E1"), null);
+			List<PlayerDataManager.PlayerInfos> friends = PlayerDataManager.Instance.m_LeaderBoardFriendsInfos;
+			Assert.Equal(new[] { "Luis", "Maya", "Priya" }, friends.Select(f => f.m_FirstName));
+			Assert.Equal(new[] { "0", "1", "2" }, friends.Select(f => f.m_PlayerRank));
+		}
+	}
+
 	[Theory]
 	[InlineData("streak", 6, 0, 0f, true)]
 	[InlineData("streak", 5, 0, 0f, false)]
@@ -367,6 +410,49 @@ public class DataTests
 			Assert.True(data.m_QuestionIsAnswered[answeredID]);
 			Assert.Contains(data.m_AnsweredQuestions, q => q.m_ID == answeredID);
 			Assert.DoesNotContain(data.m_AvailableQuestions, q => q.m_ID == answeredID);
+		}
+	}
+
+	[Fact]
+	public void J13_AGameSavedAtACheckpointResumesWithItsStreakCountersAndTimers()
+	{
+		string folder;
+		using (GameSession session = Menu())
+		{
+			folder = session.SaveFolder;
+			GameDataManager data = GameDataManager.Instance;
+			Events.m_CurrentEvent = Events.GetEventFromID("E2");
+			GameplayManager.Instance.StartNewGame(false);
+			for (int clue = 1; clue <= 5; ++clue)
+			{
+				GameplayManager.Instance.WinGame();
+				Events.m_CurrentEvent.m_ClueAmount++;
+				if (clue < 5)
+				{
+					data.RemoveQuestionFromList();
+					data.GetNewQuestion(true);
+				}
+			}
+			Events.m_CurrentEvent.DollarGained = 1200;
+			Events.m_CurrentEvent.m_WrongAnswerAmount = 1;
+			Events.m_GameTimer = 42.5f;
+
+			// The daily double checkpoint saves the game with the daily double clue still on screen
+			data.SaveCurrentGame();
+		}
+		using (GameSession session = new GameSession(false, folder))
+		{
+			session.Do("wait 4");
+			GameDataManager.GameInfos saved = GameDataManager.Instance.m_SavedGameInfos;
+			Assert.Equal("E2", saved.m_Event.m_ID);
+			Assert.Equal(5, saved.m_CurrentStreak);
+
+			GameplayManager.Instance.ResumeGame(WindowID.ID.MainMenuWindow, saved);
+			Assert.Equal(5, GameplayManager.Instance.m_Streak);
+			Assert.Same(Events.GetEventFromID("E2"), Events.m_CurrentEvent);
+			Assert.Equal(new[] { 1200, 1, 5 }, new[] { Events.m_CurrentEvent.DollarGained, Events.m_CurrentEvent.m_WrongAnswerAmount, Events.m_CurrentEvent.m_ClueAmount });
+			Assert.Equal(42.5f, Events.m_GameTimer);
+			Assert.NotNull(GameDataManager.Instance.m_CurrentQuestion);
 		}
 	}
 
