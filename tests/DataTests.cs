@@ -29,6 +29,14 @@ public class DataTests
 		i_Session.Do("wait 0.1");
 	}
 
+	// A solo run of that event, as the game starts one.
+	static void StartRun(string i_EventID)
+	{
+		GameDataManager.Instance.m_CurrentGameInfos = new GameDataManager.GameInfos();
+		Events.m_CurrentEvent = Events.GetEventFromID(i_EventID);
+		Events.StartEvent(false);
+	}
+
 	// EventChallengePopup's own rule for the end of a game (it reads only the managers).
 	static bool UpdateEventBestScore()
 	{
@@ -179,9 +187,7 @@ public class DataTests
 	{
 		using (GameSession session = Menu())
 		{
-			Events.m_CurrentEvent = Events.GetEventFromID(i_EventID);
-			GameDataManager.Instance.m_CurrentGameInfos = new GameDataManager.GameInfos();
-			Events.StartEvent(false);
+			StartRun(i_EventID);
 			GameplayManager.Instance.m_Streak = i_Streak;
 			Events.m_GameTimer = i_Time;
 			PlayerDataManager.PlayerInfos.PlayerEventInfos infos = Me.GetOrAddPlayerEventInfos(i_EventID);
@@ -200,9 +206,7 @@ public class DataTests
 	{
 		using (GameSession session = Menu())
 		{
-			GameDataManager.Instance.m_CurrentGameInfos = new GameDataManager.GameInfos();
-			Events.m_CurrentEvent = Events.GetEventFromID("E6");
-			Events.StartEvent(false);
+			StartRun("E6");
 			GameplayManager.Instance.m_Streak = 9;
 			Assert.False(Events.CheckIfEventCompleted());
 			Assert.False(Events.m_EventCompleted);
@@ -217,8 +221,7 @@ public class DataTests
 			Assert.Equal("My best: 0s", Events.GetMyBestText(Events.m_CurrentEvent));
 
 			// A streak event without a goal is done by any run, without reaching a goal mid-run
-			Events.m_CurrentEvent = Events.GetEventFromID("E1");
-			Events.StartEvent(false);
+			StartRun("E1");
 			GameplayManager.Instance.m_Streak = 0;
 			Assert.True(Events.CheckIfEventCompleted());
 			Assert.False(Events.m_EventCompleted);
@@ -238,9 +241,7 @@ public class DataTests
 	{
 		using (GameSession session = Menu())
 		{
-			GameDataManager.Instance.m_CurrentGameInfos = new GameDataManager.GameInfos();
-			Events.m_CurrentEvent = Events.GetEventFromID("E3");
-			Events.StartEvent(false);
+			StartRun("E3");
 			Assert.True(Events.m_TimeLimitInFunction);
 			session.Do("wait 2");
 			Assert.InRange(Events.m_TimeLimitTimer, 87.9f, 88.1f);
@@ -275,10 +276,8 @@ public class DataTests
 	{
 		using (GameSession session = Menu())
 		{
-			EventManager.Event classic = Events.GetEventFromID("E1");
-			Events.m_CurrentEvent = classic;
-			GameDataManager.Instance.m_CurrentGameInfos = new GameDataManager.GameInfos();
-			Events.StartEvent(false);
+			StartRun("E1");
+			EventManager.Event classic = Events.m_CurrentEvent;
 			GameplayManager.Instance.m_Streak = 20;
 			UpdateEventBestScore();
 			ServerData.Instance.RecordToLeaderboard(null);
