@@ -49,7 +49,6 @@ public class ShowQuestionWindow : Window
 		}
 
 		BackGroundWindow.Instance.StartColorLerp();
-		SetupButtons();
 		ShowQuestion();
 	}
 
@@ -85,6 +84,15 @@ public class ShowQuestionWindow : Window
 	// The next clue: the daily double transition first when it is one.
 	private void ShowQuestion()
 	{
+		m_ClueWriter.Reset();
+		m_AnswersGO.SetActive(false);
+		m_CategoryText.text = string.Empty;
+		m_ValueText.text = string.Empty;
+		m_ResultText.text = string.Empty;
+		m_IncorrectText.text = string.Empty;
+		m_GoodAnswerText.text = string.Empty;
+		UpdateStreakView();
+
 		if (GameplayManager.Instance.IsDailyDouble())
 		{
 			BackGroundWindow.Instance.m_BGAnimator.SetTrigger("DDTransition");
@@ -97,18 +105,8 @@ public class ShowQuestionWindow : Window
 
 	private void PlayCategoryIntro()
 	{
-		GameDataManager.Question question = GameDataManager.Instance.m_CurrentQuestion;
-
-		m_ClueWriter.Reset();
-		m_AnswersGO.SetActive(false);
-		m_ResultText.text = string.Empty;
-		m_IncorrectText.text = string.Empty;
-		m_GoodAnswerText.text = string.Empty;
-		m_TimerText.text = string.Empty;
-		m_CategoryText.text = question.m_Category;
-		m_ValueText.text = "$" + question.m_Value;
-		UpdateStreakView();
-
+		m_CategoryText.text = GameDataManager.Instance.m_CurrentQuestion.m_Category;
+		m_ValueText.text = "$" + GameDataManager.Instance.m_CurrentQuestion.m_Value;
 		m_CategoryAnimator.SetTrigger("IN");
 	}
 
@@ -132,6 +130,7 @@ public class ShowQuestionWindow : Window
 		m_AnswersGO.SetActive(true);
 
 		m_ClueTimeLeft = GameConstants.ints["CLUE_TIMER_NORMAL"];
+		SetupButtons();
 		HudManager.Instance.DisableSwapBtn(false);
 		HudManager.Instance.DisablePauseBtn(false);
 	}
@@ -157,6 +156,7 @@ public class ShowQuestionWindow : Window
 	private void EndClue()
 	{
 		m_ClueTimeLeft = 0f;
+		m_TimerText.text = string.Empty;
 		m_AnswersGO.SetActive(false);
 		HudManager.Instance.DisableSwapBtn(true);
 		HudManager.Instance.DisablePauseBtn(true);
@@ -389,7 +389,6 @@ public class ShowQuestionWindow : Window
 			timerWindow.ShowEventTimer(true);
 		}
 		BackGroundWindow.Instance.StartColorLerp();
-		SetupButtons();
 		ShowQuestion();
 	}
 
