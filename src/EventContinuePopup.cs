@@ -374,6 +374,7 @@ public class EventContinuePopup : DaltaZo.Window
                         OutOfLivesPopup outOfLivesWin = Singleton<DaltaZo.WindowManager>.Instance.GetWindow(DaltaZo.WindowID.ID.OutOfLivesPopup) as OutOfLivesPopup;
                         if (outOfLivesWin != null)
                         {
+                            outOfLivesWin.SetComingFrom(EventManager.ComingFrom.EventResultPopup);
                             outOfLivesWin.Setup(
                             Singleton<EventManager>.Instance.m_CurrentEvent.m_EventRules.m_CostToSave,
                             () =>
