@@ -75,6 +75,15 @@ public class ShowQuestionWindow : Window
 		}
 	}
 
+	private void OnDestroy()
+	{
+		if (HudManager.Exists())
+		{
+			HudManager.Instance.ShowButton(HudManager.ButtonId.Swap, false);
+			HudManager.Instance.ShowButton(HudManager.ButtonId.Pause, false);
+		}
+	}
+
 	public override bool OnBackButton()
 	{
 		return false;
@@ -193,7 +202,6 @@ public class ShowQuestionWindow : Window
 		EventManager.Instance.m_RightAnswerAmount++;
 		EventManager.Instance.m_CurrentEvent.DollarGained += GameDataManager.Instance.m_CurrentQuestion.m_Value;
 		CountClue();
-		GameDataManager.Instance.RemoveQuestionFromList();
 
 		UpdateStreakView();
 		m_ResultText.text = LocalizationManager.Instance.GetString(LocID.id_Gameplay_Good);
@@ -236,6 +244,11 @@ public class ShowQuestionWindow : Window
 
 	private void NextQuestion(bool i_LastQuestionAnsweredCorrectly)
 	{
+		if (i_LastQuestionAnsweredCorrectly)
+		{
+			GameDataManager.Instance.RemoveQuestionFromList();
+		}
+
 		if (IsRunOver())
 		{
 			OpenEventChallengePopup();
