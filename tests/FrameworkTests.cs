@@ -79,7 +79,7 @@ public class FrameworkTests
 			}
 			Assert.Equal(i_Offline, Find<EventButton>("BtnShop").disabled);
 			Assert.Equal(i_Offline, !menu.Contains("LifeIcon(Clone)"));
-			Assert.True(!i_Offline || ApplicationManager.Instance.doPlayTitleAnim);
+			Assert.True(ApplicationManager.Instance.doPlayTitleAnim || ApplicationManager.Instance.doGetMyPlayerSuccess);
 		}
 	}
 
@@ -103,6 +103,25 @@ public class FrameworkTests
 			session.Do("wait 0.5");
 			Assert.Equal(new[] { 1, 1 }, new[] { lost, gained });
 			Assert.False(shop.disabled);
+		}
+	}
+
+	[Theory]
+	[InlineData(10, false, 0)]
+	[InlineData(9, false, 9)]
+	[InlineData(10, true, 10)]
+	public void EndStreakShowsAnInterstitialOnlyWhenOneIsDueThenCallsBack(int i_Clues, bool i_AdFree, int i_CluesAfter)
+	{
+		using (GameSession session = new GameSession(true))
+		{
+			session.Do("wait 1");
+			PlayerDataManager.PlayerInfos player = PlayerDataManager.Instance.m_MyPlayerInfos;
+			player.m_CluesSinceLastAd = i_Clues;
+			player.m_SkipAds = i_AdFree;
+			bool called = false;
+			ApplicationManager.Instance.EndStreak(() => called = true);
+			Assert.True(called);
+			Assert.Equal(i_CluesAfter, player.m_CluesSinceLastAd);
 		}
 	}
 
