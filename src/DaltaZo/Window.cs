@@ -15,6 +15,10 @@ namespace DaltaZo
 
 		// Left by the state machine once the outro has ended
 		private const int STATE_ENDED = -1;
+		// How long a window takes to go when it is not closed at once (its out transition)
+		public const float OUTRO_TIME = 0.25f;
+
+		private float m_OutroTimer;
 
 		[SerializeField]
 		protected Animator m_Animator;
@@ -62,13 +66,14 @@ namespace DaltaZo
 			Init();
 		}
 
-		// Closes the window: OUTRO, then StateOutro_Exit removes it (at once when instant, else on the next update).
+		// Closes the window: OUTRO, then StateOutro_Exit removes it (at once when instant, else after OUTRO_TIME).
 		public virtual void Close(bool i_Instant = false)
 		{
 			if (m_WindowSM.CurrentState == (int)State.OUTRO || m_WindowSM.CurrentState == STATE_ENDED)
 			{
 				return;
 			}
+			m_OutroTimer = OUTRO_TIME;
 			m_WindowSM.SetState((int)State.OUTRO);
 			if (i_Instant)
 			{
@@ -114,7 +119,11 @@ namespace DaltaZo
 		protected virtual void StateOutro_Enter() { }
 		protected virtual void StateOutro_Update()
 		{
-			EndOutro();
+			m_OutroTimer -= Time.unscaledDeltaTime;
+			if (m_OutroTimer <= 0.0f)
+			{
+				EndOutro();
+			}
 		}
 		// The window is gone: unregistered and destroyed.
 		protected virtual void StateOutro_Exit()
