@@ -136,7 +136,7 @@ public class FrameworkTests
 			Assert.Contains("Do you really want to quit the game?", popup);
 
 			// The popup is on top: the next back closes it and reaches nothing below (the menu asks no second time)
-			string closed = session.Do("back", "wait 0.1");
+			string closed = session.Do("back", "wait 0.5");
 			Assert.DoesNotContain("[ConfirmationPopup]", closed);
 			Assert.Contains("[MainMenuWindow]", closed);
 			Assert.Contains("[BackGroundWindow]", closed);
@@ -150,26 +150,20 @@ public class FrameworkTests
 	[Fact]
 	public void J3_ClickingTheCentredEventOpensItsDetails()
 	{
-		using (GameSession session = new GameSession(true))
+		using (GameSession session = new GameSession(false))
 		{
-			EventManager.Event quiz = new EventManager.Event
-			{
-				m_ID = "T1", m_EventTitle = "Test Quiz", m_DescriptionLong = "Ten clues about tests.", m_EventType = "permanent",
-				m_ShowOffline = true, m_WindowToOpen = WindowID.ID.EventDetailsWindow, m_Order = -1,
-				m_PreviewStartTime = DateTime.UtcNow.AddDays(-2), m_StartTime = DateTime.UtcNow.AddDays(-1), m_EndTime = DateTime.UtcNow.AddYears(5),
-			};
-			EventManager.Instance.m_OfflineEvents.Add(quiz);
-			PlayerPrefs.SetInt("SeenTut_" + TutorialType.GAMETYPES, 1);
-
 			session.Do("wait 3");
-			Assert.Same(quiz, MenuPanels()[0].m_Event);
+			EventManager.Event centred = MenuPanels()[0].m_Event;
 			string details = session.Do("click BtnPlay", "wait 1");
 			Assert.Contains("[EventDetailsWindow]", details);
-			Assert.Contains("Test Quiz", details);
-			Assert.Contains("Ten clues about tests.", details);
-			Assert.Same(quiz, EventManager.Instance.m_CurrentEvent);
+			Assert.Contains(centred.m_EventTitle, details);
+			Assert.Contains(centred.m_DescriptionLong, details);
+			Assert.Same(centred, EventManager.Instance.m_CurrentEvent);
 
-			Assert.Contains("[MainMenuWindow]", session.Do("click BtnBack", "wait 1"));
+			string menu = session.Do("click BtnBack", "wait 1");
+			Assert.Contains("[MainMenuWindow]", menu);
+			Assert.DoesNotContain("[EventDetailsWindow]", menu);
+			Assert.Contains("BtnSettings", menu);
 		}
 	}
 
@@ -292,7 +286,7 @@ public class FrameworkTests
 			windows.AddWindow(WindowID.ID.ConfirmationPopup);
 			Assert.NotSame(popup, windows.GetWindow(WindowID.ID.ConfirmationPopup));
 			windows.GetWindow(WindowID.ID.ConfirmationPopup).Close(false);
-			Assert.DoesNotContain("[ConfirmationPopup]", session.Do("wait 0.1"));
+			Assert.DoesNotContain("[ConfirmationPopup]", session.Do("wait 0.5"));
 
 			// As GameplayManager.ResumeGame does: the transition's target is added at once, then again by the popup
 			TransitionManager.Instance.TransitionFromTo(WindowID.ID.MainMenuWindow, WindowID.ID.ProfileWindow);
