@@ -57,7 +57,7 @@ public class FrameworkTests
 			Assert.Contains("[SplashWindow]", splash);
 			Assert.DoesNotContain("[MainMenuWindow]", splash);
 
-			string menu = session.Do("wait " + (i_Offline ? 2 : 33));
+			string menu = session.Do("wait 2");
 			Assert.DoesNotContain("[SplashWindow]", menu);
 			Assert.Contains("[BackGroundWindow]", menu);
 			Assert.Contains("[HudWindow]", menu);
@@ -66,6 +66,7 @@ public class FrameworkTests
 			Assert.DoesNotContain(Player.Errors, e => FrameworkTypes.Contains(e.TargetSite.DeclaringType));
 
 			EventManager events = EventManager.Instance;
+			Assert.NotEmpty(MenuPanels());
 			foreach (EventPanel panel in MenuPanels())
 			{
 				if (i_Offline)
