@@ -1,10 +1,71 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using DeltaDNA;
 using EngineRuntime;
+using UnityEngine;
 using Xunit;
 
-// The maker's glue around the outside services: the settings file, the delayed call, and receipt validation with no key.
+// The jobs that go through the outside services (Facebook login and friends, analytics and engagements, deeplinks and
+// push), walked from the start; then the maker's glue: the settings file, the delayed call, purchase refusal.
 public class ServicesTests
 {
+	// A new player on the main menu; i_BeforeTheMenu runs while the splash shows.
+	static GameSession AtTheMenu(Action i_BeforeTheMenu = null)
+	{
+		GameSession session = new GameSession();
+		if (i_BeforeTheMenu != null)
+		{
+			i_BeforeTheMenu();
+		}
+		session.Do("wait 5");
+		return session;
+	}
+
+	[Fact]
+	public void J24_TheMenuRecordsItsEventsAndItsEngagementCompletes()
+	{
+		using (GameSession session = AtTheMenu())
+		{
+			session.Do("click BtnSettings");
+			DDNA ddna = DeltaDNA.Singleton<DDNA>.Instance;
+			Assert.True(DeltaDNA.Singleton<Sony.Analytics>.Instance.IsInitiated);
+			Assert.Contains(ddna.m_Engagements, e => e.DecisionPoint == "Tutorials" && (string)e.Parameters["tutorialType"] == "FIRSTLAUNCH");
+			Assert.False(Sony.DeltaEngagements.IsHoldingForIAM);
+			Assert.True(PlayerPrefs.HasKey("SeenTut_FIRSTLAUNCH"));
+			Assert.Equal(new[] { "mainmenu_open", "settings_button" }, ddna.m_Events.Where(e => e.Key == "uiInteraction").Select(e => (string)e.Value["UIName"]));
+			Assert.Contains(SonyGames.Instance.m_NamedEvents, e => e.Key == "Settings_button");
+		}
+	}
+
+	[Theory]
+	[InlineData("launchEvent_E2", "[EventDetailsWindow]", "Dollar Dash")]
+	[InlineData("launchEventE3", "[EventDetailsWindow]", "Beat the Clock")]
+	[InlineData("no such link", "[MainMenuWindow]", "Streak Classic")]
+	public void J25_ADeeplinkOpensWhatItNames(string i_Link, string i_Window, string i_Text)
+	{
+		using (GameSession session = AtTheMenu())
+		{
+			Sony.Deeplinks.Process(i_Link);
+			string screen = session.Do("wait 2");
+			Assert.Contains(i_Window, screen);
+			Assert.Contains(i_Text, screen);
+			Assert.Empty(Player.Errors);
+		}
+	}
+
+	[Fact]
+	public void J25_APushOpenedBeforeTheMenu_OpensItsLinkWhenTheMenuStarts()
+	{
+		using (GameSession session = AtTheMenu(() => new SwrvePushNotificationListener().OnOpenedFromPushNotification(new Dictionary<string, object> { { "deeplink", "launchEvent_E2" } })))
+		{
+			string screen = session.Do("screen");
+			Assert.Contains("[EventDetailsWindow]", screen);
+			Assert.Contains("Dollar Dash", screen);
+			Assert.DoesNotContain("[MainMenuWindow]", screen);
+		}
+	}
+
 	[Fact]
 	public void SonyUtilityDelay_FiresOnThePlayerLoopAfterItsDelay()
 	{
