@@ -62,7 +62,8 @@ public class DataTests
 
 			Assert.Equal(new[] { "E1", "E2", "E3", "E6" }, Events.m_Events.ConvertAll(e => e.m_ID));
 			Assert.Equal("E4", Assert.Single(Events.m_OfflineEvents).m_ID);
-			Assert.Equal("E5", Assert.Single(Events.m_TutorialEvents).m_ID);
+			Assert.Equal(new[] { "T1", "T2" }, Events.m_TutorialEvents.ConvertAll(e => e.m_ID));
+			Assert.Equal("E5", Events.m_TutorialCurrentEvent.m_ID);
 			Assert.Equal("E7", Assert.Single(Events.m_CompletedEvents).m_ID);
 			Assert.False(Events.GetEventFromID("E6").IsEventUnlocked());
 			Assert.Null(Events.GetEventFromID("nope"));
