@@ -178,15 +178,101 @@ public class SingleTutorial : BaseTutorial
     }
 }
 
+// Every tutorial of TutorialManager.m_TutorialsInfo, one after the other: m_LastTutorialIndex is the index of the last one done.
 public class AllTutorials : BaseTutorial
 {
-    public override TutorialManager.TutorialPrefabInfoLinker HasIntroTutorial() { return null; }
-    public override TutorialManager.TutorialPrefabInfoLinker CheckForTutorialCheat() { return null; }
-    public override TutorialManager.TutorialPrefabInfoLinker GetTutorialInfoForIndex(int tutorialIndex) { return null; }
-    public override TutorialManager.TutorialPrefabInfoLinker HasInstantTutorial() { return null; }
-    public override int GetNextTutorialIndex() { return int.MaxValue; }
-    public override bool IsThereTutorialEventRemaining() { return false; }
-    public override bool CheckForTrigger(TutorialManager.TutorialTrigger trigger) { return false; }
-    public override void OnTutorialFinish(int tutorialIndex) { }
-    public override bool IsTutorialDone(int tutorialIndex) { return true; }
+    public override bool IsThereTutorialEventRemaining()
+    {
+        return FindTutorialWithPage(page => page.IsTutorialEventType()) != null;
+    }
+
+    public override bool IsTutorialDone(int tutorialIndex)
+    {
+        return Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_LastTutorialIndex >= tutorialIndex;
+    }
+
+    public override void OnTutorialFinish(int tutorialIndex)
+    {
+        if (tutorialIndex > Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_LastTutorialIndex)
+        {
+            Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_LastTutorialIndex = tutorialIndex;
+        }
+    }
+
+    public override TutorialManager.TutorialPrefabInfoLinker HasIntroTutorial()
+    {
+        return FindTutorialWithPage(page => page.GetTutorialType() == TutorialManager.TutorialType.Intro);
+    }
+
+    public override TutorialManager.TutorialPrefabInfoLinker CheckForTutorialCheat()
+    {
+        for (int i = 0; i < Singleton<TutorialManager>.Instance.m_TutorialsInfo.Count; i++)
+        {
+            if (Singleton<TutorialManager>.Instance.m_TutorialsInfo[i].m_TriggerTutoCheat)
+            {
+                Singleton<TutorialManager>.Instance.m_TutorialsInfo[i].m_TriggerTutoCheat = false;
+                return Singleton<TutorialManager>.Instance.m_TutorialsInfo[i];
+            }
+        }
+        return null;
+    }
+
+    public override TutorialManager.TutorialPrefabInfoLinker GetTutorialInfoForIndex(int tutorialIndex)
+    {
+        for (int i = 0; i < Singleton<TutorialManager>.Instance.m_TutorialsInfo.Count; i++)
+        {
+            if (Singleton<TutorialManager>.Instance.m_TutorialsInfo[i].m_TutorialIndex == tutorialIndex)
+            {
+                return Singleton<TutorialManager>.Instance.m_TutorialsInfo[i];
+            }
+        }
+
+        return null;
+    }
+
+    public override TutorialManager.TutorialPrefabInfoLinker HasInstantTutorial()
+    {
+        return FindTutorialWithPage(page => page.GetTutorialType() == TutorialManager.TutorialType.Instant);
+    }
+
+    public override int GetNextTutorialIndex()
+    {
+        int index = int.MaxValue;
+        for (int i = 0; i < Singleton<TutorialManager>.Instance.m_TutorialsInfo.Count; i++)
+        {
+            TutorialManager.TutorialPrefabInfoLinker tutorial = Singleton<TutorialManager>.Instance.m_TutorialsInfo[i];
+            if (!tutorial.m_Ignore && !tutorial.IsDone && tutorial.ValidateFacebookCondition() && tutorial.m_TutorialIndex < index)
+            {
+                index = tutorial.m_TutorialIndex;
+            }
+        }
+
+        return index;
+    }
+
+    public override bool CheckForTrigger(TutorialManager.TutorialTrigger trigger)
+    {
+        return Singleton<TutorialManager>.Instance.CheckForTrigger(trigger);
+    }
+
+    // The first tutorial still to do that has such a page.
+    private TutorialManager.TutorialPrefabInfoLinker FindTutorialWithPage(System.Predicate<TutorialPrefabInfo> isPage)
+    {
+        for (int i = 0; i < Singleton<TutorialManager>.Instance.m_TutorialsInfo.Count; i++)
+        {
+            TutorialManager.TutorialPrefabInfoLinker tutorial = Singleton<TutorialManager>.Instance.m_TutorialsInfo[i];
+            if (!tutorial.m_Ignore && !tutorial.IsDone && tutorial.ValidateFacebookCondition())
+            {
+                for (int j = 0; j < tutorial.m_TutorialPrefabInfos.Count; j++)
+                {
+                    if (isPage(tutorial.m_TutorialPrefabInfos[j]))
+                    {
+                        return tutorial;
+                    }
+                }
+            }
+        }
+
+        return null;
+    }
 }
