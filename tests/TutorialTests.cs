@@ -65,4 +65,79 @@ public class TutorialTests
 			Assert.Empty(Player.Errors);
 		}
 	}
+
+	// After games, a delayed tutorial comes when its trigger and count match, whatever the player's tutorial index.
+	[Fact]
+	public void DelayedTutorialComesAtItsEventCount()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.Do("wait 5");
+			PlayerDataManager.PlayerInfos me = PlayerDataManager.Instance.m_MyPlayerInfos;
+			me.m_EventCompleted = 1;
+			Assert.False(TutorialManager.Instance.CheckForTrigger(TutorialManager.TutorialTrigger.EventCompletedCountWithoutLoggingToFacebook));
+			me.m_EventCompleted = 2;
+			Assert.True(TutorialManager.Instance.CheckForTrigger(TutorialManager.TutorialTrigger.EventCompletedCountWithoutLoggingToFacebook));
+
+			string screen = session.Do("wait 1");
+			Assert.Contains(Text(LocID.id_Tutorial_Challenge), screen);
+			screen = session.Do("click BtnTutorial2", "wait 1");
+			Assert.DoesNotContain(Text(LocID.id_Tutorial_Challenge), screen);
+			Assert.False(TutorialManager.Instance.m_TutorialPopup.IsInTutorial());
+			Assert.Equal(0, me.m_LastTutorialIndex);
+		}
+	}
+
+	[Theory]
+	[InlineData("Wrongs", 2, TutorialManager.TutorialTrigger.Wrongs, 2, 0, 0, true)]
+	[InlineData("Wrongs", 2, TutorialManager.TutorialTrigger.Wrongs, 1, 0, 0, false)]
+	[InlineData("Wrongs", -1, TutorialManager.TutorialTrigger.Wrongs, 5, 0, 0, true)]
+	[InlineData("Wrongs", 2, TutorialManager.TutorialTrigger.EventCompleted, 2, 0, 0, false)]
+	[InlineData("EventCompletedCount", 3, TutorialManager.TutorialTrigger.EventCompletedCount, 0, 3, 0, true)]
+	[InlineData("EventCompletedCountWithLoggingToFacebook", 3, TutorialManager.TutorialTrigger.EventCompletedCountWithLoggingToFacebook, 0, 3, 0, false)]
+	[InlineData("EventCompletedCountWithLoggingToFacebook", 3, TutorialManager.TutorialTrigger.EventCompletedCountWithLoggingToFacebook, 0, 3, 1, true)]
+	[InlineData("EventCompletedCountWithoutLoggingToFacebook", 3, TutorialManager.TutorialTrigger.EventCompletedCountWithoutLoggingToFacebook, 0, 3, 1, false)]
+	public void PageTriggerMatchesItsTriggerAndAmount(string i_PageTrigger, int i_Amount, TutorialManager.TutorialTrigger i_Trigger, int i_Wrongs, int i_Completed, int i_FacebookLogs, bool i_Expected)
+	{
+		Player.Reset();
+		EventManager.Instance.m_CurrentEvent.m_WrongAnswerAmount = i_Wrongs;
+		PlayerDataManager.Instance.m_MyPlayerInfos.m_EventCompleted = i_Completed;
+		PlayerDataManager.Instance.m_MyPlayerInfos.m_FacebookLogCount = i_FacebookLogs;
+		TutorialPrefabInfo page = new TutorialPrefabInfo { m_TutorialTrigger = i_PageTrigger, m_TriggerAmount = i_Amount };
+		Assert.Equal(i_Expected, page.TestTrigger(i_Trigger));
+	}
+
+	// AllTutorials: the tutorials go by index from 1; done up to m_LastTutorialIndex, which only rises; ignored ones and
+	// ones that need Facebook (not signed in) are skipped.
+	[Fact]
+	public void AllTutorialsGoByIndexSkippingIgnoredAndFacebookOnes()
+	{
+		Player.Reset();
+		PlayerDataManager.PlayerInfos me = PlayerDataManager.Instance.m_MyPlayerInfos;
+		me.m_TutorialGroup = (int)TutorialManager.TutorialABTestingType.AllTutorials;
+		TutorialManager manager = TutorialManager.Instance;
+		Player.Step(0.1f);
+		AllTutorials tutorials = new AllTutorials();
+
+		Assert.False(manager.IsTutorialDone(1));
+		Assert.Equal(1, manager.GetNextTutorialIndex());
+		Assert.Equal("FirstEvent", manager.HasIntroTutorial().m_TutorialName);
+		Assert.True(manager.IsThereTutorialEventRemaining());
+
+		manager.m_TutorialsInfo[0].m_Ignore = true;
+		Assert.Null(manager.HasIntroTutorial());
+		Assert.Equal(2, manager.GetNextTutorialIndex());
+		manager.m_TutorialsInfo[1].m_NeedToBeConnectedToFacebook = true;
+		Assert.Equal(int.MaxValue, manager.GetNextTutorialIndex());
+		Assert.False(manager.IsThereTutorialEventRemaining());
+		manager.m_TutorialsInfo[0].m_Ignore = false;
+
+		tutorials.OnTutorialFinish(2);
+		tutorials.OnTutorialFinish(1);
+		tutorials.OnTutorialFinish(-1);
+		Assert.Equal(2, me.m_LastTutorialIndex);
+		Assert.True(manager.IsTutorialDone(1));
+		Assert.Null(manager.HasIntroTutorial());
+		Player.Reset();
+	}
 }
