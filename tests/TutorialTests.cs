@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DaltaZo;
 using EngineRuntime;
 using Xunit;
 
@@ -139,5 +140,31 @@ public class TutorialTests
 		Assert.True(manager.IsTutorialDone(1));
 		Assert.Null(manager.HasIntroTutorial());
 		Player.Reset();
+	}
+
+	// J15 map: from the friend games, the map pins the player (the active pin) and each friend at their city; back returns.
+	[Fact]
+	public void MapFromTheFriendGamesPinsThePlayerAndTheFriendsAtTheirPlaces()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.Do("wait 5", "click BtnSocial", "click BtnConnect", "wait 3");
+			string screen = session.Do("click BtnMap", "wait 1");
+			Assert.Contains("[MapWindow]", screen);
+			Assert.Contains(Text(LocID.id_Map_Title), screen);
+
+			MapIcon[] pins = WindowManager.Instance.GetWindow(WindowID.ID.MapWindow).GetComponentsInChildren<MapIcon>();
+			List<PlayerDataManager.PlayerInfos> friends = PlayerDataManager.Instance.m_FriendsInfos;
+			Assert.Equal(1 + friends.Count, pins.Length);
+			Assert.Equal(SpriteManager.Instance.m_MapActive_Sprite, pins[0].m_Visual.sprite);
+			Assert.Equal(SpriteManager.Instance.m_MapInactive_Sprite, pins[1].m_Visual.sprite);
+			Assert.Equal("Seattle", friends[0].m_City);
+			Assert.Equal(-339.8f, pins[1].GetPosition().x, 0.1f);
+			Assert.Equal(132.2f, pins[1].GetPosition().y, 0.1f);
+
+			screen = session.Do("click BtnBack", "wait 1");
+			Assert.DoesNotContain("[MapWindow]", screen);
+			Assert.Contains("[FriendGameWindow]", screen);
+		}
 	}
 }
