@@ -109,7 +109,6 @@ public class FriendGamePanel : MonoBehaviour
         m_Target_EventExpiration.text = GetTimeRemainingInHourMinuteSeconds((int)m_TimeRemaining);
         m_Target_EventExpiration.color = m_PlayableColor;
 
-        CheckChallengerScore();
         PlayerDataManager.PlayerInfos infos;
         if (m_GameInfos.m_ToFacebookID == Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_FacebookID)
         {
@@ -120,6 +119,7 @@ public class FriendGamePanel : MonoBehaviour
             m_GameReceived = false;
             infos = Singleton<PlayerDataManager>.Instance.GetFriendFromFacebookID(m_GameInfos.m_ToFacebookID);
         }
+        CheckChallengerScore();
 
         if (infos != null)
         {
@@ -211,7 +211,7 @@ public class FriendGamePanel : MonoBehaviour
 
             }
 
-            if (m_Event.GetScoringField() == EventManager.ScoreOrTieBreaker.gameScore)
+            if (m_Event.GetScoringField() == EventManager.ScoreOrTieBreaker.streak)
             {
                 m_UserStreak = streak;
                 m_Target_CurrentGameStreak.text = m_UserStreak.ToString();
@@ -265,7 +265,7 @@ public class FriendGamePanel : MonoBehaviour
                 for (int i = 0; i < m_GameInfos.m_UsersInfos.Count; i++)
                 {
 
-                    if (m_GameInfos.m_UsersInfos[i].m_Infos.ContainsKey("streak") && m_GameInfos.m_UsersInfos[i].m_Infos["facebookID"] == Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_PlayerID)
+                    if (m_GameInfos.m_UsersInfos[i].m_Infos.ContainsKey("streak") && m_GameInfos.m_UsersInfos[i].m_Infos["facebookID"] == Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_FacebookID)
                     {
                         if (m_GameInfos.m_UsersInfos[i].m_Infos.ContainsKey("streak"))
                         {
@@ -287,7 +287,7 @@ public class FriendGamePanel : MonoBehaviour
 
                 }
 
-                if (m_Event.GetScoringField() == EventManager.ScoreOrTieBreaker.gameScore)
+                if (m_Event.GetScoringField() == EventManager.ScoreOrTieBreaker.streak)
                 {
                     m_Target_CurrentGameStreak.text = m_UserStreak.ToString();
                 }
@@ -302,7 +302,7 @@ public class FriendGamePanel : MonoBehaviour
             }
             else
             {
-                if (m_Event.GetScoringField() == EventManager.ScoreOrTieBreaker.gameScore)
+                if (m_Event.GetScoringField() == EventManager.ScoreOrTieBreaker.streak)
                 {
                     m_Target_CurrentGameStreak.text = m_ChallengerStreak.ToString();
                 }
@@ -405,7 +405,7 @@ public class FriendGamePanel : MonoBehaviour
     string CheckChallengeResult()
     {
         EventManager.Event tempEvent = Singleton<EventManager>.Instance.GetEventFromID(m_GameInfos.m_Event.m_ID);
-        if (tempEvent.GetScoringField() == EventManager.ScoreOrTieBreaker.gameScore)
+        if (tempEvent.GetScoringField() == EventManager.ScoreOrTieBreaker.streak)
         {
             if (m_UserStreak > m_ChallengerStreak)
                 return Singleton<LocalizationManager>.Instance.GetString(LocID.id_Friends_Won);
@@ -494,7 +494,7 @@ public class FriendGamePanel : MonoBehaviour
             }
             else
             {
-                if (m_Event.GetScoringField() == EventManager.ScoreOrTieBreaker.gameScore)
+                if (m_Event.GetScoringField() == EventManager.ScoreOrTieBreaker.streak)
                 {
                     resultString = Singleton<LocalizationManager>.Instance.GetString(LocID.id_Friends_TotalScore) + " " + m_UserStreak.ToString();
                 }
