@@ -925,7 +925,8 @@ public class HudWindow : Window
                 {
                     Singleton<ServerManager>.Instance.StartLoad();
                     m_PurchaseConnectedQueried = true;
-                    Singleton<PurchaseManager>.Instance.Connect(PurchaseConnected);
+                    if (!Singleton<PurchaseManager>.Instance.Connect(PurchaseConnected))
+                        PurchaseConnected(PurchaseManager.OPERATION_STATE.FAILED, string.Empty, string.Empty);
 
                 }
                 else
