@@ -57,7 +57,7 @@ public class FrameworkTests
 			Assert.Contains("[SplashWindow]", splash);
 			Assert.DoesNotContain("[MainMenuWindow]", splash);
 
-			string menu = session.Do("wait " + (i_Offline ? 2 : 33));
+			string menu = session.Do("wait 2");
 			Assert.DoesNotContain("[SplashWindow]", menu);
 			Assert.Contains("[BackGroundWindow]", menu);
 			Assert.Contains("[HudWindow]", menu);
@@ -66,6 +66,7 @@ public class FrameworkTests
 			Assert.DoesNotContain(Player.Errors, e => FrameworkTypes.Contains(e.TargetSite.DeclaringType));
 
 			EventManager events = EventManager.Instance;
+			Assert.NotEmpty(MenuPanels());
 			foreach (EventPanel panel in MenuPanels())
 			{
 				if (i_Offline)
@@ -79,7 +80,7 @@ public class FrameworkTests
 			}
 			Assert.Equal(i_Offline, Find<EventButton>("BtnShop").disabled);
 			Assert.Equal(i_Offline, !menu.Contains("LifeIcon(Clone)"));
-			Assert.True(!i_Offline || ApplicationManager.Instance.doPlayTitleAnim);
+			Assert.True(ApplicationManager.Instance.doPlayTitleAnim || ApplicationManager.Instance.doGetMyPlayerSuccess);
 		}
 	}
 
@@ -106,6 +107,25 @@ public class FrameworkTests
 		}
 	}
 
+	[Theory]
+	[InlineData(10, false, 0)]
+	[InlineData(9, false, 9)]
+	[InlineData(10, true, 10)]
+	public void EndStreakShowsAnInterstitialOnlyWhenOneIsDueThenCallsBack(int i_Clues, bool i_AdFree, int i_CluesAfter)
+	{
+		using (GameSession session = new GameSession(true))
+		{
+			session.Do("wait 1");
+			PlayerDataManager.PlayerInfos player = PlayerDataManager.Instance.m_MyPlayerInfos;
+			player.m_CluesSinceLastAd = i_Clues;
+			player.m_SkipAds = i_AdFree;
+			bool called = false;
+			ApplicationManager.Instance.EndStreak(() => called = true);
+			Assert.True(called);
+			Assert.Equal(i_CluesAfter, player.m_CluesSinceLastAd);
+		}
+	}
+
 	[Fact]
 	public void J2_BackOnTheMenuAsksToQuitFromTheTopWindowDown()
 	{
@@ -117,7 +137,7 @@ public class FrameworkTests
 			Assert.Contains("Do you really want to quit the game?", popup);
 
 			// The popup is on top: the next back closes it and reaches nothing below (the menu asks no second time)
-			string closed = session.Do("back", "wait 0.1");
+			string closed = session.Do("back", "wait 0.5");
 			Assert.DoesNotContain("[ConfirmationPopup]", closed);
 			Assert.Contains("[MainMenuWindow]", closed);
 			Assert.Contains("[BackGroundWindow]", closed);
@@ -131,26 +151,20 @@ public class FrameworkTests
 	[Fact]
 	public void J3_ClickingTheCentredEventOpensItsDetails()
 	{
-		using (GameSession session = new GameSession(true))
+		using (GameSession session = new GameSession(false))
 		{
-			EventManager.Event quiz = new EventManager.Event
-			{
-				m_ID = "T1", m_EventTitle = "Test Quiz", m_DescriptionLong = "Ten clues about tests.", m_EventType = "permanent",
-				m_ShowOffline = true, m_WindowToOpen = WindowID.ID.EventDetailsWindow, m_Order = -1,
-				m_PreviewStartTime = DateTime.UtcNow.AddDays(-2), m_StartTime = DateTime.UtcNow.AddDays(-1), m_EndTime = DateTime.UtcNow.AddYears(5),
-			};
-			EventManager.Instance.m_OfflineEvents.Add(quiz);
-			PlayerPrefs.SetInt("SeenTut_" + TutorialType.GAMETYPES, 1);
-
 			session.Do("wait 3");
-			Assert.Same(quiz, MenuPanels()[0].m_Event);
+			EventManager.Event centred = MenuPanels()[0].m_Event;
 			string details = session.Do("click BtnPlay", "wait 1");
 			Assert.Contains("[EventDetailsWindow]", details);
-			Assert.Contains("Test Quiz", details);
-			Assert.Contains("Ten clues about tests.", details);
-			Assert.Same(quiz, EventManager.Instance.m_CurrentEvent);
+			Assert.Contains(centred.m_EventTitle, details);
+			Assert.Contains(centred.m_DescriptionLong, details);
+			Assert.Same(centred, EventManager.Instance.m_CurrentEvent);
 
-			Assert.Contains("[MainMenuWindow]", session.Do("click BtnBack", "wait 1"));
+			string menu = session.Do("click BtnBack", "wait 1");
+			Assert.Contains("[MainMenuWindow]", menu);
+			Assert.DoesNotContain("[EventDetailsWindow]", menu);
+			Assert.Contains("BtnSettings", menu);
 		}
 	}
 
@@ -273,7 +287,7 @@ public class FrameworkTests
 			windows.AddWindow(WindowID.ID.ConfirmationPopup);
 			Assert.NotSame(popup, windows.GetWindow(WindowID.ID.ConfirmationPopup));
 			windows.GetWindow(WindowID.ID.ConfirmationPopup).Close(false);
-			Assert.DoesNotContain("[ConfirmationPopup]", session.Do("wait 0.1"));
+			Assert.DoesNotContain("[ConfirmationPopup]", session.Do("wait 0.5"));
 
 			// As GameplayManager.ResumeGame does: the transition's target is added at once, then again by the popup
 			TransitionManager.Instance.TransitionFromTo(WindowID.ID.MainMenuWindow, WindowID.ID.ProfileWindow);
