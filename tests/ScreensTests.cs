@@ -1,0 +1,145 @@
+using System.Linq;
+using DaltaZo;
+using UnityEngine;
+using Xunit;
+
+// The social, leaderboard, achievement, shop and login screens, walked from the start.
+public class ScreensTests
+{
+	// Signs the test player in from the HUD's social button; the friend games window opens.
+	static string SignIn(GameSession i_Session)
+	{
+		i_Session.Do("wait 4", "click BtnSocial", "wait 0.5");
+		return i_Session.Do("click BtnConnect", "wait 3");
+	}
+
+	static T Window<T>(WindowID.ID i_ID) where T : Window
+	{
+		return WindowManager.Instance.GetWindow(i_ID) as T;
+	}
+
+	[Fact]
+	public void J10_EventLeaderboardShowsGlobalFriendsAndRelayRanks()
+	{
+		using (GameSession session = new GameSession())
+		{
+			string global = session.Do("wait 4", "click BtnPlay", "wait 1", "click BtnLeaderboard", "wait 1");
+			Assert.Contains("[LeaderboardWindow]", global);
+			Assert.Contains("My rank: -", global);
+			Assert.Contains("3\n  GUEST P4F1\n  14", global);
+			Assert.Contains("Ana Silva", global);
+
+			Assert.Contains("[LoginConfirmationLivesPopup]", session.Do("click BtnFriends", "wait 0.5"));
+			string friends = session.Do("click BtnConnect", "wait 3");
+			Assert.Contains("1\n  Luis Ortega\n  22", friends);
+			Assert.DoesNotContain("Ana Silva", friends);
+
+			string relay = session.Do("click BtnRelay", "wait 0.5");
+			Assert.Contains("1\n  Priya Nair\n  18", relay);
+			Assert.Equal(2, PlayerDataManager.Instance.m_LeaderboardRelayInfos.Count);
+
+			Assert.DoesNotContain("[LeaderboardWindow]", session.Do("click BtnBack", "wait 1"));
+		}
+	}
+
+	[Fact]
+	public void J15_FriendGamesListsTheServersGamesAndADeclinedOneStaysHidden()
+	{
+		using (GameSession session = new GameSession())
+		{
+			string inbox = SignIn(session);
+			Assert.Contains("[FriendGameWindow]", inbox);
+			Assert.Contains("Tom Becker\n  Challenge sent\n  12\n  Result", inbox);
+			Assert.Contains("Maya Chen\n  Relay for you\n  4", inbox);
+			Assert.Contains("Luis Ortega\n  Challenge for you\n  $4200", inbox);
+
+			string details = session.Do("click BtnGame", "wait 0.5");
+			Assert.Contains("Dollar Dash", details);
+			Assert.Contains("VS", details);
+			session.Do("click BtnDecline", "wait 0.2");
+			string list = session.Do("click BtnConfirm", "wait 1");
+			Assert.DoesNotContain("Luis Ortega", list);
+			Assert.Contains("b2e7a9d4-58c1-4f0e-8d36-7a1e4c9b2f55", GameplayManager.Instance.m_StreakIdToIgnore);
+
+			string relay = session.Do("click BtnGame", "wait 0.5");
+			Assert.Contains("Maya Chen\n  +4\n  Robin Hale\n  +0", relay);
+		}
+	}
+
+	[Fact]
+	public void J16_ACompletedChallengeShowsWhoWon()
+	{
+		using (GameSession session = new GameSession())
+		{
+			SignIn(session);
+			session.Do("click BtnGame", "wait 0.2", "click BtnDecline", "wait 0.2", "click BtnConfirm", "wait 1");
+			session.Do("click BtnGame", "wait 0.2", "click BtnDecline", "wait 0.2", "click BtnConfirm", "wait 1");
+			string result = session.Do("click BtnGame", "wait 0.5");
+			Assert.Contains("Final result\n  Won", result);
+			Assert.DoesNotContain("Tom Becker", session.Do("click BtnConfirm", "wait 1"));
+		}
+	}
+
+	[Fact]
+	public void J17_CompletedEventsShowTheirMedalsAndOpenTheirLeaderboard()
+	{
+		using (GameSession session = new GameSession())
+		{
+			SignIn(session);
+			string events = session.Do("click BtnBack", "wait 1", "click BtnLeaderboard", "wait 1");
+			Assert.Contains("[AchievementWindow]", events);
+			Assert.Contains("Summer Championship\n  09/01/2026", events);
+			AchievementPanel panel = Window<AchievementWindow>(WindowID.ID.AchievementWindow).m_EventPanel.Single();
+			Transform medals = panel.transform.Cast<Transform>().Single(t => t.name == "Medals");
+			Assert.True(medals.Cast<Transform>().All(m => m.gameObject.activeSelf));
+
+			string sorted = session.Do("click BtnFilter", "click BtnSortBy");
+			Assert.Contains("Sort by: Alphabetical", sorted);
+
+			string leaderboard = session.Do("click BtnOpenEvent", "wait 1");
+			Assert.Contains("Summer Championship\n  My best: 32", leaderboard);
+			Assert.Contains("1\n  ME\n  32", leaderboard);
+		}
+	}
+
+	[Fact]
+	public void J19_ShopShowsItsItemsWithoutPricesAndSellsNothing()
+	{
+		using (GameSession session = new GameSession())
+		{
+			string shop = session.Do("wait 4", "click BtnShop", "wait 1");
+			Assert.Contains("[ShopWindow]", shop);
+			Assert.Contains("10 Swaps\n  N/A", shop);
+			Assert.Contains("Refill lives\n  Full", shop);
+			int swaps = PlayerDataManager.Instance.m_MyPlayerInfos.m_SkipAmount;
+
+			Assert.Contains("[ConfirmationPopup]", session.Do("click BtnBuy3", "wait 0.5"));
+			session.Do("click BtnConfirm", "click BtnRestore", "wait 0.5");
+			Assert.Equal(swaps, PlayerDataManager.Instance.m_MyPlayerInfos.m_SkipAmount);
+			Assert.False(PlayerDataManager.Instance.m_MyPlayerInfos.m_SkipAds);
+			Assert.False(PurchaseManager.Instance.IsConnected());
+
+			Assert.DoesNotContain("[ShopWindow]", session.Do("click BtnBack", "wait 1"));
+		}
+	}
+
+	[Fact]
+	public void J22_FacebookLoginGoesThroughTheConfirmationPopup()
+	{
+		using (GameSession session = new GameSession())
+		{
+			string popup = session.Do("wait 4", "click BtnSocial", "wait 0.5");
+			Assert.Contains("[LoginConfirmationLivesPopup]", popup);
+			Assert.Contains("and get a free life!", popup);
+			string closed = session.Do("click BtnClose", "wait 0.5");
+			Assert.DoesNotContain("[LoginConfirmationLivesPopup]", closed);
+			Assert.False(FacebookManager.Instance.IsUserLoggedIn());
+
+			string inbox = session.Do("click BtnSocial", "wait 0.5", "click BtnConnect", "wait 3");
+			Assert.Contains("[FriendGameWindow]", inbox);
+			Assert.True(FacebookManager.Instance.IsUserLoggedIn());
+			Assert.Equal("10154321000000017", PlayerDataManager.Instance.m_MyPlayerInfos.m_FacebookID);
+			Assert.Equal(5, LifeManager.Instance.m_MaxLife);
+		}
+	}
+}
