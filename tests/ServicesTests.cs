@@ -22,6 +22,36 @@ public class ServicesTests
 		return session;
 	}
 
+	static string LogIn(GameSession i_Session)
+	{
+		Assert.Contains("[LoginConfirmationLivesPopup]", i_Session.Do("click BtnSettings", "click BtnFacebook", "wait 1"));
+		return i_Session.Do("click BtnConnect", "wait 3");
+	}
+
+	[Fact]
+	public void J22_FacebookLoginFromSettings_SignsInTheTestPlayerAndLoadsHisFriends()
+	{
+		using (GameSession session = AtTheMenu())
+		{
+			string settings = LogIn(session);
+			Assert.Contains("Log out", settings);
+			Assert.DoesNotContain("[ServerWaitOverlay]", settings);
+
+			PlayerDataManager players = PlayerDataManager.Instance;
+			Assert.True(FacebookManager.Instance.IsUserLoggedIn());
+			Assert.Equal("10154321000000017", players.m_MyPlayerInfos.m_FacebookID);
+			Assert.Equal("Robin", players.m_MyPlayerInfos.m_FirstName);
+			Assert.Equal("P7E57A11C", players.m_MyPlayerInfos.m_PlayerID);
+			Assert.True(players.m_MyPlayerInfos.HasUserCompletedEvent("E7"));
+			Assert.Equal(new[] { "Maya", "Luis", "Priya", "Tom" }, players.m_FriendsInfos.Select(f => f.m_FirstName));
+			Assert.All(players.m_FriendsInfos, f => Assert.NotEmpty(f.m_PlayerID));
+			Assert.All(players.m_FriendsInfos, f => Assert.NotNull(f.m_ProfilePic));
+
+			// Back on the menu, the social button counts the relay and the challenge waiting for him.
+			Assert.Contains("[HudWindow]\n  2\n", session.Do("back", "wait 1"));
+		}
+	}
+
 	[Fact]
 	public void J24_TheMenuRecordsItsEventsAndItsEngagementCompletes()
 	{
@@ -51,6 +81,21 @@ public class ServicesTests
 			Assert.Contains(i_Window, screen);
 			Assert.Contains(i_Text, screen);
 			Assert.Empty(Player.Errors);
+		}
+	}
+
+	[Fact]
+	public void J25_TheGameIdDeeplinkOpensThatFriendGame()
+	{
+		using (GameSession session = AtTheMenu())
+		{
+			LogIn(session);
+			session.Do("back", "wait 1");
+			Sony.Deeplinks.Process("gameid:101");
+			string screen = session.Do("wait 2");
+			Assert.Contains("[FriendGameWindow]", screen);
+			Assert.Contains("Relay for you", screen);
+			Assert.Contains("Maya Chen", screen);
 		}
 	}
 
