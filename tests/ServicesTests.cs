@@ -45,7 +45,7 @@ public class ServicesTests
 			Assert.True(players.m_MyPlayerInfos.HasUserCompletedEvent("E7"));
 			Assert.Equal(new[] { "Maya", "Luis", "Priya", "Tom" }, players.m_FriendsInfos.Select(f => f.m_FirstName));
 			Assert.All(players.m_FriendsInfos, f => Assert.NotEmpty(f.m_PlayerID));
-			Assert.All(players.m_FriendsInfos, f => Assert.NotNull(f.m_ProfilePic));
+			Assert.All(players.m_FriendsInfos.Concat(new[] { players.m_MyPlayerInfos }), p => Assert.NotNull(p.m_ProfilePic));
 
 			// Back on the menu, the social button counts the relay and the challenge waiting for him.
 			Assert.Contains("[HudWindow]\n  2\n", session.Do("back", "wait 1"));
