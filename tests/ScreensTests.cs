@@ -13,6 +13,21 @@ public class ScreensTests
 		return i_Session.Do("click BtnConnect", "wait 3");
 	}
 
+	// Signs in, goes back to the menu and starts the centred event (E1); returns the first clue.
+	static string PlayAfterSignIn(GameSession i_Session)
+	{
+		PlayerPrefs.SetInt("SeenTut_" + TutorialType.GAMETYPES, 1);
+		SignIn(i_Session);
+		return i_Session.Do("click BtnBack", "wait 1", "click BtnPlay", "wait 1", "click BtnPlay", "wait 3");
+	}
+
+	static string Answer(GameSession i_Session, bool i_Right)
+	{
+		return i_Session.Do("click BtnAnswer" + GameDataManager.Instance.m_CurrentQuestion.m_AnswersChoice.FindIndex(a => a.m_IsCorrect == i_Right), "wait 3");
+	}
+
+	static PlayerDataManager.PlayerInfos Me { get { return PlayerDataManager.Instance.m_MyPlayerInfos; } }
+
 	static T Window<T>(WindowID.ID i_ID) where T : Window
 	{
 		return WindowManager.Instance.GetWindow(i_ID) as T;
@@ -63,11 +78,57 @@ public class ScreensTests
 
 			string relay = session.Do("click BtnGame", "wait 0.5");
 			Assert.Contains("Maya Chen\n  +4\n  Robin Hale\n  +0", relay);
+			int lives = Me.m_LifeAmount;
+			string game = session.Do("click BtnPlay", "wait 2");
+			Assert.Contains("[ShowQuestionWindow]\n  Streak\n  4\n  $1600", game);
+			Assert.Equal(lives - 1, Me.m_LifeAmount);
+			Assert.Equal(GameDataManager.GAME_TYPE.TEAM, GameDataManager.Instance.m_CurrentGameInfos.m_GameType);
 		}
 	}
 
 	[Fact]
-	public void J16_ACompletedChallengeShowsWhoWon()
+	public void J14_RelayPassesTheStreakToAFriend()
+	{
+		using (GameSession session = new GameSession())
+		{
+			PlayAfterSignIn(session);
+			Answer(session, true);
+			Answer(session, false);
+			int swaps = Me.m_SkipAmount;
+			string friends = session.Do("click BtnRelay", "wait 1");
+			Assert.Contains("Pass to a Friend", friends);
+			Assert.Contains("Tom Becker\n  0\n  Send", friends);
+
+			string sent = session.Do("click BtnPassToFriend", "wait 1");
+			Assert.Contains("[ConfirmationPassToFriendPopup]\n  Relay\n  Tom Becker / will continue the streak from clue 2", sent);
+			Assert.Equal(swaps + GameConstants.ints["RELAY_SWAPS"], Me.m_SkipAmount);
+			Assert.Equal(new[] { Me.m_FacebookID, "10154321000000058" }, GameDataManager.Instance.m_CurrentGameInfos.m_UsersInfos.Select(u => u.m_Infos["facebookID"]));
+			string tomsGames = null;
+			ServerData.Instance.GetComponent<JeopardyDashGameServices>().GetMyGames((ok, json) => tomsGames = json, "P9D62B3F5", false);
+			Assert.Contains("\"gameType\":1,\"fromfacebookid\":\"10154321000000017\",\"tofacebookid\":\"10154321000000058\"", tomsGames);
+			Assert.Contains("[EventChallengePopup]", session.Do("click BtnOk", "wait 2"));
+		}
+	}
+
+	[Fact]
+	public void J16_ChallengeAFriendFromTheResult()
+	{
+		using (GameSession session = new GameSession())
+		{
+			PlayAfterSignIn(session);
+			Answer(session, false);
+			int swaps = Me.m_SkipAmount;
+			string friends = session.Do("click BtnEnd", "wait 2", "click BtnChallenge", "wait 1");
+			Assert.Contains("Challenge a Friend\n  Luis Ortega", friends);
+			Assert.DoesNotContain("Tom Becker", session.Do("click BtnChallengeFriend", "wait 1"));
+			Assert.Equal(swaps + GameConstants.ints["RELAY_SWAPS"], Me.m_SkipAmount);
+			Assert.Equal(new[] { Me.m_FacebookID, "10154321000000058" }, GameDataManager.Instance.m_CurrentGameInfos.m_UsersInfos.Select(u => u.m_Infos["facebookID"]));
+			Assert.Contains("[EventResultPopup]", session.Do("click BtnRelayBack", "wait 1", "click BtnNext", "wait 2"));
+		}
+	}
+
+	[Fact]
+	public void ACompletedChallengeShowsWhoWon()
 	{
 		using (GameSession session = new GameSession())
 		{
@@ -124,21 +185,24 @@ public class ScreensTests
 	}
 
 	[Fact]
-	public void J22_FacebookLoginGoesThroughTheConfirmationPopup()
+	public void J22_FacebookLoginFromARelayGoesThroughTheChallengeConfirmation()
 	{
 		using (GameSession session = new GameSession())
 		{
-			string popup = session.Do("wait 4", "click BtnSocial", "wait 0.5");
-			Assert.Contains("[LoginConfirmationLivesPopup]", popup);
-			Assert.Contains("and get a free life!", popup);
-			string closed = session.Do("click BtnClose", "wait 0.5");
-			Assert.DoesNotContain("[LoginConfirmationLivesPopup]", closed);
+			PlayerPrefs.SetInt("SeenTut_" + TutorialType.GAMETYPES, 1);
+			session.Do("wait 4", "click BtnPlay", "wait 1", "click BtnPlay", "wait 3");
+			Answer(session, false);
+			string popup = session.Do("click BtnRelay", "wait 1");
+			Assert.Contains("[LoginConfirmationChallengePopup]\n  Play with Friends", popup);
+			string closed = session.Do("click BtnClose", "wait 1");
+			Assert.DoesNotContain("[LoginConfirmationChallengePopup]", closed);
+			Assert.DoesNotContain("Pass to a Friend", closed);
 			Assert.False(FacebookManager.Instance.IsUserLoggedIn());
 
-			string inbox = session.Do("click BtnSocial", "wait 0.5", "click BtnConnect", "wait 3");
-			Assert.Contains("[FriendGameWindow]", inbox);
+			string friends = session.Do("click BtnRelay", "wait 1", "click BtnConnect", "wait 3");
+			Assert.Contains("Pass to a Friend\n  Maya Chen", friends);
 			Assert.True(FacebookManager.Instance.IsUserLoggedIn());
-			Assert.Equal("10154321000000017", PlayerDataManager.Instance.m_MyPlayerInfos.m_FacebookID);
+			Assert.Equal("10154321000000017", Me.m_FacebookID);
 			Assert.Equal(5, LifeManager.Instance.m_MaxLife);
 		}
 	}
