@@ -27,10 +27,10 @@ public class AchievementWindow : Window
     [SerializeField] private GameObject m_FilterPanelGO;                    //GameObject Container of filter
     public enum SortBy
     {
-        Alphabeticaly,
+        Rank,
         DateAsc,
         DateDesc,
-        Rank,
+        Alphabeticaly,
         Default
     }
     private bool m_FilterOpened = false;

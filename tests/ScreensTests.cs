@@ -147,15 +147,19 @@ public class ScreensTests
 		using (GameSession session = new GameSession())
 		{
 			SignIn(session);
+			PlayerDataManager.PlayerInfos.PlayerEventInfos streakClassic = PlayerDataManager.Instance.GetPlayerInfoForEvent("E1");
+			streakClassic.m_Completed = true;
+			streakClassic.m_Rank = 4;
 			string events = session.Do("click BtnBack", "wait 1", "click BtnLeaderboard", "wait 1");
-			Assert.Contains("[AchievementWindow]", events);
-			Assert.Contains("Summer Championship\n  09/01/2026", events);
-			AchievementPanel panel = Window<AchievementWindow>(WindowID.ID.AchievementWindow).m_EventPanel.Single();
-			Transform medals = panel.transform.Cast<Transform>().Single(t => t.name == "Medals");
-			Assert.True(medals.Cast<Transform>().All(m => m.gameObject.activeSelf));
+			Assert.Contains("[AchievementWindow]\n  Events\n  Sort by: Rank\n  Summer Championship\n  09/01/2026\n  Streak Classic\n  Active", events);
+			foreach (AchievementPanel panel in Window<AchievementWindow>(WindowID.ID.AchievementWindow).m_EventPanel)
+			{
+				Transform medals = panel.transform.Cast<Transform>().Single(t => t.name == "Medals");
+				Assert.Equal(panel.m_Event.m_ID == "E7" ? 3 : 0, medals.Cast<Transform>().Count(m => m.gameObject.activeSelf));
+			}
 
 			string sorted = session.Do("click BtnFilter", "click BtnSortBy");
-			Assert.Contains("Sort by: Alphabetical", sorted);
+			Assert.Contains("Sort by: Alphabetical\n  Streak Classic\n  Active\n  Summer Championship", sorted);
 
 			string leaderboard = session.Do("click BtnOpenEvent", "wait 1");
 			Assert.Contains("Summer Championship\n  My best: 32", leaderboard);
