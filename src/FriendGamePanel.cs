@@ -416,9 +416,9 @@ public class FriendGamePanel : MonoBehaviour
         }
         else if (tempEvent.GetScoringField() == EventManager.ScoreOrTieBreaker.dollar)
         {
-            if (m_UserDollar < m_ChallengerDollar)
+            if (m_UserDollar > m_ChallengerDollar)
                 return Singleton<LocalizationManager>.Instance.GetString(LocID.id_Friends_Won);
-            else if (m_ChallengerDollar < m_UserDollar)
+            else if (m_ChallengerDollar > m_UserDollar)
                 return Singleton<LocalizationManager>.Instance.GetString(LocID.id_Friends_Lost);
             else
                 return Singleton<LocalizationManager>.Instance.GetString(LocID.id_Friends_Tie);

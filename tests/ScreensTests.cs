@@ -127,17 +127,35 @@ public class ScreensTests
 		}
 	}
 
+	// The incoming dollar challenge lost ($200 against $4200), then the inbox, read again after signing in anew, gives each
+	// completed challenge's result: the one sent to Tom (12 against 8) won, Luis's lost.
 	[Fact]
-	public void ACompletedChallengeShowsWhoWon()
+	public void CompletedChallengesShowWhoWon()
 	{
 		using (GameSession session = new GameSession())
 		{
+			PlayerPrefs.SetInt("SeenTut_" + TutorialType.GAMETYPES, 1);
 			SignIn(session);
-			session.Do("click BtnGame", "wait 0.2", "click BtnDecline", "wait 0.2", "click BtnConfirm", "wait 1");
-			session.Do("click BtnGame", "wait 0.2", "click BtnDecline", "wait 0.2", "click BtnConfirm", "wait 1");
-			string result = session.Do("click BtnGame", "wait 0.5");
-			Assert.Contains("Final result\n  Won", result);
+			session.Do("click BtnGame", "wait 0.5", "click BtnPlay", "wait 3");
+			for (int i = 0; i < 4; ++i)
+			{
+				Answer(session, true);
+			}
+			session.Do("wait 4");
+			for (int i = 0; i < 3; ++i)
+			{
+				Answer(session, false);
+				session.Do("wait 3");
+			}
+			Assert.Contains("You lost!\n  Score\n  $200\n  Luis scored $4200", session.Do("click BtnEnd", "wait 2"));
+			session.Do("click BtnNext", "wait 2", "click BtnMainMenu", "wait 3", "click BtnSettings", "wait 1", "click BtnFacebook", "wait 1", "click BtnConfirm", "wait 2");
+			string inbox = session.Do("click BtnFacebook", "wait 3", "back", "wait 1", "click BtnSocial", "wait 3");
+			Assert.Contains("Luis Ortega\n  Challenge for you\n  $200\n  Result", inbox);
+
+			session.Do("click BtnGame", "wait 0.5", "click BtnDecline", "wait 0.2", "click BtnConfirm", "wait 1");
+			Assert.Contains("Final result\n  Won", session.Do("click BtnGame", "wait 0.5"));
 			Assert.DoesNotContain("Tom Becker", session.Do("click BtnConfirm", "wait 1"));
+			Assert.Contains("Final result\n  Lost", session.Do("click BtnGame", "wait 0.5"));
 		}
 	}
 
