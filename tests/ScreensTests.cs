@@ -57,6 +57,25 @@ public class ScreensTests
 		}
 	}
 
+	// A time-scored event's rows show seconds (the server keeps 1/100 s); the event is the player's completed one.
+	[Fact]
+	public void TimeScoresShowInSeconds()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.Do("wait 4");
+			JeopardyDashGameServices server = ServerData.Instance.GetComponent<JeopardyDashGameServices>();
+			server.RecordGameResult(ok => { }, "P4F19E8B2", "E6", 1234, 0, "ASC", "ASC");
+			server.RecordGameResult(ok => { }, "P5B27D944", "E6", 4567, 0, "ASC", "ASC");
+			PlayerDataManager.Instance.GetPlayerInfoForEvent("E6").m_Completed = true;
+
+			string leaderboard = session.Do("click BtnLeaderboard", "wait 1", "click BtnOpenEvent", "wait 1");
+			Assert.Contains("Speed Round\n  My best: 0s", leaderboard);
+			Assert.Contains("TIME", leaderboard);
+			Assert.Contains("1\n  GUEST P4F1\n  12.34s\n  2\n  Luis Ortega\n  45.67s", leaderboard);
+		}
+	}
+
 	[Fact]
 	public void J15_FriendGamesListsTheServersGamesAndADeclinedOneStaysHidden()
 	{
