@@ -38,9 +38,11 @@ public class Launcher
 				Player.Run(seconds, FrameStep);
 				break;
 			case "click":
-				if (!Player.Click(argument))
+				float across = argument.EndsWith(" left") ? 0.1f : argument.EndsWith(" right") ? 0.9f : 0.5f;
+				string name = across == 0.5f ? argument : argument.Substring(0, argument.LastIndexOf(' '));
+				if (!Player.Click(name, across))
 				{
-					note = "no active button named '" + argument + "'";
+					note = "no active button named '" + name + "'";
 				}
 				break;
 			case "back":
@@ -52,7 +54,7 @@ public class Launcher
 				Player.Quit();
 				return null;
 			default:
-				return "commands: wait SECONDS, click NAME, back, screen, quit";
+				return "commands: wait SECONDS, click NAME [left|right], back, screen, quit";
 		}
 		if (Player.QuitRequested)
 		{

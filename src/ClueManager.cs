@@ -137,6 +137,7 @@ public class ClueManager : Singleton<ClueManager>
 		GameDataManager gameData = Singleton<GameDataManager>.Instance;
 		List<GameDataManager.Question> candidates = GetEventClues(i_EventID).FindAll(clue =>
 			clue.m_Difficulty == i_Difficulty
+			&& (gameData.m_CurrentQuestion == null || gameData.m_CurrentQuestion.m_ID != clue.m_ID)
 			&& (gameData.m_ComingQuestions == null || !gameData.m_ComingQuestions.Exists(coming => coming != null && coming.m_ID == clue.m_ID))
 			&& (gameData.m_QuestionsAnswered == null || !gameData.m_QuestionsAnswered.Exists(done => done != null && done.m_ID == clue.m_ID)));
 

@@ -57,15 +57,18 @@ namespace EngineRuntime
             }
         }
 
-        // Taps the topmost active object of that name that has a pointer handler, as the EventSystem does, then runs a frame.
-        public static bool Click(string name)
+        // Taps the topmost active object of that name that has a pointer handler, as the EventSystem does, then runs a frame;
+        // the tap lands at that fraction of the object's width (0 its left edge, 1 its right edge).
+        public static bool Click(string name, float across = 0.5f)
         {
             GameObject target = null;
             foreach (GameObject root in Loop.s_Roots.ToArray())
                 foreach (GameObject g in Loop.Subtree(root, new List<GameObject>()))
                     if (g.m_ObjectName == name && IsTappable(g)) target = g;
             if ((object)target == null) return false;
+            RectTransform rect = target.transform as RectTransform;
             PointerEventData data = new PointerEventData();
+            data.position = data.pressPosition = new Vector2(across * (rect != null ? rect.rect.width : 0f), 0f);
             Send<IPointerEnterHandler>(target, h => h.OnPointerEnter(data));
             Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
             Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
