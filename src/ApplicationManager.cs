@@ -46,6 +46,10 @@ public class ApplicationManager : Singleton<ApplicationManager>
 	private void Start()
 	{
 		Singleton<WindowManager>.Instance.AddWindow(WindowID.ID.SplashWindow);
+#if DRAVATRO_CHEATMENUS
+		// Cheat builds open the cheat screen over the splash; closing it leaves the menu
+		Singleton<WindowManager>.Instance.AddWindow(WindowID.ID.CheatWindow);
+#endif
 		if (m_Connected)
 		{
 			Singleton<ServerData>.Instance.GetMyPlayerInfos(OnGetMyPlayerInfos);

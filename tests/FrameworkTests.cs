@@ -326,4 +326,19 @@ public class FrameworkTests
 			Assert.Null(pool.GetUsePoolObject("nothing"));
 		}
 	}
+
+	// J29: the cheat build's screen (ApplicationManager opens it when DRAVATRO_CHEATMENUS is defined): its toggle sets the
+	// cheat flag and closing it leaves the menu.
+	[Fact]
+	public void J29_TheCheatScreensToggleSetsTheCheatFlagAndClosingLeavesTheMenu()
+	{
+		using (GameSession session = new GameSession())
+		{
+			WindowManager.Instance.AddWindow(WindowID.ID.CheatWindow);
+			session.Do("click ToggleCheat");
+			Assert.True(GameplayManager.Instance.m_CheatActivated);
+			Assert.Contains("[MainMenuWindow]", session.Do("click BtnClose", "wait 3"));
+			Assert.DoesNotContain("[CheatWindow]", session.Do("screen"));
+		}
+	}
 }

@@ -6,8 +6,28 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction<T0>(T0 arg0);
 
+    // Listeners set in the Inspector (a target object and a method name) are serialized; Invoke sends them the call too.
     [Serializable]
-    public abstract class UnityEventBase { }
+    public abstract class UnityEventBase
+    {
+        [Serializable]
+        internal class PersistentCall
+        {
+            public Object m_Target;
+            public string m_MethodName;
+        }
+
+        [SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        internal void InvokePersistent(object arg0)
+        {
+            foreach (PersistentCall call in m_PersistentCalls)
+            {
+                GameObject target = call.m_Target as GameObject ?? ((Component)call.m_Target).gameObject;
+                target.SendMessage(call.m_MethodName, arg0, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+    }
 
     // Listeners added by code are runtime state: not serialized, not cloned.
     [Serializable]
@@ -23,6 +43,7 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in Listeners.ToArray()) call(arg0);
+            InvokePersistent(arg0);
         }
     }
 }
@@ -86,10 +107,21 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour { }
 
-    public class Toggle : Selectable
+    // A tap turns it on or off and reports the new state to onValueChanged.
+    public class Toggle : Selectable, EventSystems.IPointerClickHandler
     {
+        [Serializable] public class ToggleEvent : Events.UnityEvent<bool> { }
+
         [SerializeField] bool m_IsOn;
+        [SerializeField] ToggleEvent m_OnValueChanged = new ToggleEvent();
         public bool isOn { get { return m_IsOn; } set { m_IsOn = value; } }
+        public ToggleEvent onValueChanged { get { return m_OnValueChanged; } }
+
+        public void OnPointerClick(EventSystems.PointerEventData eventData)
+        {
+            m_IsOn = !m_IsOn;
+            m_OnValueChanged.Invoke(m_IsOn);
+        }
     }
 
     // Setting a normalized position reports the new one to onValueChanged, as the real one does after it moves.
