@@ -38,11 +38,24 @@ public class Launcher
 				Player.Run(seconds, FrameStep);
 				break;
 			case "click":
-				float across = argument.EndsWith(" left") ? 0.1f : argument.EndsWith(" right") ? 0.9f : 0.5f;
-				string name = across == 0.5f ? argument : argument.Substring(0, argument.LastIndexOf(' '));
-				if (!Player.Click(name, across))
+				List<string> target = new List<string>(argument.Split(' '));
+				float across = target[target.Count - 1] == "left" ? 0.1f : target[target.Count - 1] == "right" ? 0.9f : 0.5f;
+				if (across != 0.5f)
 				{
-					note = "no active button named '" + name + "'";
+					target.RemoveAt(target.Count - 1);
+				}
+				int nth;
+				if (target.Count > 1 && int.TryParse(target[target.Count - 1], out nth))
+				{
+					target.RemoveAt(target.Count - 1);
+				}
+				else
+				{
+					nth = 0;
+				}
+				if (!Player.Click(string.Join(" ", target), across, nth))
+				{
+					note = "no active button named '" + string.Join(" ", target) + "'" + (nth > 0 ? " (number " + nth + ")" : string.Empty);
 				}
 				break;
 			case "back":
@@ -54,7 +67,7 @@ public class Launcher
 				Player.Quit();
 				return null;
 			default:
-				return "commands: wait SECONDS, click NAME [left|right], back, screen, quit";
+				return "commands: wait SECONDS, click NAME [N] [left|right], back, screen, quit";
 		}
 		if (Player.QuitRequested)
 		{

@@ -214,7 +214,7 @@ public class EventDetailsWindow : Window
 					{
 						popup.Setup(Singleton<EventManager>.Instance.m_CurrentEvent.m_EventRules.m_CostToEnter, null, null);
 						popup.SetupGameInfo(m_GameInfos);
-						popup.SetComingFrom(EventManager.ComingFrom.MainMenuWindow);
+						popup.SetComingFrom(EventManager.ComingFrom.None);
 					}
 				};
 

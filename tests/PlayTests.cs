@@ -88,6 +88,7 @@ public class PlayTests
 			Assert.Contains("[OutOfLivesPopup]", screen);
 			Assert.DoesNotContain("[ShowQuestionWindow]", screen);
 			Assert.Equal(0, Me.m_LifeAmount);
+			Assert.Contains("[MainMenuWindow]", session.Do("back", "wait 2"));
 		}
 	}
 

@@ -57,15 +57,16 @@ namespace EngineRuntime
             }
         }
 
-        // Taps the topmost active object of that name that has a pointer handler, as the EventSystem does, then runs a frame;
-        // the tap lands at that fraction of the object's width (0 its left edge, 1 its right edge).
-        public static bool Click(string name, float across = 0.5f)
+        // Taps the topmost active object of that name that has a pointer handler (or the nth of them in screen order, from 1),
+        // as the EventSystem does, then runs a frame; the tap lands at that fraction of the object's width (0 its left edge).
+        public static bool Click(string name, float across = 0.5f, int nth = 0)
         {
-            GameObject target = null;
+            List<GameObject> targets = new List<GameObject>();
             foreach (GameObject root in Loop.s_Roots.ToArray())
                 foreach (GameObject g in Loop.Subtree(root, new List<GameObject>()))
-                    if (g.m_ObjectName == name && IsTappable(g)) target = g;
-            if ((object)target == null) return false;
+                    if (g.m_ObjectName == name && IsTappable(g)) targets.Add(g);
+            if (targets.Count == 0 || nth > targets.Count) return false;
+            GameObject target = targets[nth > 0 ? nth - 1 : targets.Count - 1];
             RectTransform rect = target.transform as RectTransform;
             PointerEventData data = new PointerEventData();
             data.position = data.pressPosition = new Vector2(across * (rect != null ? rect.rect.width : 0f), 0f);
