@@ -32,6 +32,12 @@ public sealed class GameSession : IDisposable
 		return screen;
 	}
 
+	// The name of the button of a right (or a wrong) answer to the clue shown.
+	public static string AnswerButton(bool i_Right)
+	{
+		return "BtnAnswer" + GameDataManager.Instance.m_CurrentQuestion.m_AnswersChoice.FindIndex(a => a.m_IsCorrect == i_Right);
+	}
+
 	public void Dispose()
 	{
 		Player.Reset();

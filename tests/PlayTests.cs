@@ -29,17 +29,12 @@ public class PlayTests
 		return i_Session.Do("wait 1", "click BtnPlay", "wait 3");
 	}
 
-	static string Answer(bool i_Right)
-	{
-		return "BtnAnswer" + GameDataManager.Instance.m_CurrentQuestion.m_AnswersChoice.FindIndex(a => a.m_IsCorrect == i_Right);
-	}
-
 	static string Right(GameSession i_Session, int i_Count = 1)
 	{
 		string screen = null;
 		for (int i = 0; i < i_Count; ++i)
 		{
-			screen = i_Session.Do("click " + Answer(true), "wait 3");
+			screen = i_Session.Do("click " + GameSession.AnswerButton(true), "wait 3");
 		}
 		return screen;
 	}
@@ -49,7 +44,7 @@ public class PlayTests
 	{
 		Right(i_Session, 4);
 		i_Session.Do("wait 2");
-		Assert.Contains("[DDCheckpointPopup]", i_Session.Do("click " + Answer(true), "wait 5"));
+		Assert.Contains("[DDCheckpointPopup]", i_Session.Do("click " + GameSession.AnswerButton(true), "wait 5"));
 		Thread.Sleep(1200);
 		return i_Session.Do("wait 1");
 	}
@@ -100,7 +95,7 @@ public class PlayTests
 			Play(session);
 			int value = GameDataManager.Instance.m_CurrentQuestion.m_Value;
 			string clue = GameDataManager.Instance.m_CurrentQuestion.m_Clue;
-			Assert.Contains("Good!", session.Do("click " + Answer(true), "wait 0.2"));
+			Assert.Contains("Good!", session.Do("click " + GameSession.AnswerButton(true), "wait 0.2"));
 			string screen = session.Do("wait 3");
 			Assert.Equal(1, Gameplay.m_Streak);
 			Assert.Equal(value, EventManager.Instance.m_CurrentEvent.DollarGained);
@@ -110,7 +105,7 @@ public class PlayTests
 			Assert.Contains(GameDataManager.Instance.m_CurrentQuestion.m_Category, screen);
 
 			string good = GameDataManager.Instance.GetGoodChoice().m_AnswerChoice;
-			screen = session.Do("click " + Answer(false), "wait 0.5");
+			screen = session.Do("click " + GameSession.AnswerButton(false), "wait 0.5");
 			Assert.Contains("Wrong!", screen);
 			Assert.Contains(good, screen);
 			screen = session.Do("wait 2");
@@ -129,13 +124,13 @@ public class PlayTests
 			Play(session);
 			Right(session, 3);
 			Assert.False(Gameplay.IsDailyDouble());
-			string screen = session.Do("click " + Answer(true), "wait 1.5");
+			string screen = session.Do("click " + GameSession.AnswerButton(true), "wait 1.5");
 			Assert.True(Gameplay.IsDailyDouble());
 			Assert.Contains("[DailyDoubleOverlay]", screen);
 			Assert.DoesNotContain("BtnAnswer0", screen);
 			Assert.Contains("BtnAnswer0", session.Do("wait 3.5"));
 
-			screen = session.Do("click " + Answer(true), "wait 5");
+			screen = session.Do("click " + GameSession.AnswerButton(true), "wait 5");
 			Assert.Contains("[DDCheckpointPopup]", screen);
 			Assert.Contains("+1 Swap", screen);
 			JSONObject save = JSONObject.Create(File.ReadAllText(SaveFile(session)));
@@ -192,7 +187,7 @@ public class PlayTests
 			Assert.Equal(1, Gameplay.m_Streak);
 
 			NoLives();
-			screen = session.Do("click " + Answer(false), "wait 2", "click BtnRevive", "wait 1");
+			screen = session.Do("click " + GameSession.AnswerButton(false), "wait 2", "click BtnRevive", "wait 1");
 			Assert.Contains("[OutOfLivesPopup]", screen);
 			screen = session.Do("click BtnWatchVideo", "wait 3");
 			Assert.DoesNotContain("[OutOfLivesPopup]", screen);
@@ -210,7 +205,7 @@ public class PlayTests
 			PlayerDataManager.Instance.GetPlayerInfoForEvent("E1").m_SumOfStreak = 8;
 			Play(session);
 			Right(session, 2);
-			string screen = session.Do("click " + Answer(false), "wait 2", "click BtnEnd", "wait 1");
+			string screen = session.Do("click " + GameSession.AnswerButton(false), "wait 2", "click BtnEnd", "wait 1");
 			Assert.Contains("[EventChallengePopup]", screen);
 			Assert.Contains("New best!", screen);
 			PlayerDataManager.PlayerInfos.PlayerEventInfos infos = PlayerDataManager.Instance.GetPlayerInfoForEvent("E1");
@@ -234,7 +229,7 @@ public class PlayTests
 			Play(session);
 			Right(session);
 			int lives = Me.m_LifeAmount;
-			session.Do("click " + Answer(false), "wait 2", "click BtnEnd", "wait 1", "click BtnNext", "wait 2");
+			session.Do("click " + GameSession.AnswerButton(false), "wait 2", "click BtnEnd", "wait 1", "click BtnNext", "wait 2");
 			string screen = session.Do("click BtnReplay", "wait 4");
 			Assert.Equal(lives - 1, Me.m_LifeAmount);
 			Assert.DoesNotContain("[EventResultPopup]", screen);
@@ -242,7 +237,7 @@ public class PlayTests
 			Assert.Equal(0, Gameplay.m_Streak);
 			Assert.Equal(0, EventManager.Instance.m_CurrentEvent.DollarGained);
 
-			session.Do("click " + Answer(false), "wait 2", "click BtnEnd", "wait 1", "click BtnNext", "wait 2");
+			session.Do("click " + GameSession.AnswerButton(false), "wait 2", "click BtnEnd", "wait 1", "click BtnNext", "wait 2");
 			screen = session.Do("click BtnMainMenu", "wait 3");
 			Assert.Contains("[MainMenuWindow]", screen);
 			Assert.DoesNotContain("[ShowQuestionWindow]", screen);
@@ -329,7 +324,7 @@ public class PlayTests
 			Play(session);
 			Me.m_CluesSinceLastAd = GameConstants.ints["ADS_DISPLAY_FREQUENCY"] - 2;
 			Right(session);
-			session.Do("click " + Answer(false), "wait 2");
+			session.Do("click " + GameSession.AnswerButton(false), "wait 2");
 			Assert.Equal(GameConstants.ints["ADS_DISPLAY_FREQUENCY"], Me.m_CluesSinceLastAd);
 			Assert.Contains("[EventChallengePopup]", session.Do("click BtnEnd", "wait 1"));
 			Assert.Equal(0, Me.m_CluesSinceLastAd);
@@ -343,12 +338,12 @@ public class PlayTests
 		{
 			Play(session, "E2");
 			int value = GameDataManager.Instance.m_CurrentQuestion.m_Value;
-			string screen = session.Do("click " + Answer(false), "wait 5");
+			string screen = session.Do("click " + GameSession.AnswerButton(false), "wait 5");
 			Assert.DoesNotContain("[EventContinuePopup]", screen);
 			Assert.Contains("BtnAnswer0", screen);
 			Assert.Equal(-value, EventManager.Instance.m_CurrentEvent.DollarGained);
-			session.Do("click " + Answer(false), "wait 5");
-			Assert.Contains("[EventContinuePopup]", session.Do("click " + Answer(false), "wait 2"));
+			session.Do("click " + GameSession.AnswerButton(false), "wait 5");
+			Assert.Contains("[EventContinuePopup]", session.Do("click " + GameSession.AnswerButton(false), "wait 2"));
 			Assert.Equal(3, EventManager.Instance.m_CurrentEvent.m_WrongAnswerAmount);
 		}
 		using (GameSession session = Menu())

@@ -23,7 +23,7 @@ public class ScreensTests
 
 	static string Answer(GameSession i_Session, bool i_Right)
 	{
-		return i_Session.Do("click BtnAnswer" + GameDataManager.Instance.m_CurrentQuestion.m_AnswersChoice.FindIndex(a => a.m_IsCorrect == i_Right), "wait 3");
+		return i_Session.Do("click " + GameSession.AnswerButton(i_Right), "wait 3");
 	}
 
 	static PlayerDataManager.PlayerInfos Me { get { return PlayerDataManager.Instance.m_MyPlayerInfos; } }

@@ -14,8 +14,7 @@ public class TutorialTests
 	// Taps an answer of the clue shown: a wrong one, as a new player would.
 	static string AnswerWrong(GameSession i_Session)
 	{
-		int wrong = GameDataManager.Instance.m_CurrentQuestion.m_AnswersChoice.FindIndex(a => !a.m_IsCorrect);
-		return i_Session.Do("click BtnAnswer" + wrong, "wait 4");
+		return i_Session.Do("click " + GameSession.AnswerButton(false), "wait 4");
 	}
 
 	[Fact]
