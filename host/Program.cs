@@ -24,6 +24,11 @@ public static class Program
 			Console.WriteLine("> " + line.Trim());
 			Console.Write(screen);
 		}
+		if (line == null)
+		{
+			// The input ended without "quit": the game still leaves as it does on quit
+			Player.Quit();
+		}
 		return 0;
 	}
 }

@@ -207,7 +207,7 @@ public class FrameworkTests
 	[Fact]
 	public void J26_TheRegisteredBlocksAreSavedAndAnOlderFileTakesTheReadersOldBranches()
 	{
-		string folder = Path.Combine(Path.GetTempPath(), "jeopardy-test-" + Guid.NewGuid().ToString("N"));
+		string folder = GameSession.NewSaveFolder();
 		Directory.CreateDirectory(folder);
 		// Version 1: GameplayManager wrote no ignored streak list (read from 2), GameDataManager one more bool (until 4)
 		using (BinaryWriter writer = new BinaryWriter(File.Create(Path.Combine(folder, SaveGameManager.FILE_NAME))))
