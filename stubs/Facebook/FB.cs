@@ -44,10 +44,8 @@ namespace Facebook.Unity
 	// The SDK's object in the scene, made by FB.Init: the session lives on it and ends with it.
 	internal class FacebookGameObject : MonoBehaviour
 	{
-		public string m_AppId;
 		public string m_UserId;
 		public int m_Calls;
-		public readonly List<string> m_Sent = new List<string>();
 	}
 
 	public static class FB
@@ -81,7 +79,6 @@ namespace Facebook.Unity
 				s_Sdk = new GameObject("UnityFacebookSDKPlugin").AddComponent<FacebookGameObject>();
 				UnityEngine.Object.DontDestroyOnLoad(s_Sdk.gameObject);
 			}
-			s_Sdk.m_AppId = appId;
 			if (onInitComplete != null)
 			{
 				onInitComplete();
@@ -90,10 +87,6 @@ namespace Facebook.Unity
 
 		public static void ActivateApp()
 		{
-			if (s_Sdk != null)
-			{
-				s_Sdk.m_Sent.Add("activateApp");
-			}
 		}
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
@@ -117,7 +110,7 @@ namespace Facebook.Unity
 		public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
 		{
 			string[] recipients = to == null ? new string[0] : to.ToArray();
-			FBResult result = Dialog("appRequest " + message, n => new JsonObject { ["request"] = n.ToString(), ["to"] = string.Join(",", recipients) });
+			FBResult result = Dialog(n => new JsonObject { ["request"] = n.ToString(), ["to"] = string.Join(",", recipients) });
 			result.RequestID = s_Sdk != null ? s_Sdk.m_Calls.ToString() : null;
 			result.To = recipients;
 			Reply(callback, result);
@@ -125,7 +118,7 @@ namespace Facebook.Unity
 
 		public static void FeedShare(string toId, Uri link, string linkName, string linkCaption, string linkDescription, Uri picture, string mediaSource, FacebookDelegate<IShareResult> callback)
 		{
-			Reply(callback, Dialog("feedShare " + toId + " " + link, n => new JsonObject { ["postId"] = (string)Me["id"] + "_" + n }));
+			Reply(callback, Dialog(n => new JsonObject { ["postId"] = (string)Me["id"] + "_" + n }));
 		}
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
@@ -150,13 +143,13 @@ namespace Facebook.Unity
 		{
 			public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl, FacebookDelegate<IAppInviteResult> callback)
 			{
-				Reply(callback, Dialog("appInvite " + appLinkUrl, n => new JsonObject { ["didComplete"] = true }));
+				Reply(callback, Dialog(n => new JsonObject { ["didComplete"] = true }));
 			}
 		}
 
 		private static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
-			FBResult result = Dialog("logIn", n => new JsonObject
+			FBResult result = Dialog(n => new JsonObject
 			{
 				["user_id"] = (string)Me["id"],
 				["granted_permissions"] = permissions != null && permissions.Any() ? string.Join(",", permissions) : "public_profile",
@@ -171,13 +164,12 @@ namespace Facebook.Unity
 		}
 
 		// A dialog the player goes through and confirms; it needs FB.Init first.
-		private static FBResult Dialog(string i_What, Func<int, JsonObject> i_Answer)
+		private static FBResult Dialog(Func<int, JsonObject> i_Answer)
 		{
 			if (s_Sdk == null)
 			{
 				return Failure(0, "FB.Init() has not been called.");
 			}
-			s_Sdk.m_Sent.Add(i_What);
 			return new FBResult { RawResult = i_Answer(++s_Sdk.m_Calls).ToJsonString(s_Json) };
 		}
 

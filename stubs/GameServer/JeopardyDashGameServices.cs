@@ -17,10 +17,8 @@ public class JeopardyDashGameServices : MonoBehaviour
 	private class Game
 	{
 		public int m_ID;
-		public string m_EventID;
 		public List<string> m_Players = new List<string>();
 		public string m_GameData;
-		public int m_Streak;
 		public int m_TotalTime;
 		public int m_Legs;
 		public DateTime m_ExpiresOn;
@@ -85,8 +83,8 @@ public class JeopardyDashGameServices : MonoBehaviour
 		{
 			m_Games.Add(new Game
 			{
-				m_ID = (int)g["gameid"], m_EventID = (string)g["eventId"], m_Players = { (string)g["fromPlayerId"], (string)g["toPlayerId"] },
-				m_GameData = g["gamedata"].ToJsonString(s_Json), m_Streak = (int)g["streak"], m_TotalTime = (int)g["totalTimeToAnswer"],
+				m_ID = (int)g["gameid"], m_Players = { (string)g["fromPlayerId"], (string)g["toPlayerId"] },
+				m_GameData = g["gamedata"].ToJsonString(s_Json), m_TotalTime = (int)g["totalTimeToAnswer"],
 				m_Legs = (int)g["legs"], m_ExpiresOn = DateTime.Parse((string)g["expiresOn"], null, System.Globalization.DateTimeStyles.RoundtripKind)
 			});
 		}
@@ -175,18 +173,18 @@ public class JeopardyDashGameServices : MonoBehaviour
 	public void GetMyGames(Action<bool, string> cb, string playerId, bool onlyStale)
 	{
 		DateTime now = GetNetworkTime();
-		List<string> records = new List<string>();
+		List<JsonNode> records = new List<JsonNode>();
 		foreach (Game game in m_Games)
 		{
 			int secondsRemaining = (int)Math.Clamp((game.m_ExpiresOn - now).TotalSeconds, 0, int.MaxValue);
 			if (game.m_Players.Contains(playerId) && (secondsRemaining == 0) == onlyStale)
 			{
 				JsonArray players = new JsonArray(game.m_Players.Select(id => (JsonNode)new JsonObject { ["playerId"] = id, ["swrveIds"] = new JsonArray() }).ToArray());
-				records.Add("{\"gameid\":" + game.m_ID + ",\"secondsremaining\":" + secondsRemaining + ",\"totalTimeToAnswer\":" + game.m_TotalTime
-					+ ",\"ownerlevel\":" + game.m_Legs + ",\"gamedata\":" + game.m_GameData + ",\"players\":" + players.ToJsonString(s_Json) + "}");
+				records.Add(new JsonObject { ["gameid"] = game.m_ID, ["secondsremaining"] = secondsRemaining, ["totalTimeToAnswer"] = game.m_TotalTime,
+					["ownerlevel"] = game.m_Legs, ["gamedata"] = JsonNode.Parse(game.m_GameData), ["players"] = players });
 			}
 		}
-		cb(true, "[" + string.Join(",", records) + "]");
+		cb(true, ArrayOf(records));
 	}
 
 	// Hands a game on (a new one when gameId is -1): the game data is kept as sent, and the game expires a lifetime from now.
@@ -200,7 +198,7 @@ public class JeopardyDashGameServices : MonoBehaviour
 		}
 		if (game == null)
 		{
-			game = new Game { m_ID = m_Games.Count == 0 ? 1 : m_Games.Max(g => g.m_ID) + 1, m_EventID = eventId };
+			game = new Game { m_ID = m_Games.Count == 0 ? 1 : m_Games.Max(g => g.m_ID) + 1 };
 			m_Games.Add(game);
 		}
 		foreach (string player in new[] { fromPlayerId, toPlayerId })
@@ -211,7 +209,6 @@ public class JeopardyDashGameServices : MonoBehaviour
 			}
 		}
 		game.m_GameData = gameDataJson;
-		game.m_Streak += newStreak;
 		game.m_TotalTime += gameTimeMs;
 		game.m_Legs++;
 		game.m_ExpiresOn = GetNetworkTime().AddHours(m_GameLifetimeHours);

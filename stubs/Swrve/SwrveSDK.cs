@@ -1,4 +1,4 @@
-// Stand-in for the Swrve SDK (push notifications and in-app messages): keeps the app it is started for and the events it is given.
+// Stand-in for the Swrve SDK (push notifications and in-app messages): its listener interfaces, and an SDK that starts and keeps nothing.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -30,14 +30,7 @@ namespace Swrve.Messaging
 
 public class SwrveSDK
 {
-	public int m_AppId;
-	public string m_ApiKey;
-	public MonoBehaviour m_Container;
-
 	public void Init(MonoBehaviour container, int appId, string apiKey)
 	{
-		m_Container = container;
-		m_AppId = appId;
-		m_ApiKey = apiKey;
 	}
 }

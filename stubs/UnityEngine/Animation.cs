@@ -69,7 +69,6 @@ namespace UnityEngine
         float m_Time;
 
         public float speed { get { return m_Speed; } set { m_Speed = value; } }
-        public AnimatorUpdateMode updateMode { get { return m_UpdateMode; } set { m_UpdateMode = value; } }
         public bool isInitialized { get { return m_Awoken; } }
 
         public void SetTrigger(string name)
@@ -83,9 +82,7 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
         public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
         public void SetInteger(string name, int value) { m_Ints[name] = value; }
-        public int GetInteger(string name) { int v; return m_Ints.TryGetValue(name, out v) ? v : 0; }
         public void SetBool(string name, bool value) { m_Bools[name] = value; }
-        public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(name, out v) && v; }
 
         void Play(Clip clip)
         {
@@ -140,7 +137,6 @@ namespace UnityEngine
         readonly Queue<AnimationState> m_Queue = new Queue<AnimationState>();
 
         public AnimationClip clip { get { return m_Animation; } set { m_Animation = value; m_States = null; } }
-        public bool playAutomatically { get { return m_PlayAutomatically; } set { m_PlayAutomatically = value; } }
         public bool isPlaying { get { return m_Current != null; } }
 
         List<AnimationState> States

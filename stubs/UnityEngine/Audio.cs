@@ -87,7 +87,6 @@ namespace UnityEngine.Audio
         internal AudioMixer() { }
 
         public bool SetFloat(string name, float value) { m_Values[name] = value; return true; }
-        public bool GetFloat(string name, out float value) { return m_Values.TryGetValue(name, out value); }
     }
 
     public sealed class AudioMixerGroup : Object

@@ -152,8 +152,6 @@ namespace UnityEngine
         public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1f; }
 
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
-        public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
-        public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -189,21 +187,15 @@ namespace UnityEngine
     {
         [SerializeField] int m_Left;
         [SerializeField] int m_Right;
-        [SerializeField] int m_Top;
-        [SerializeField] int m_Bottom;
 
         public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { m_Left = left; m_Right = right; m_Top = top; m_Bottom = bottom; }
 
         public int left { get { return m_Left; } set { m_Left = value; } }
         public int right { get { return m_Right; } set { m_Right = value; } }
-        public int top { get { return m_Top; } set { m_Top = value; } }
-        public int bottom { get { return m_Bottom; } set { m_Bottom = value; } }
     }
 
     public struct Mathf
     {
-        public const float PI = (float)Math.PI;
 
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int value) { return Math.Abs(value); }
@@ -222,7 +214,6 @@ namespace UnityEngine
         public static float Log(float f) { return (float)Math.Log(f); }
         public static float Log10(float f) { return (float)Math.Log10(f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-        public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
     }
 
     public static class Random
@@ -241,7 +232,6 @@ namespace UnityEngine
             return maxExclusive <= minInclusive ? minInclusive : s_Random.Next(minInclusive, maxExclusive);
         }
 
-        public static void InitState(int seed) { s_Random = new System.Random(seed); }
     }
 
     [Serializable]
@@ -296,11 +286,5 @@ namespace UnityEngine
     [Serializable]
     public struct Hash128
     {
-        [SerializeField] ulong m_U64_0;
-        [SerializeField] ulong m_U64_1;
-
-        public Hash128(ulong u64_0, ulong u64_1) { m_U64_0 = u64_0; m_U64_1 = u64_1; }
-
-        public override string ToString() { return m_U64_0.ToString("x16") + m_U64_1.ToString("x16"); }
     }
 }

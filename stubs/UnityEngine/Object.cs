@@ -160,8 +160,6 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type componentType) { return Loop.AddComponent(this, componentType); }
 
-        public void SendMessage(string methodName) { Loop.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { Loop.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { Loop.SendMessage(this, methodName, value, true, options); }
         public void SendMessage(string methodName, SendMessageOptions options) { Loop.SendMessage(this, methodName, null, false, options); }
     }

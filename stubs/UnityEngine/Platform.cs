@@ -33,7 +33,7 @@ namespace UnityEngine
         public static string operatingSystem { get { return System.Runtime.InteropServices.RuntimeInformation.OSDescription; } }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public static class Input
     {
@@ -100,9 +100,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
         public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Write(); }
-        public static void DeleteAll() { Values.Clear(); Write(); }
-        public static void Save() { }
     }
 
     // Writes to stderr: stdout is the start's screen.
@@ -111,13 +108,7 @@ namespace UnityEngine
         public static void Log(object message) { Console.Error.WriteLine(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
 
-        public static void LogError(object message)
-        {
-            Player.LoggedErrors.Add(message == null ? "Null" : message.ToString());
-            Console.Error.WriteLine("Error: " + message);
-        }
-
-        public static void LogException(Exception exception) { Console.Error.WriteLine(exception); }
+        public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
     }
 
     // There is no Java here: every call answers null or default, nothing throws.

@@ -46,6 +46,5 @@ namespace UnityEngine
         internal AsyncOperation(bool done) { m_Done = done; }
 
         public bool isDone { get { return m_Done; } }
-        public float progress { get { return m_Done ? 1f : 0f; } }
     }
 }

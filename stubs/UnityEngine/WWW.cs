@@ -50,9 +50,7 @@ namespace UnityEngine
 
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
 
-        public string url { get { return m_Url; } }
         public bool isDone { get { return m_Done; } }
-        public float progress { get { return m_Done ? 1f : 0f; } }
         public string error { get { return m_Done ? m_Error : null; } }
         public byte[] bytes { get { return m_Done && m_Bytes != null ? m_Bytes : new byte[0]; } }
         public string text { get { return new UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF'); } }

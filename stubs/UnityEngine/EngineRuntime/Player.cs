@@ -15,7 +15,6 @@ namespace EngineRuntime
         const float TapFrame = 1f / 30f;
 
         static string s_PersistentDataPath = Path.Combine(AppContext.BaseDirectory, "PersistentData");
-        static string s_ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         // Application.persistentDataPath; PlayerPrefs.json lives there.
         public static string PersistentDataPath
@@ -25,11 +24,7 @@ namespace EngineRuntime
         }
 
         // Where Resources.Load reads.
-        public static string ResourcesPath
-        {
-            get { return s_ResourcesPath; }
-            set { s_ResourcesPath = Path.GetFullPath(value); Assets.Clear(); }
-        }
+        public static string ResourcesPath { get; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         // Application.internetReachability is NotReachable while true; starts true when JEOPARDY_OFFLINE=1.
         public static bool Offline { get; set; } = Environment.GetEnvironmentVariable("JEOPARDY_OFFLINE") == "1";
@@ -37,7 +32,6 @@ namespace EngineRuntime
         public static bool QuitRequested { get; set; }                      // set by Application.Quit
         public static List<string> OpenedUrls { get; } = new List<string>();  // Application.OpenURL appends
         public static List<Exception> Errors { get; } = new List<Exception>();   // thrown by script callbacks, caught by the loop
-        public static List<string> LoggedErrors { get; } = new List<string>();   // Debug.LogError messages, the engine's own included
 
         public static IReadOnlyList<GameObject> SceneRoots { get { return Loop.s_Roots.ToArray(); } }
 
@@ -104,9 +98,6 @@ namespace EngineRuntime
             return names;
         }
 
-        // Sends OnApplicationFocus(hasFocus) to every script.
-        public static void Focus(bool hasFocus) { Loop.SendToAll("OnApplicationFocus", hasFocus); }
-
         // Sends OnApplicationQuit to every script; later frames do nothing until Reset.
         public static void Quit()
         {
@@ -120,7 +111,6 @@ namespace EngineRuntime
             Loop.Reset();
             Assets.Clear();
             Errors.Clear();
-            LoggedErrors.Clear();
             OpenedUrls.Clear();
             QuitRequested = false;
             PlayerPrefs.Reload();
