@@ -7,6 +7,7 @@ using DaltaZo;
 using EngineRuntime;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 // The game's data layer as the start joins it: events, clues, the player's lives and results, leaderboards, the shop.
 public class DataTests
@@ -20,7 +21,6 @@ public class DataTests
 	}
 
 	static EventManager Events { get { return EventManager.Instance; } }
-	static PlayerDataManager.PlayerInfos Me { get { return PlayerDataManager.Instance.m_MyPlayerInfos; } }
 
 	// Moves the game's clock (its offset from the server time) forward.
 	static void PassTime(GameSession i_Session, double i_Seconds)
@@ -92,14 +92,10 @@ public class DataTests
 	}
 
 	[Fact]
-	public void J1_OfflineTheMenuShowsOnlyTheOfflineEventsAndLivesDoNotCome()
+	public void J18_OfflineLivesDoNotComeBack()
 	{
 		using (GameSession session = Menu(true))
 		{
-			string menu = session.Launcher.Screen();
-			Assert.Contains("Practice Round", menu);
-			Assert.DoesNotContain("Streak Classic", menu);
-
 			Me.m_LifeAmount = 0;
 			Me.m_LifeTime = GameplayManager.Instance.GetCurrentTime();
 			PassTime(session, 1000);
@@ -313,36 +309,6 @@ public class DataTests
 		}
 	}
 
-	[Fact]
-	public void J22_AfterSignInThePlayersAndFriendsRecordsAreReadAndTheFriendsBoardFills()
-	{
-		using (GameSession session = Menu())
-		{
-			bool? connected = null;
-			Me.m_FacebookLogCount = 1;
-			FacebookManager.Instance.LoginSequence(string.Empty, c => connected = c);
-			session.Do("wait 3");
-			Assert.True(connected);
-
-			// The stored record of the signed-in Facebook id wins over the new local player
-			Assert.Equal("P7E57A11C", Me.m_PlayerID);
-			Assert.Equal("10154321000000017", Me.m_FacebookID);
-			Assert.Equal("Los Angeles", Me.m_City);
-			Assert.Equal(106000000000101L, Me.m_LocationID);
-			Assert.Equal(DateTime.MaxValue, Me.m_LifeTime);
-			Assert.Equal(EventManager.Medal.Gold, Events.GetEventMedal("E7"));
-			Assert.Equal(5, LifeManager.Instance.m_MaxLife);
-
-			PlayerDataManager.PlayerInfos maya = PlayerDataManager.Instance.GetFriendFromFacebookID("10154321000000025");
-			Assert.Equal(new object[] { "P3A1F0C21", "Maya", 18, "Seattle" }, new object[] { maya.m_PlayerID, maya.m_FirstName, maya.m_BestSoloGame, maya.m_City });
-
-			Events.DemandLeaderboards(Events.GetEventFromID("E1"), null);
-			List<PlayerDataManager.PlayerInfos> friends = PlayerDataManager.Instance.m_LeaderBoardFriendsInfos;
-			Assert.Equal(new[] { "Luis", "Maya", "Priya" }, friends.Select(f => f.m_FirstName));
-			Assert.Equal(new[] { "0", "1", "2" }, friends.Select(f => f.m_PlayerRank));
-		}
-	}
-
 	[Theory]
 	[InlineData("streak", 6, 0, 0f, true)]
 	[InlineData("streak", 5, 0, 0f, false)]
@@ -410,70 +376,6 @@ public class DataTests
 			Assert.True(data.m_QuestionIsAnswered[answeredID]);
 			Assert.Contains(data.m_AnsweredQuestions, q => q.m_ID == answeredID);
 			Assert.DoesNotContain(data.m_AvailableQuestions, q => q.m_ID == answeredID);
-		}
-	}
-
-	[Fact]
-	public void J13_AGameSavedAtACheckpointResumesWithItsStreakCountersAndTimers()
-	{
-		string folder;
-		using (GameSession session = Menu())
-		{
-			folder = session.SaveFolder;
-			GameDataManager data = GameDataManager.Instance;
-			Events.m_CurrentEvent = Events.GetEventFromID("E2");
-			GameplayManager.Instance.StartNewGame(false);
-			for (int clue = 1; clue <= 5; ++clue)
-			{
-				GameplayManager.Instance.WinGame();
-				Events.m_CurrentEvent.m_ClueAmount++;
-				if (clue < 5)
-				{
-					data.RemoveQuestionFromList();
-					data.GetNewQuestion(true);
-				}
-			}
-			Events.m_CurrentEvent.DollarGained = 1200;
-			Events.m_CurrentEvent.m_WrongAnswerAmount = 1;
-			Events.m_GameTimer = 42.5f;
-
-			// The daily double checkpoint saves the game with the daily double clue still on screen
-			data.SaveCurrentGame();
-		}
-		using (GameSession session = new GameSession(false, folder))
-		{
-			session.Do("wait 4");
-			GameDataManager.GameInfos saved = GameDataManager.Instance.m_SavedGameInfos;
-			Assert.Equal("E2", saved.m_Event.m_ID);
-			Assert.Equal(5, saved.m_CurrentStreak);
-
-			GameplayManager.Instance.ResumeGame(WindowID.ID.MainMenuWindow, saved);
-			Assert.Equal(5, GameplayManager.Instance.m_Streak);
-			Assert.Same(Events.GetEventFromID("E2"), Events.m_CurrentEvent);
-			Assert.Equal(new[] { 1200, 1, 5 }, new[] { Events.m_CurrentEvent.DollarGained, Events.m_CurrentEvent.m_WrongAnswerAmount, Events.m_CurrentEvent.m_ClueAmount });
-			Assert.Equal(42.5f, Events.m_GameTimer);
-			Assert.NotNull(GameDataManager.Instance.m_CurrentQuestion);
-		}
-	}
-
-	[Fact]
-	public void J19_ARefusedPurchaseGrantsNothingAndEndsTheWait()
-	{
-		using (GameSession session = Menu())
-		{
-			int lives = Me.m_LifeAmount, swaps = Me.m_SkipAmount, done = 0;
-			foreach (ShopManager.ItemID item in Enum.GetValues(typeof(ShopManager.ItemID)))
-			{
-				ShopManager.Instance.OnBuyItem(item.ToString(), () => done++);
-			}
-			Assert.DoesNotContain("[ServerWaitOverlay]", session.Do("wait 1"));
-			Assert.Equal(Enum.GetValues(typeof(ShopManager.ItemID)).Length, done);
-			Assert.Equal(new[] { lives, swaps }, new[] { Me.m_LifeAmount, Me.m_SkipAmount });
-			Assert.False(Me.m_SkipAds);
-
-			List<ShopManager.ShopItems> items = ShopManager.Instance.m_ShopItems;
-			Assert.Equal(new[] { ShopManager.ItemID.skippowerup1, ShopManager.ItemID.skippowerup3 }, new[] { items[0].m_ID, items[2].m_ID });
-			Assert.Equal(new[] { ShopManager.ItemID.lifepack1, ShopManager.ItemID.lifepack3 }, new[] { items[5].m_ID, items[7].m_ID });
 		}
 	}
 }

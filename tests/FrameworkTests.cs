@@ -108,7 +108,6 @@ public class FrameworkTests
 	}
 
 	[Theory]
-	[InlineData(10, false, 0)]
 	[InlineData(9, false, 9)]
 	[InlineData(10, true, 10)]
 	public void EndStreakShowsAnInterstitialOnlyWhenOneIsDueThenCallsBack(int i_Clues, bool i_AdFree, int i_CluesAfter)

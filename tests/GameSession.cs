@@ -50,6 +50,8 @@ public sealed class GameSession : IDisposable
 		return screen;
 	}
 
+	public static PlayerDataManager.PlayerInfos Me { get { return PlayerDataManager.Instance.m_MyPlayerInfos; } }
+
 	// The name of the button of a right (or a wrong) answer to the clue shown.
 	public static string AnswerButton(bool i_Right)
 	{

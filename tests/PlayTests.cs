@@ -5,11 +5,11 @@ using DaltaZo;
 using EngineRuntime;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 // The play loop (J4-J13, J18, J20) through the start: the menu, the event's details, the question screen and its popups.
 public class PlayTests
 {
-	static PlayerDataManager.PlayerInfos Me { get { return PlayerDataManager.Instance.m_MyPlayerInfos; } }
 	static GameplayManager Gameplay { get { return GameplayManager.Instance; } }
 
 	// A session on the menu, the game-types tutorial already seen.
@@ -293,11 +293,13 @@ public class PlayTests
 	public void J13_TheMenuOffersTheSavedGameAfterARestartAndResumingRestoresTheStreak()
 	{
 		string folder;
+		int dollars;
 		using (GameSession session = Menu())
 		{
 			folder = session.SaveFolder;
 			Play(session);
 			Checkpoint(session);
+			dollars = EventManager.Instance.m_CurrentEvent.DollarGained;
 			Assert.Contains("[GameSavedPopup]", session.Do("click BtnHome", "wait 1"));
 		}
 		using (GameSession session = Menu(folder))
@@ -310,6 +312,7 @@ public class PlayTests
 			Assert.Contains("[ShowQuestionWindow]", screen);
 			Assert.Equal(5, Gameplay.m_Streak);
 			Assert.Equal("E1", EventManager.Instance.m_CurrentEvent.m_ID);
+			Assert.Equal(dollars, EventManager.Instance.m_CurrentEvent.DollarGained);
 			Assert.False(File.Exists(Path.Combine(folder, "SavedGame", "SavedGame.txt")));
 			Right(session);
 			Assert.Equal(6, Gameplay.m_Streak);

@@ -2,6 +2,7 @@ using System.Linq;
 using DaltaZo;
 using UnityEngine;
 using Xunit;
+using static GameSession;
 
 // The social, leaderboard, achievement, shop and login screens, walked from the start.
 public class ScreensTests
@@ -25,8 +26,6 @@ public class ScreensTests
 	{
 		return i_Session.Do("click " + GameSession.AnswerButton(i_Right), "wait 3");
 	}
-
-	static PlayerDataManager.PlayerInfos Me { get { return PlayerDataManager.Instance.m_MyPlayerInfos; } }
 
 	static T Window<T>(WindowID.ID i_ID) where T : Window
 	{

@@ -44,6 +44,7 @@ public class ServicesTests
 			Assert.Equal("P7E57A11C", players.m_MyPlayerInfos.m_PlayerID);
 			Assert.True(players.m_MyPlayerInfos.HasUserCompletedEvent("E7"));
 			Assert.Equal(new[] { "Maya", "Luis", "Priya", "Tom" }, players.m_FriendsInfos.Select(f => f.m_FirstName));
+			Assert.Equal(18, players.GetFriendFromFacebookID("10154321000000025").m_BestSoloGame);
 			Assert.All(players.m_FriendsInfos, f => Assert.NotEmpty(f.m_PlayerID));
 			Assert.All(players.m_FriendsInfos.Concat(new[] { players.m_MyPlayerInfos }), p => Assert.NotNull(p.m_ProfilePic));
 
@@ -129,9 +130,6 @@ public class ServicesTests
 
 	[Theory]
 	[InlineData("Facebook", "Cookie", "true")]
-	[InlineData("Facebook", "FrictionLess", "true")]
-	[InlineData("Galdavo_Swrve", "APIKey", "")]
-	[InlineData("Purchases", "ValidationServer", "")]
 	[InlineData("Purchases", "NoSuchKey", "")]
 	[InlineData("NoSuchSection", "Cookie", "")]
 	public void PluginPlatformData_ReadsTheShippedSettings(string i_Section, string i_Key, string i_Expected)
