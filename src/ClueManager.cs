@@ -131,15 +131,22 @@ public class ClueManager : Singleton<ClueManager>
 		return Singleton<GameDataManager>.Instance.m_AvailableQuestions;
 	}
 
-	// A clue of that difficulty, at random, not one of the run's coming or answered clues; null if there is none.
+	// A clue of that difficulty, at random, not one of the run's coming or answered clues; when the pool has none left of
+	// that difficulty, one answered in an earlier game; null if there is none.
 	public GameDataManager.Question GetAClueForAnEvent(string i_EventID, int i_Difficulty)
 	{
 		GameDataManager gameData = Singleton<GameDataManager>.Instance;
-		List<GameDataManager.Question> candidates = GetEventClues(i_EventID).FindAll(clue =>
+		System.Predicate<GameDataManager.Question> free = clue =>
 			clue.m_Difficulty == i_Difficulty
 			&& (gameData.m_CurrentQuestion == null || gameData.m_CurrentQuestion.m_ID != clue.m_ID)
 			&& (gameData.m_ComingQuestions == null || !gameData.m_ComingQuestions.Exists(coming => coming != null && coming.m_ID == clue.m_ID))
-			&& (gameData.m_QuestionsAnswered == null || !gameData.m_QuestionsAnswered.Exists(done => done != null && done.m_ID == clue.m_ID)));
+			&& (gameData.m_QuestionsAnswered == null || !gameData.m_QuestionsAnswered.Exists(done => done != null && done.m_ID == clue.m_ID));
+		List<GameDataManager.Question> clues = GetEventClues(i_EventID);
+		List<GameDataManager.Question> candidates = clues.FindAll(free);
+		if (candidates.Count == 0 && clues == gameData.m_AvailableQuestions)
+		{
+			candidates = gameData.m_AnsweredQuestions.FindAll(free);
+		}
 
 		if (candidates.Count == 0)
 		{

@@ -463,7 +463,7 @@ public class EventManager : Singleton<EventManager>
 	{
 		Event.EventRules rules = m_CurrentEvent.m_EventRules;
 		int clues = m_CurrentEvent.GetScoringField() == ScoreOrTieBreaker.dollar ? m_CurrentEvent.m_ClueAmount : Singleton<GameplayManager>.Instance.m_Streak;
-		bool reached = clues >= rules.m_StreakLimit && m_CurrentEvent.DollarGained >= rules.m_DollarLimit;
+		bool reached = clues >= rules.m_StreakLimit && (rules.m_DollarLimit <= 0 || m_CurrentEvent.DollarGained >= rules.m_DollarLimit);
 		if (reached && (rules.m_StreakLimit > 0 || rules.m_DollarLimit > 0))
 		{
 			m_EventCompleted = true;

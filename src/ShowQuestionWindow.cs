@@ -179,7 +179,7 @@ public class ShowQuestionWindow : Window
 
 		if (i_Response != GameDataManager.RESPONSE_TYPE.SKIP)
 		{
-			ServerData.Instance.UpdateClueStats(i_Response == GameDataManager.RESPONSE_TYPE.CORRECT ? "true" : "false");
+			ServerData.Instance.UpdateClueStats(i_Response == GameDataManager.RESPONSE_TYPE.CORRECT ? "correct" : "incorrect");
 		}
 	}
 
@@ -293,8 +293,10 @@ public class ShowQuestionWindow : Window
 		PlayCategoryIntro();
 	}
 
+	// The checkpoint's bonus swap (DDCheckpointPopup shows it), then the checkpoint.
 	public void OnCorrectDDWin()
 	{
+		GameplayManager.Instance.WinSkip(Sony.Analytics.SwapEarnedLocationType.CHECKPOINT);
 		WindowManager.Instance.AddWindow(WindowID.ID.DDCheckpointPopup);
 		(WindowManager.Instance.GetWindow(WindowID.ID.DDCheckpointPopup) as DDCheckpointPopup).Setup(this, m_StreakViewAnimator);
 	}

@@ -220,6 +220,7 @@ public class DataTests
 			// A streak event without a goal is done by any run, without reaching a goal mid-run
 			StartRun("E1");
 			GameplayManager.Instance.m_Streak = 0;
+			Events.m_CurrentEvent.DollarGained = -200;
 			Assert.True(Events.CheckIfEventCompleted());
 			Assert.False(Events.m_EventCompleted);
 			Assert.False(Events.ShouldRecordToLeaderboard());
@@ -376,6 +377,11 @@ public class DataTests
 			Assert.True(data.m_QuestionIsAnswered[answeredID]);
 			Assert.Contains(data.m_AnsweredQuestions, q => q.m_ID == answeredID);
 			Assert.DoesNotContain(data.m_AvailableQuestions, q => q.m_ID == answeredID);
+
+			// With no clue of a difficulty left in the pool, one answered before comes again
+			data.m_AnsweredQuestions.AddRange(data.m_AvailableQuestions.FindAll(q => q.m_Difficulty == 0));
+			data.m_AvailableQuestions.RemoveAll(q => q.m_Difficulty == 0);
+			Assert.Equal(0, ClueManager.Instance.GetAClueForAnEvent("E1", 0).m_Difficulty);
 		}
 	}
 }

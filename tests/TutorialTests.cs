@@ -62,6 +62,7 @@ public class TutorialTests
 			screen = session.Do("click BtnTutorial2", "wait 3");
 			Assert.Equal(2, me.m_LastTutorialIndex);
 			Assert.Contains("Streak Classic", screen);
+			Assert.NotEqual(System.DateTime.MaxValue, me.m_LifeTime);
 			Assert.Empty(Player.Errors);
 		}
 	}
