@@ -262,8 +262,7 @@ public class JeopardyDashGameServices : MonoBehaviour
 
 	public void GetRank(Action<bool, string> cb, string eventId, int score, int tieBreaker, string scoreDirection, string tieBreakerDirection)
 	{
-		Result mine = new Result { m_Score = score, m_TieBreaker = tieBreaker };
-		int better = m_Results.Count(r => r.m_EventID == eventId && Order(r, mine, scoreDirection, tieBreakerDirection) < 0);
+		int better = CountBefore(m_Results.FindAll(r => r.m_EventID == eventId), new Result { m_Score = score, m_TieBreaker = tieBreaker }, scoreDirection, tieBreakerDirection);
 		cb(true, new JsonObject { ["rank"] = better }.ToJsonString(s_Json));
 	}
 
@@ -279,8 +278,7 @@ public class JeopardyDashGameServices : MonoBehaviour
 	public void GetLeaderboardSurrounding(Action<bool, string, bool> cb, int score, int tieBreaker, string eventId, string scoreDirection, string tieBreakerDirection, bool show, int count)
 	{
 		List<Result> results = m_Results.FindAll(r => r.m_EventID == eventId);
-		Result mine = new Result { m_Score = score, m_TieBreaker = tieBreaker };
-		int position = results.Count(r => Order(r, mine, scoreDirection, tieBreakerDirection) < 0);
+		int position = CountBefore(results, new Result { m_Score = score, m_TieBreaker = tieBreaker }, scoreDirection, tieBreakerDirection);
 		cb(true, Rows(results, scoreDirection, tieBreakerDirection, Math.Max(0, position - count / 2), count, false), show);
 	}
 
@@ -309,7 +307,7 @@ public class JeopardyDashGameServices : MonoBehaviour
 				["lastName"] = player != null ? (string)player["m_LastName"] : string.Empty,
 				["score"] = r.m_Score,
 				["tieBreaker"] = r.m_TieBreaker,
-				["rank"] = sorted.Count(o => Order(o, r, i_ScoreDirection, i_TieBreakerDirection) < 0)
+				["rank"] = CountBefore(sorted, r, i_ScoreDirection, i_TieBreakerDirection)
 			};
 			if (i_Team)
 			{
@@ -318,6 +316,12 @@ public class JeopardyDashGameServices : MonoBehaviour
 			rows.Add(row);
 		}
 		return rows.ToJsonString(s_Json);
+	}
+
+	// How many of the results rank strictly before that one.
+	private static int CountBefore(List<Result> i_Results, Result i_Result, string i_ScoreDirection, string i_TieBreakerDirection)
+	{
+		return i_Results.Count(r => Order(r, i_Result, i_ScoreDirection, i_TieBreakerDirection) < 0);
 	}
 
 	// Below zero when a ranks before b: by score, then by tie-breaker, each lower first when its direction is "ASC".
