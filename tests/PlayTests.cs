@@ -49,6 +49,12 @@ public class PlayTests
 		return i_Session.Do("wait 1");
 	}
 
+	// A wrong answer ends the streak, on to the result popup.
+	static void EndToResult(GameSession i_Session)
+	{
+		i_Session.Do("click " + GameSession.AnswerButton(false), "wait 2", "click BtnEnd", "wait 1", "click BtnNext", "wait 2");
+	}
+
 	// No lives, and none due before the test is over.
 	static void NoLives()
 	{
@@ -231,7 +237,7 @@ public class PlayTests
 			Play(session);
 			Right(session);
 			int lives = Me.m_LifeAmount;
-			session.Do("click " + GameSession.AnswerButton(false), "wait 2", "click BtnEnd", "wait 1", "click BtnNext", "wait 2");
+			EndToResult(session);
 			string screen = session.Do("click BtnReplay", "wait 4");
 			Assert.Equal(lives - 1, Me.m_LifeAmount);
 			Assert.DoesNotContain("[EventResultPopup]", screen);
@@ -239,7 +245,7 @@ public class PlayTests
 			Assert.Equal(0, Gameplay.m_Streak);
 			Assert.Equal(0, EventManager.Instance.m_CurrentEvent.DollarGained);
 
-			session.Do("click " + GameSession.AnswerButton(false), "wait 2", "click BtnEnd", "wait 1", "click BtnNext", "wait 2");
+			EndToResult(session);
 			screen = session.Do("click BtnMainMenu", "wait 3");
 			Assert.Contains("[MainMenuWindow]", screen);
 			Assert.DoesNotContain("[ShowQuestionWindow]", screen);
