@@ -380,6 +380,11 @@ public class EventChallengePopup : DaltaZo.Window
 
             if (completed)
             {
+                EventManager.Event.EventType type = Singleton<EventManager>.Instance.m_CurrentEvent.GetEventType();
+                if (!eventData.m_Completed && type != EventManager.Event.EventType.tutorial && type != EventManager.Event.EventType.ftue)
+                {
+                    ++Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_EventCompleted;
+                }
                 eventData.m_Completed = true;
                 bool replaceValue = false;
 

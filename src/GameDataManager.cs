@@ -962,7 +962,7 @@ public class GameDataManager : Singleton<GameDataManager>
 			JSONObject tempUser = JSONObject.Create(JSONObject.Type.OBJECT);
 			if (m_CurrentGameInfos.m_UsersInfos[i].m_Infos.ContainsKey("playerid"))
 			{
-				tempUser.AddField(TokenStreak, m_CurrentGameInfos.m_UsersInfos[i].m_Infos["playerid"]);
+				tempUser.AddField(BaseCommand.TokenPlayerID, m_CurrentGameInfos.m_UsersInfos[i].m_Infos["playerid"]);
 			}
 			tempUser.AddField(TokenFacebookID, m_CurrentGameInfos.m_UsersInfos[i].m_Infos[TokenFacebookID]);
 			tempUser.AddField(TokenCity, m_CurrentGameInfos.m_UsersInfos[i].m_Infos[TokenCity]);

@@ -211,6 +211,7 @@ public class PlayTests
 		using (GameSession session = Menu())
 		{
 			PlayerDataManager.Instance.GetPlayerInfoForEvent("E1").m_SumOfStreak = 8;
+			Me.m_EventCompleted = 1; // the tutorial event's
 			Play(session);
 			Right(session, 2);
 			string screen = session.Do("click " + GameSession.AnswerButton(false), "wait 2", "click BtnEnd", "wait 1");
@@ -221,8 +222,10 @@ public class PlayTests
 			Assert.Equal(2, infos.m_BestStreak);
 			Assert.Equal(10, infos.m_SumOfStreak);
 			Assert.Equal(1, infos.m_Medal);
+			Assert.Equal(2, Me.m_EventCompleted);
 
 			screen = session.Do("click BtnNext", "wait 2");
+			Assert.Contains(DeltaDNA.Singleton<DeltaDNA.DDNA>.Instance.m_Engagements, e => e.DecisionPoint == "Tutorials" && (string)e.Parameters["tutorialType"] == "LEADERBOARDS");
 			Assert.Contains("[EventResultPopup]", screen);
 			Assert.Contains("Streak Classic", screen);
 			Assert.Contains("buttons: BtnGlobal, BtnFriends, BtnRelay, BtnReplay, BtnMainMenu", screen);

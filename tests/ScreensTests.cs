@@ -124,6 +124,7 @@ public class ScreensTests
 			string tomsGames = null;
 			ServerData.Instance.GetComponent<JeopardyDashGameServices>().GetMyGames((ok, json) => tomsGames = json, "P9D62B3F5", false);
 			Assert.Contains("\"gameType\":1,\"fromfacebookid\":\"10154321000000017\",\"tofacebookid\":\"10154321000000058\"", tomsGames);
+			Assert.Matches("\\{\"playerid\":\"" + Me.m_PlayerID + "\",\"facebookID\":\"10154321000000017\"[^}]*\"streak\":\"1\"", tomsGames);
 			Assert.Contains("[EventChallengePopup]", session.Do("click BtnOk", "wait 2"));
 		}
 	}
