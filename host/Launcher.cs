@@ -33,7 +33,7 @@ public class Launcher
 				float seconds;
 				if (!float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
 				{
-					return "usage: wait SECONDS";
+					return "usage: wait SECONDS\n";
 				}
 				Player.Run(seconds, FrameStep);
 				break;
@@ -61,13 +61,20 @@ public class Launcher
 			case "back":
 				Player.PressBack();
 				break;
+			case "network":
+				if (argument != "off" && argument != "on")
+				{
+					return "usage: network off|on\n";
+				}
+				Player.Offline = argument == "off";
+				break;
 			case "screen":
 				break;
 			case "quit":
 				Player.Quit();
 				return null;
 			default:
-				return "commands: wait SECONDS, click NAME [N] [left|right], back, screen, quit";
+				return "commands: wait SECONDS, click NAME [N] [left|right], back, network off|on, screen, quit\n";
 		}
 		if (Player.QuitRequested)
 		{

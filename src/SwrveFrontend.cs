@@ -13,6 +13,9 @@ public class SwrveFrontend : Singleton< SwrveFrontend >
 			int li_GameID = int.Parse( PluginPlatformData.Instance.GetData( "Galdavo_Swrve", "GameID" ) );
 
 			mo_SDKObj = new SwrveSDK();
+			mo_SDKObj.GlobalMessageListener = new SwrveMessageListener();
+			mo_SDKObj.GlobalCustomButtonListener = new SwrveButtonListener();
+			mo_SDKObj.PushNotificationListener = new SwrvePushNotificationListener();
 			mo_SDKObj.Init( this, li_GameID, lo_APIKey );
 		}
 	}

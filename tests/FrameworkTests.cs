@@ -95,13 +95,11 @@ public class FrameworkTests
 			ApplicationManager.Instance.m_ConnectionCallback += () => gained++;
 			EventButton shop = Find<EventButton>("BtnShop");
 
-			Player.Offline = true;
-			session.Do("wait 0.5");
+			session.Do("network off", "wait 0.5");
 			Assert.Equal(new[] { 1, 0 }, new[] { lost, gained });
 			Assert.True(shop.disabled);
 
-			Player.Offline = false;
-			session.Do("wait 0.5");
+			session.Do("network on", "wait 0.5");
 			Assert.Equal(new[] { 1, 1 }, new[] { lost, gained });
 			Assert.False(shop.disabled);
 		}

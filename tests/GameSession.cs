@@ -62,5 +62,6 @@ public sealed class GameSession : IDisposable
 	{
 		Player.Reset();
 		Player.Offline = false;
+		Player.Push = null;
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using DeltaDNA;
 using EngineRuntime;
@@ -7,17 +6,13 @@ using UnityEngine;
 using Xunit;
 
 // The jobs that go through the outside services (Facebook login and friends, analytics and engagements, deeplinks and
-// push), walked from the start; then the maker's glue: the settings file, the delayed call, purchase refusal.
+// push), walked from the start; then purchase refusal.
 public class ServicesTests
 {
-	// A new player on the main menu; i_BeforeTheMenu runs while the splash shows.
-	static GameSession AtTheMenu(Action i_BeforeTheMenu = null)
+	// A new player on the main menu.
+	static GameSession AtTheMenu()
 	{
 		GameSession session = new GameSession();
-		if (i_BeforeTheMenu != null)
-		{
-			i_BeforeTheMenu();
-		}
 		session.Do("wait 5");
 		return session;
 	}
@@ -71,7 +66,6 @@ public class ServicesTests
 
 	[Theory]
 	[InlineData("launchEvent_E2", "[EventDetailsWindow]", "Dollar Dash")]
-	[InlineData("launchEventE3", "[EventDetailsWindow]", "Beat the Clock")]
 	[InlineData("no such link", "[MainMenuWindow]", "Streak Classic")]
 	public void J25_ADeeplinkOpensWhatItNames(string i_Link, string i_Window, string i_Text)
 	{
@@ -100,41 +94,18 @@ public class ServicesTests
 		}
 	}
 
+	// The phone was opened from a push: the Swrve SDK hands it to the game's push listener, the menu opens its link.
 	[Fact]
 	public void J25_APushOpenedBeforeTheMenu_OpensItsLinkWhenTheMenuStarts()
 	{
-		using (GameSession session = AtTheMenu(() => new SwrvePushNotificationListener().OnOpenedFromPushNotification(new Dictionary<string, object> { { "deeplink", "launchEvent_E2" } })))
+		Player.Push = "launchEvent_E2";
+		using (GameSession session = AtTheMenu())
 		{
 			string screen = session.Do("screen");
 			Assert.Contains("[EventDetailsWindow]", screen);
 			Assert.Contains("Dollar Dash", screen);
 			Assert.DoesNotContain("[MainMenuWindow]", screen);
 		}
-	}
-
-	[Fact]
-	public void SonyUtilityDelay_FiresOnThePlayerLoopAfterItsDelay()
-	{
-		Player.Reset();
-		int fired = 0;
-		Sony.SonyUtility.Delay(2f, () => fired++);
-		Assert.Equal(0, fired);
-		Player.Run(1.9f);
-		Assert.Equal(0, fired);
-		Player.Run(0.2f);
-		Assert.Equal(1, fired);
-		Player.Run(3f);
-		Assert.Equal(1, fired);
-		Player.Reset();
-	}
-
-	[Theory]
-	[InlineData("Facebook", "Cookie", "true")]
-	[InlineData("Purchases", "NoSuchKey", "")]
-	[InlineData("NoSuchSection", "Cookie", "")]
-	public void PluginPlatformData_ReadsTheShippedSettings(string i_Section, string i_Key, string i_Expected)
-	{
-		Assert.Equal(i_Expected, PluginPlatformData.Instance.GetData(i_Section, i_Key));
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
-// Stand-in for the Swrve SDK (push notifications and in-app messages): its listener interfaces, and an SDK that starts and keeps nothing.
+// Stand-in for the Swrve SDK (push notifications and in-app messages): its listener interfaces, and an SDK that keeps the
+// listeners it is handed and, when it starts on a phone opened from a push (EngineRuntime.Player.Push), hands that push on.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -30,7 +31,15 @@ namespace Swrve.Messaging
 
 public class SwrveSDK
 {
+	public Swrve.Messaging.ISwrveMessageListener GlobalMessageListener;
+	public Swrve.Messaging.ISwrveCustomButtonListener GlobalCustomButtonListener;
+	public Swrve.ISwrvePushNotificationListener PushNotificationListener;
+
 	public void Init(MonoBehaviour container, int appId, string apiKey)
 	{
+		if (!string.IsNullOrEmpty(EngineRuntime.Player.Push) && PushNotificationListener != null)
+		{
+			PushNotificationListener.OnOpenedFromPushNotification(new Dictionary<string, object> { { "deeplink", EngineRuntime.Player.Push } });
+		}
 	}
 }

@@ -29,6 +29,9 @@ namespace EngineRuntime
         // Application.internetReachability is NotReachable while true; starts true when JEOPARDY_OFFLINE=1.
         public static bool Offline { get; set; } = Environment.GetEnvironmentVariable("JEOPARDY_OFFLINE") == "1";
 
+        // The deeplink of the push the phone was opened from (JEOPARDY_PUSH), or null; the Swrve stand-in hands it on.
+        public static string Push { get; set; } = Environment.GetEnvironmentVariable("JEOPARDY_PUSH");
+
         public static bool QuitRequested { get; set; }                      // set by Application.Quit
         public static List<string> OpenedUrls { get; } = new List<string>();  // Application.OpenURL appends
         public static List<Exception> Errors { get; } = new List<Exception>();   // thrown by script callbacks, caught by the loop
