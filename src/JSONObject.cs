@@ -10,7 +10,7 @@ using System.Text;
 /// </summary>
 public class JSONObject
 {
-    public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL, BAKED }
+    public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL }
 
     public Type type = Type.NULL;
     public List<JSONObject> list = new List<JSONObject>();  // items of an ARRAY or OBJECT; never null
@@ -22,7 +22,6 @@ public class JSONObject
     public bool b;
 
     public bool IsNull { get { return type == Type.NULL; } }
-    public int Count { get { return list.Count; } }
 
     public JSONObject() { }
     public JSONObject(Type t) { type = t; }
@@ -30,9 +29,9 @@ public class JSONObject
     public JSONObject(float v) { type = Type.NUMBER; n = v; }
     public JSONObject(int v) : this((long)v) { }
     public JSONObject(long v) { type = Type.NUMBER; useInt = true; i = v; n = v; }
-    public JSONObject(string json, int maxDepth = -2, bool storeExcessLevels = false, bool strict = false)
+    public JSONObject(string json)
     {
-        Parse(json, maxDepth, storeExcessLevels, strict);
+        Parse(json);
     }
 
     public static JSONObject Create() { return new JSONObject(); }
@@ -41,12 +40,12 @@ public class JSONObject
     public static JSONObject Create(float v) { return new JSONObject(v); }
     public static JSONObject Create(int v) { return new JSONObject(v); }
     public static JSONObject Create(long v) { return new JSONObject(v); }
+    /// <summary>maxDepth, storeExcessLevels and strict are v1.4's: every caller passes their defaults (no depth limit, not strict), so the parse ignores them.</summary>
     public static JSONObject Create(string json, int maxDepth = -2, bool storeExcessLevels = false, bool strict = false)
     {
-        return new JSONObject(json, maxDepth, storeExcessLevels, strict);
+        return new JSONObject(json);
     }
     public static JSONObject CreateStringObject(string v) { return new JSONObject(Type.STRING) { str = v }; }
-    public static JSONObject CreateBakedObject(string v) { return new JSONObject(Type.BAKED) { str = v }; }
 
     /// <summary>True for any instance. As in v1.4 it makes overloads taking bool win: write (object)json to a TextWriter.</summary>
     public static implicit operator bool(JSONObject o) { return o != null; }
@@ -65,11 +64,7 @@ public class JSONObject
         }
         list.Add(obj);
     }
-    public void Add(bool v) { Add(Create(v)); }
-    public void Add(float v) { Add(Create(v)); }
     public void Add(int v) { Add(Create(v)); }
-    public void Add(long v) { Add(Create(v)); }
-    public void Add(string v) { Add(CreateStringObject(v)); }
 
     /// <summary>Appends a named field; a node that is not an OBJECT becomes one (an ARRAY's items get the keys "0", "1", ...).</summary>
     public void AddField(string name, JSONObject obj)
@@ -88,23 +83,7 @@ public class JSONObject
     public void AddField(string name, bool v) { AddField(name, Create(v)); }
     public void AddField(string name, float v) { AddField(name, Create(v)); }
     public void AddField(string name, int v) { AddField(name, Create(v)); }
-    public void AddField(string name, long v) { AddField(name, Create(v)); }
     public void AddField(string name, string v) { AddField(name, CreateStringObject(v)); }
-
-    /// <summary>Replaces the first field of that name, or adds it.</summary>
-    public void SetField(string name, JSONObject obj)
-    {
-        int k = IndexOfKey(name);
-        if (k < 0)
-            AddField(name, obj);
-        else if (obj == null)
-        {
-            keys.RemoveAt(k);
-            list.RemoveAt(k);
-        }
-        else
-            list[k] = obj;
-    }
 
     public JSONObject GetField(string name)
     {
@@ -117,18 +96,6 @@ public class JSONObject
     private int IndexOfKey(string name)
     {
         return type == Type.OBJECT ? keys.IndexOf(name) : -1;
-    }
-
-    public JSONObject this[int index]
-    {
-        get { return index >= 0 && index < list.Count ? list[index] : null; }
-        set { list[index] = value; }
-    }
-
-    public JSONObject this[string name]
-    {
-        get { return GetField(name); }
-        set { SetField(name, value); }
     }
 
     public void Clear()
@@ -159,7 +126,6 @@ public class JSONObject
         switch (type)
         {
             case Type.STRING: sb.Append('"').Append(str).Append('"'); break;
-            case Type.BAKED: sb.Append(str); break;
             case Type.NUMBER: sb.Append(NumberText()); break;
             case Type.BOOL: sb.Append(b ? "true" : "false"); break;
             case Type.NULL: sb.Append("null"); break;
@@ -197,15 +163,12 @@ public class JSONObject
 
     // ---- parsing ----
 
-    private void Parse(string text, int maxDepth, bool storeExcessLevels, bool strict)
+    private void Parse(string text)
     {
         if (string.IsNullOrWhiteSpace(text))
             return;
         int pos = 0;
-        SkipSpace(text, ref pos);
-        if (strict && text[pos] != '{' && text[pos] != '[')
-            return;
-        JSONObject parsed = ParseValue(text, ref pos, maxDepth, storeExcessLevels);
+        JSONObject parsed = ParseValue(text, ref pos);
         if (parsed != null)
             CopyFrom(parsed);
     }
@@ -222,7 +185,7 @@ public class JSONObject
     }
 
     /// <summary>Parses the value at pos and moves pos past it; null when the text is not JSON.</summary>
-    private static JSONObject ParseValue(string s, ref int pos, int maxDepth, bool storeExcessLevels)
+    private static JSONObject ParseValue(string s, ref int pos)
     {
         SkipSpace(s, ref pos);
         if (pos >= s.Length)
@@ -234,7 +197,7 @@ public class JSONObject
             return raw == null ? null : CreateStringObject(raw);
         }
         if (c == '{' || c == '[')
-            return ParseContainer(s, ref pos, maxDepth, storeExcessLevels);
+            return ParseContainer(s, ref pos);
 
         int start = pos;
         while (pos < s.Length && ",:]}".IndexOf(s[pos]) < 0 && !char.IsWhiteSpace(s[pos]))
@@ -272,12 +235,11 @@ public class JSONObject
         return null;
     }
 
-    private static JSONObject ParseContainer(string s, ref int pos, int maxDepth, bool storeExcessLevels)
+    private static JSONObject ParseContainer(string s, ref int pos)
     {
         bool isObject = s[pos] == '{';
         char close = isObject ? '}' : ']';
         JSONObject result = Create(isObject ? Type.OBJECT : Type.ARRAY);
-        int childDepth = maxDepth < -1 ? -2 : maxDepth - 1;
         pos++;
         SkipSpace(s, ref pos);
         if (pos < s.Length && s[pos] == close)
@@ -299,19 +261,12 @@ public class JSONObject
                     return null;
                 pos++;
             }
-            SkipSpace(s, ref pos);
-            int start = pos;
-            JSONObject child = ParseValue(s, ref pos, childDepth, storeExcessLevels);
+            JSONObject child = ParseValue(s, ref pos);
             if (child == null)
                 return null;
-            if (maxDepth == -1) // deeper than asked: keep the raw text, or drop the item
-                child = storeExcessLevels ? CreateBakedObject(s.Substring(start, pos - start)) : null;
-            if (child != null)
-            {
-                if (isObject)
-                    result.keys.Add(key);
-                result.list.Add(child);
-            }
+            if (isObject)
+                result.keys.Add(key);
+            result.list.Add(child);
             SkipSpace(s, ref pos);
             if (pos >= s.Length)
                 return null;

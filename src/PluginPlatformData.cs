@@ -4,7 +4,7 @@ using UnityEngine;
 // The plug-ins' settings for this platform, read from Resources/PluginPlatformData: "[Section]" lines, then "Key=Value" lines.
 public class PluginPlatformData
 {
-	private static PluginPlatformData s_Instance;
+	private static PluginPlatformData m_Instance;
 
 	private Dictionary<string, string> m_Data = new Dictionary<string, string>();
 
@@ -12,16 +12,16 @@ public class PluginPlatformData
 	{
 		get
 		{
-			if (s_Instance == null)
+			if (m_Instance == null)
 			{
-				s_Instance = new PluginPlatformData();
+				m_Instance = new PluginPlatformData();
 				TextAsset asset = Resources.Load<TextAsset>("PluginPlatformData");
 				if (asset != null)
 				{
-					s_Instance.Parse(asset.text);
+					m_Instance.Parse(asset.text);
 				}
 			}
-			return s_Instance;
+			return m_Instance;
 		}
 	}
 

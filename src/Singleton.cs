@@ -6,49 +6,49 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 {
 	public static bool m_DontDestroyOnLoad = false;
 
-	private static T s_Instance;
-	private static bool s_Destroyed = false;
+	private static T m_Instance;
+	private static bool m_InstanceDestroyed = false;
 
 	public static T Instance
 	{
 		get
 		{
-			if (s_Instance == null)
+			if (m_Instance == null)
 			{
-				s_Instance = FindObjectOfType<T>();
-				if (s_Instance == null)
+				m_Instance = FindObjectOfType<T>();
+				if (m_Instance == null)
 				{
 					GameObject prefab = Resources.Load<GameObject>(typeof(T).Name);
 					GameObject go = prefab != null ? Instantiate(prefab) : new GameObject(typeof(T).Name);
 					go.name = typeof(T).Name;
 					// Awake stores the instance; a prefab without the component still gets one
-					s_Instance = go.GetComponent<T>() ?? go.AddComponent<T>();
+					m_Instance = go.GetComponent<T>() ?? go.AddComponent<T>();
 				}
-				s_Destroyed = false;
+				m_InstanceDestroyed = false;
 			}
-			return s_Instance;
+			return m_Instance;
 		}
 	}
 
 	public static bool Exists()
 	{
-		return s_Instance != null;
+		return m_Instance != null;
 	}
 
 	public static bool IsDestroyed()
 	{
-		return s_Destroyed;
+		return m_InstanceDestroyed;
 	}
 
 	public virtual void Awake()
 	{
-		if (s_Instance != null && s_Instance != this)
+		if (m_Instance != null && m_Instance != this)
 		{
 			Destroy(gameObject);
 			return;
 		}
-		s_Instance = this as T;
-		s_Destroyed = false;
+		m_Instance = this as T;
+		m_InstanceDestroyed = false;
 		if (m_DontDestroyOnLoad)
 		{
 			DontDestroyOnLoad(gameObject);
@@ -57,10 +57,10 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 
 	public virtual void OnDestroy()
 	{
-		if (s_Instance == this)
+		if (m_Instance == this)
 		{
-			s_Instance = null;
-			s_Destroyed = true;
+			m_Instance = null;
+			m_InstanceDestroyed = true;
 		}
 	}
 }

@@ -6,17 +6,17 @@ using System.Text;
 // there is no signature: validation refuses.
 public static class ValnorexSecurity
 {
-	private static string s_GameSecretKey = null;
-	private static string s_SystemSecretKey = null;
+	private static string m_GameSecretKey = null;
+	private static string m_SystemSecretKey = null;
 
 	public static bool IsGameSecretKeySet()
 	{
-		return !string.IsNullOrEmpty(s_GameSecretKey);
+		return !string.IsNullOrEmpty(m_GameSecretKey);
 	}
 
 	public static bool IsSystemSecretKeySet()
 	{
-		return !string.IsNullOrEmpty(s_SystemSecretKey);
+		return !string.IsNullOrEmpty(m_SystemSecretKey);
 	}
 
 	public static string CreateValidation(string i_Values)
@@ -25,7 +25,7 @@ public static class ValnorexSecurity
 		{
 			throw new InvalidOperationException("No secret key set: purchases cannot be validated");
 		}
-		using (HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(s_GameSecretKey + s_SystemSecretKey)))
+		using (HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(m_GameSecretKey + m_SystemSecretKey)))
 		{
 			return Convert.ToHexString(hmac.ComputeHash(Encoding.UTF8.GetBytes(i_Values))).ToLowerInvariant();
 		}

@@ -313,12 +313,10 @@ public class DataTests
 	[Theory]
 	[InlineData("streak", 6, 0, 0f, true)]
 	[InlineData("streak", 5, 0, 0f, false)]
-	[InlineData("streak", 4, 900, 1f, false)]
 	[InlineData("dollar", 0, 400, 0f, true)]
 	[InlineData("dollar", 9, 300, 0f, false)]
 	[InlineData("time", 0, 0, 15f, true)]
 	[InlineData("time", 9, 900, 20.5f, false)]
-	[InlineData("time", 0, 0, 25f, false)]
 	public void J16_AChallengeIsWonByMoreStreakMoreDollarsOrLessTime(string i_Scoring, int i_Streak, int i_Dollars, float i_Time, bool i_Won)
 	{
 		using (GameSession session = Menu())

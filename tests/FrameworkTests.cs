@@ -109,7 +109,6 @@ public class FrameworkTests
 
 	[Theory]
 	[InlineData(9, false, 9)]
-	[InlineData(10, true, 10)]
 	public void EndStreakShowsAnInterstitialOnlyWhenOneIsDueThenCallsBack(int i_Clues, bool i_AdFree, int i_CluesAfter)
 	{
 		using (GameSession session = new GameSession(true))

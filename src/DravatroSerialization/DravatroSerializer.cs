@@ -5,7 +5,7 @@ using System.IO;
 namespace DravatroSerialization
 {
     /// <summary>
-    /// Writes and reads one value of a primitive type (bool, byte, short, int, long, float, double, string) with
+    /// Writes and reads one value of a primitive type (bool, int, string) with
     /// BinaryWriter's own encodings. A null string is written as "".
     /// </summary>
     public static class DravatroSerializer<T>
@@ -86,24 +86,14 @@ namespace DravatroSerialization
         internal static readonly Dictionary<Type, Delegate> Writers = new Dictionary<Type, Delegate>
         {
             { typeof(bool), (Action<BinaryWriter, bool>)((w, v) => w.Write(v)) },
-            { typeof(byte), (Action<BinaryWriter, byte>)((w, v) => w.Write(v)) },
-            { typeof(short), (Action<BinaryWriter, short>)((w, v) => w.Write(v)) },
             { typeof(int), (Action<BinaryWriter, int>)((w, v) => w.Write(v)) },
-            { typeof(long), (Action<BinaryWriter, long>)((w, v) => w.Write(v)) },
-            { typeof(float), (Action<BinaryWriter, float>)((w, v) => w.Write(v)) },
-            { typeof(double), (Action<BinaryWriter, double>)((w, v) => w.Write(v)) },
             { typeof(string), (Action<BinaryWriter, string>)((w, v) => w.Write(v ?? string.Empty)) },
         };
 
         internal static readonly Dictionary<Type, Delegate> Readers = new Dictionary<Type, Delegate>
         {
             { typeof(bool), (Func<BinaryReader, bool>)(r => r.ReadBoolean()) },
-            { typeof(byte), (Func<BinaryReader, byte>)(r => r.ReadByte()) },
-            { typeof(short), (Func<BinaryReader, short>)(r => r.ReadInt16()) },
             { typeof(int), (Func<BinaryReader, int>)(r => r.ReadInt32()) },
-            { typeof(long), (Func<BinaryReader, long>)(r => r.ReadInt64()) },
-            { typeof(float), (Func<BinaryReader, float>)(r => r.ReadSingle()) },
-            { typeof(double), (Func<BinaryReader, double>)(r => r.ReadDouble()) },
             { typeof(string), (Func<BinaryReader, string>)(r => r.ReadString()) },
         };
     }

@@ -7,16 +7,16 @@ namespace Sony
 	// Runs an action after a delay on the player loop.
 	public class SonyUtility : MonoBehaviour
 	{
-		private static SonyUtility s_Runner;
+		private static SonyUtility m_Runner;
 
 		public static void Delay(float i_Seconds, Action i_Action)
 		{
-			if (s_Runner == null)
+			if (m_Runner == null)
 			{
-				s_Runner = new GameObject("SonyUtility").AddComponent<SonyUtility>();
-				DontDestroyOnLoad(s_Runner.gameObject);
+				m_Runner = new GameObject("SonyUtility").AddComponent<SonyUtility>();
+				DontDestroyOnLoad(m_Runner.gameObject);
 			}
-			s_Runner.StartCoroutine(DelayRoutine(i_Seconds, i_Action));
+			m_Runner.StartCoroutine(DelayRoutine(i_Seconds, i_Action));
 		}
 
 		private static IEnumerator DelayRoutine(float i_Seconds, Action i_Action)

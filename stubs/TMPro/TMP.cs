@@ -14,11 +14,6 @@ namespace TMPro
         public Color bottomRight;
 
         public VertexGradient(Color color) { topLeft = color; topRight = color; bottomLeft = color; bottomRight = color; }
-
-        public VertexGradient(Color color0, Color color1, Color color2, Color color3)
-        {
-            topLeft = color0; topRight = color1; bottomLeft = color2; bottomRight = color3;
-        }
     }
 
     public abstract class TMP_Text : MaskableGraphic

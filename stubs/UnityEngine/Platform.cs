@@ -46,30 +46,27 @@ namespace UnityEngine
     // Kept in PlayerPrefs.json under Player.PersistentDataPath, written on each change.
     public static class PlayerPrefs
     {
-        static Dictionary<string, object> s_Values;
+        static Dictionary<string, int> s_Values;
         static string s_LoadedFrom;
 
         static string FilePath { get { return Path.Combine(Player.PersistentDataPath, "PlayerPrefs.json"); } }
 
-        static Dictionary<string, object> Values
+        static Dictionary<string, int> Values
         {
             get
             {
                 string path = FilePath;
                 if (s_Values != null && s_LoadedFrom == path) return s_Values;
-                s_Values = new Dictionary<string, object>();
+                s_Values = new Dictionary<string, int>();
                 s_LoadedFrom = path;
                 if (File.Exists(path))
                 {
                     using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(path)))
                     {
-                        foreach (JsonProperty kind in doc.RootElement.EnumerateObject())
-                            foreach (JsonProperty p in kind.Value.EnumerateObject())
-                            {
-                                if (kind.Name == "int") s_Values[p.Name] = p.Value.GetInt32();
-                                else if (kind.Name == "float") s_Values[p.Name] = p.Value.GetSingle();
-                                else s_Values[p.Name] = p.Value.GetString();
-                            }
+                        JsonElement ints;
+                        if (doc.RootElement.TryGetProperty("int", out ints))
+                            foreach (JsonProperty p in ints.EnumerateObject())
+                                s_Values[p.Name] = p.Value.GetInt32();
                     }
                 }
                 return s_Values;
@@ -80,26 +77,13 @@ namespace UnityEngine
 
         static void Write()
         {
-            Dictionary<string, Dictionary<string, object>> byKind = new Dictionary<string, Dictionary<string, object>>
-            {
-                { "int", new Dictionary<string, object>() }, { "float", new Dictionary<string, object>() }, { "string", new Dictionary<string, object>() }
-            };
-            foreach (KeyValuePair<string, object> kv in s_Values)
-                byKind[kv.Value is int ? "int" : kv.Value is float ? "float" : "string"][kv.Key] = kv.Value;
+            Dictionary<string, Dictionary<string, int>> byKind = new Dictionary<string, Dictionary<string, int>> { { "int", s_Values } };
             Directory.CreateDirectory(Player.PersistentDataPath);
             File.WriteAllText(FilePath, JsonSerializer.Serialize(byKind, new JsonSerializerOptions { WriteIndented = true }));
         }
 
-        static void Set(string key, object value) { Values[key] = value; Write(); }
-        static T Get<T>(string key, T defaultValue) { object v; return Values.TryGetValue(key, out v) && v is T t ? t : defaultValue; }
-
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
-        public static void SetString(string key, string value) { Set(key, value ?? ""); }
-        public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
-        public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
+        public static void SetInt(string key, int value) { Values[key] = value; Write(); }
     }
 
     // Writes to stderr: stdout is the start's screen.

@@ -132,14 +132,12 @@ namespace UnityEngine.UI
 
         [SerializeField] RectTransform m_Content;
         [SerializeField] bool m_Horizontal = true;
-        [SerializeField] bool m_Vertical = true;
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
         Vector2 m_Velocity;
         Vector2 m_NormalizedPosition;
 
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-        public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
         public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
