@@ -925,8 +925,7 @@ public class HudWindow : Window
                 {
                     Singleton<ServerManager>.Instance.StartLoad();
                     m_PurchaseConnectedQueried = true;
-                    if (!Singleton<PurchaseManager>.Instance.Connect(PurchaseConnected))
-                        PurchaseConnected(PurchaseManager.OPERATION_STATE.FAILED, string.Empty, string.Empty);
+                    Singleton<PurchaseManager>.Instance.Connect(PurchaseConnected);
 
                 }
                 else

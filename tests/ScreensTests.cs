@@ -204,22 +204,25 @@ public class ScreensTests
 		}
 	}
 
+	// The store stand-in lists the products with its prices; it answers unpaid and, with no validation key, no purchase is made.
 	[Fact]
-	public void J19_ShopShowsItsItemsWithoutPricesAndSellsNothing()
+	public void J19_ShopShowsTheStoresPricesAndSellsNothing()
 	{
 		using (GameSession session = new GameSession())
 		{
 			string shop = session.Do("wait 4", "click BtnShop", "wait 1");
 			Assert.Contains("[ShopWindow]", shop);
-			Assert.Contains("10 Swaps\n  N/A", shop);
-			Assert.Contains("Refill lives\n  Full", shop);
-			int swaps = PlayerDataManager.Instance.m_MyPlayerInfos.m_SkipAmount;
+			Assert.Contains("1 Swap\n  $0.99\n  4 Swaps\n  $2.99", shop);
+			Assert.Contains("Remove ads\n  $2.99\n  Refill lives\n  Full", shop);
+			int swaps = Me.m_SkipAmount;
 
-			Assert.Contains("[ConfirmationPopup]", session.Do("click BtnBuy3", "wait 0.5"));
-			session.Do("click BtnConfirm", "click BtnRestore", "wait 0.5");
-			Assert.Equal(swaps, PlayerDataManager.Instance.m_MyPlayerInfos.m_SkipAmount);
-			Assert.False(PlayerDataManager.Instance.m_MyPlayerInfos.m_SkipAds);
-			Assert.False(PurchaseManager.Instance.IsConnected());
+			shop = session.Do("click BtnBuy1", "wait 0.5", "click BtnBuy4", "wait 0.5", "click BtnRestore", "wait 0.5");
+			Assert.Contains("Remove ads\n  $2.99", shop);
+			Assert.DoesNotContain("[ServerWaitOverlay]", shop);
+			Assert.Equal(swaps, Me.m_SkipAmount);
+			Assert.False(Me.m_SkipAds);
+			Assert.True(PurchaseManager.Instance.IsConnected());
+			Assert.Empty(PurchaseManager.Instance.GetPurchases());
 
 			Assert.DoesNotContain("[ShopWindow]", session.Do("click BtnBack", "wait 1"));
 		}

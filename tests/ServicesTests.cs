@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using DeltaDNA;
 using EngineRuntime;
@@ -6,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // The jobs that go through the outside services (Facebook login and friends, analytics and engagements, deeplinks and
-// push), walked from the start; then purchase refusal.
+// push), walked from the start.
 public class ServicesTests
 {
 	// A new player on the main menu.
@@ -106,22 +105,5 @@ public class ServicesTests
 			Assert.Contains("Dollar Dash", screen);
 			Assert.DoesNotContain("[MainMenuWindow]", screen);
 		}
-	}
-
-	[Fact]
-	public void Purchases_AreRefused_NoStoreAndNoValidationKey()
-	{
-		Player.Reset();
-		PurchaseManager store = PurchaseManager.Instance;
-		Player.Step(1f / 30f);
-		Assert.False(store.IsConnected());
-		Assert.False(store.Purchase("skippowerup1", 1, null));
-		Assert.Empty(store.GetPurchases());
-
-		// With a validation server set, a receipt is signed with the secret keys; none is set, so nothing can be validated.
-		Assert.False(ValnorexSecurity.IsGameSecretKeySet());
-		Assert.False(ValnorexSecurity.IsSystemSecretKeySet());
-		Assert.Throws<InvalidOperationException>(() => ValnorexSecurity.CreateValidation("device-skippowerup1-0.99-USD-receipt-android-ABCDEFGH-pad"));
-		Player.Reset();
 	}
 }

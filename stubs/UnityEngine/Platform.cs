@@ -95,20 +95,46 @@ namespace UnityEngine
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
     }
 
-    // There is no Java here: every call answers null or default, nothing throws.
+    // There is no Java here: a Java class is the stand-in class of the same full name (stubs/Billing holds the one plugin the
+    // game calls); a class or method that has none answers null or default, nothing throws.
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { }
+        Type m_Class;
+        object m_Instance;
 
-        public void Call(string methodName, params object[] args) { }
-        public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
-        public void CallStatic(string methodName, params object[] args) { }
-        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+        public AndroidJavaObject(string className, params object[] args) { m_Class = Type.GetType(className); }
+        AndroidJavaObject(object instance) { m_Instance = instance; m_Class = instance.GetType(); }
+
+        public void Call(string methodName, params object[] args) { Call<object>(methodName, args); }
+        public ReturnType Call<ReturnType>(string methodName, params object[] args) { return Invoke<ReturnType>(m_Instance, methodName, args); }
+        public void CallStatic(string methodName, params object[] args) { CallStatic<object>(methodName, args); }
+        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return Invoke<ReturnType>(null, methodName, args); }
         public void Dispose() { }
+
+        ReturnType Invoke<ReturnType>(object target, string methodName, object[] args)
+        {
+            System.Reflection.MethodInfo method = m_Class == null ? null : m_Class.GetMethod(methodName);
+            if (method == null || method.IsStatic != (target == null)) return default(ReturnType);
+            object result = method.Invoke(target, args);
+            if (typeof(ReturnType) == typeof(AndroidJavaObject)) return result == null ? default(ReturnType) : (ReturnType)(object)new AndroidJavaObject(result);
+            return result is ReturnType r ? r : default(ReturnType);
+        }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
     {
         public AndroidJavaClass(string className) : base(className) { }
+    }
+}
+
+namespace com.unity3d.player
+{
+    // The Java side's way back into the game: the message reaches the named object's scripts at the start of the next frame.
+    public static class UnityPlayer
+    {
+        public static void UnitySendMessage(string gameObjectName, string methodName, string message)
+        {
+            Loop.QueueJavaMessage(gameObjectName, methodName, message);
+        }
     }
 }

@@ -30,6 +30,7 @@ namespace EngineRuntime
         static readonly List<PendingInvoke> s_Invokes = new List<PendingInvoke>();
         static readonly List<Component> s_Tickers = new List<Component>();
         static readonly List<UObject> s_DestroyQueue = new List<UObject>();
+        static readonly List<(string Object, string Method, string Message)> s_JavaMessages = new List<(string, string, string)>();
         static readonly Dictionary<(Type, string, int), MethodInfo> s_Messages = new Dictionary<(Type, string, int), MethodInfo>();
 
         internal static double s_Time, s_Realtime;
@@ -420,6 +421,25 @@ namespace EngineRuntime
             s_Coroutines.RemoveAll(c => c.m_Done);
         }
 
+        internal static void QueueJavaMessage(string objectName, string method, string message)
+        {
+            s_JavaMessages.Add((objectName, method, message));
+        }
+
+        // UnitySendMessage's messages, in the order sent, each to the first active object of its name.
+        static void RunJavaMessages()
+        {
+            var messages = s_JavaMessages.ToArray();
+            s_JavaMessages.Clear();
+            foreach (var m in messages)
+            {
+                GameObject target = null;
+                foreach (GameObject root in s_Roots.ToArray())
+                    target = target ?? Subtree(root, new List<GameObject>()).Find(g => g.m_ObjectName == m.Object && g.activeInHierarchy && !g.m_Destroyed);
+                if (target != null) SendMessage(target, m.Method, m.Message, true, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
         internal static void Invoke(MonoBehaviour target, string name, float delay)
         {
             MethodInfo m = FindMessage(target.GetType(), name, 0);
@@ -454,6 +474,7 @@ namespace EngineRuntime
                 s_KeysDown.Clear();
                 s_KeysDown.UnionWith(s_KeysQueued);
                 s_KeysQueued.Clear();
+                RunJavaMessages();
 
                 MonoBehaviour[] starts = s_StartQueue.ToArray();
                 s_StartQueue.Clear();
@@ -511,6 +532,7 @@ namespace EngineRuntime
             foreach (Component c in s_Tickers) c.m_Ticking = false;
             s_Tickers.Clear();
             s_DestroyQueue.Clear();
+            s_JavaMessages.Clear();
             s_Time = s_Realtime = 0;
             s_DeltaTime = s_UnscaledDeltaTime = 0f;
             s_TimeScale = 1f;
