@@ -380,8 +380,7 @@ public class EventChallengePopup : DaltaZo.Window
 
             if (completed)
             {
-                EventManager.Event.EventType type = Singleton<EventManager>.Instance.m_CurrentEvent.GetEventType();
-                if (!eventData.m_Completed && type != EventManager.Event.EventType.tutorial && type != EventManager.Event.EventType.ftue)
+                if (!eventData.m_Completed && !Singleton<EventManager>.Instance.m_CurrentEvent.IsTutorialEvent())
                 {
                     ++Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_EventCompleted;
                 }

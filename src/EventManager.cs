@@ -100,6 +100,12 @@ public class EventManager : Singleton<EventManager>
 			return Enum.TryParse(m_EventType, out type) ? type : EventType.none;
 		}
 
+		public bool IsTutorialEvent()
+		{
+			EventType type = GetEventType();
+			return type == EventType.tutorial || type == EventType.ftue;
+		}
+
 		// The same reading of the dates as EventPanel.UpdateEventStatus.
 		public EventState GetEventState()
 		{
@@ -480,9 +486,8 @@ public class EventManager : Singleton<EventManager>
 
 	public bool ShouldRecordToLeaderboard()
 	{
-		Event.EventType type = m_CurrentEvent.GetEventType();
 		return Application.internetReachability != NetworkReachability.NotReachable
-			&& !m_CurrentEvent.m_ShowOffline && type != Event.EventType.tutorial && type != Event.EventType.ftue
+			&& !m_CurrentEvent.m_ShowOffline && !m_CurrentEvent.IsTutorialEvent()
 			&& CheckIfEventCompleted() && GetEventScoreOrTieBreaker(m_CurrentEvent.m_EventRules.m_ScoringField) > 0;
 	}
 

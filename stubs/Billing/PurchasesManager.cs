@@ -2,9 +2,7 @@
 // AndroidJavaClass): a billing service that knows the products of the list it is handed, with the names and prices of its
 // own data file (Billing/Products.json), and answers by messages to the manager's object, as the plugin does. It answers
 // unpaid: nothing is pending and a restore restores nothing.
-using System.Collections.Generic;
 using System.IO;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 using com.unity3d.player;
 
