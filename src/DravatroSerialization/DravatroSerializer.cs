@@ -10,27 +10,27 @@ namespace DravatroSerialization
     /// </summary>
     public static class DravatroSerializer<T>
     {
-        private static readonly Action<BinaryWriter, T> s_Write;
-        private static readonly Func<BinaryReader, T> s_Read;
+        private static readonly Action<BinaryWriter, T> m_Write;
+        private static readonly Func<BinaryReader, T> m_Read;
 
         static DravatroSerializer()
         {
             Delegate write, read;
             if (Primitives.Writers.TryGetValue(typeof(T), out write) && Primitives.Readers.TryGetValue(typeof(T), out read))
             {
-                s_Write = (Action<BinaryWriter, T>)write;
-                s_Read = (Func<BinaryReader, T>)read;
+                m_Write = (Action<BinaryWriter, T>)write;
+                m_Read = (Func<BinaryReader, T>)read;
             }
             else
             {
-                s_Write = (w, v) => { throw new NotSupportedException("DravatroSerializer cannot write " + typeof(T)); };
-                s_Read = r => { throw new NotSupportedException("DravatroSerializer cannot read " + typeof(T)); };
+                m_Write = (w, v) => { throw new NotSupportedException("DravatroSerializer cannot write " + typeof(T)); };
+                m_Read = r => { throw new NotSupportedException("DravatroSerializer cannot read " + typeof(T)); };
             }
         }
 
-        public static void Write(BinaryWriter aOutput, T aValue) { s_Write(aOutput, aValue); }
-        public static void Read(BinaryReader aInput, ref T aValue) { aValue = s_Read(aInput); }
-        internal static T Read(BinaryReader aInput) { return s_Read(aInput); }
+        public static void Write(BinaryWriter aOutput, T aValue) { m_Write(aOutput, aValue); }
+        public static void Read(BinaryReader aInput, ref T aValue) { aValue = m_Read(aInput); }
+        internal static T Read(BinaryReader aInput) { return m_Read(aInput); }
     }
 
     /// <summary>A list: its count (int), then each element. A null list is written as empty; Read refills the given list.</summary>
