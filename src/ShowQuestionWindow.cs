@@ -293,9 +293,10 @@ public class ShowQuestionWindow : Window
 		PlayCategoryIntro();
 	}
 
-	// A won daily double: the checkpoint (DDCheckpointPopup) over the streak view.
+	// The checkpoint's bonus swap (DDCheckpointPopup shows it), then the checkpoint.
 	public void OnCorrectDDWin()
 	{
+		GameplayManager.Instance.WinSkip(Sony.Analytics.SwapEarnedLocationType.CHECKPOINT);
 		WindowManager.Instance.AddWindow(WindowID.ID.DDCheckpointPopup);
 		(WindowManager.Instance.GetWindow(WindowID.ID.DDCheckpointPopup) as DDCheckpointPopup).Setup(this, m_StreakViewAnimator);
 	}

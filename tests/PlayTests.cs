@@ -132,6 +132,7 @@ public class PlayTests
 			Assert.False(Gameplay.IsDailyDouble());
 			string screen = session.Do("click " + GameSession.AnswerButton(true), "wait 1.5");
 			Assert.True(Gameplay.IsDailyDouble());
+			int swaps = Me.m_SkipAmount;
 			Assert.Contains("[DailyDoubleOverlay]", screen);
 			Assert.DoesNotContain("BtnAnswer0", screen);
 			Assert.Contains("BtnAnswer0", session.Do("wait 3.5"));
@@ -139,6 +140,7 @@ public class PlayTests
 			screen = session.Do("click " + GameSession.AnswerButton(true), "wait 5");
 			Assert.Contains("[DDCheckpointPopup]", screen);
 			Assert.Contains("+1 Swap", screen);
+			Assert.Equal(swaps + 1, Me.m_SkipAmount);
 			JSONObject save = JSONObject.Create(File.ReadAllText(SaveFile(session)));
 			Assert.True(save.HasField("gamedata") && save.HasField("gameid") && save.HasField("gameover"));
 			Assert.Equal(5, Gameplay.m_LastCheckpointStreak);

@@ -8,7 +8,7 @@ namespace Sony
 	{
 		public enum LifeSpendType { PLAY, REPLAY, REVIVE }
 		public enum MedalType { BRONZE, SILVER, GOLD }
-		public enum SwapEarnedLocationType { REWARDEDVIDEO, RELAY, CHALLENGE }
+		public enum SwapEarnedLocationType { REWARDEDVIDEO, RELAY, CHALLENGE, CHECKPOINT }
 
 		public bool IsInitiated;
 
