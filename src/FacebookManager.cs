@@ -625,6 +625,10 @@ public class FacebookManager : Singleton<FacebookManager>
 				{
 					Singleton<FacebookManager>.Instance.DownloadPic(Singleton<PlayerDataManager>.Instance.m_FriendsInfos[i].m_PicLink, new FacebookManager.FBRegularCallback(this.OnFriendPicLoaded), i);
 				}
+				else
+				{
+					this.OnFriendPicLoaded();
+				}
 			}
 			if (Singleton<PlayerDataManager>.Instance.m_FriendsInfos.Count == 0)
 			{
@@ -652,6 +656,7 @@ public class FacebookManager : Singleton<FacebookManager>
 				}
 				else if (!string.IsNullOrEmpty(Singleton<PlayerDataManager>.Instance.m_FriendsInfos[i].m_PlayerID) || !string.IsNullOrEmpty(Singleton<PlayerDataManager>.Instance.m_FriendsInfos[i].m_FacebookID))
 				{
+					int index = i;
 					Action<bool, string> callback = delegate(bool success, string fetchedPlayerData)
 					{
 						try
@@ -666,7 +671,7 @@ public class FacebookManager : Singleton<FacebookManager>
 										Singleton<PlayerDataManager>.Instance.m_FriendsInfos[k].SetSavedInfos(JSONObject.Create(fetchedPlayerData, -2, false, false));
 										break;
 									}
-									Singleton<PlayerDataManager>.Instance.m_FriendsInfos[k].m_PlayerExist = false;
+									Singleton<PlayerDataManager>.Instance.m_FriendsInfos[index].m_PlayerExist = false;
 								}
 							}
 							else if (fetchedPlayerData != null)

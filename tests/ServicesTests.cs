@@ -40,10 +40,25 @@ public class ServicesTests
 			Assert.Equal(new[] { "Maya", "Luis", "Priya", "Tom" }, players.m_FriendsInfos.Select(f => f.m_FirstName));
 			Assert.Equal(18, players.GetFriendFromFacebookID("10154321000000025").m_BestSoloGame);
 			Assert.All(players.m_FriendsInfos, f => Assert.NotEmpty(f.m_PlayerID));
+			Assert.All(players.m_FriendsInfos, f => Assert.True(f.m_PlayerExist));
 			Assert.All(players.m_FriendsInfos.Concat(new[] { players.m_MyPlayerInfos }), p => Assert.NotNull(p.m_ProfilePic));
 
 			// Back on the menu, the social button counts the relay and the challenge waiting for him.
 			Assert.Contains("[HudWindow]\n  2\n", session.Do("back", "wait 1"));
+		}
+	}
+
+	// A friend with no picture link: the other friends' records still load and the sign-in ends.
+	[Fact]
+	public void J22_AFriendWithoutAPicture_DoesNotStopTheSignIn()
+	{
+		using (GameSession session = AtTheMenu())
+		{
+			PlayerDataManager.PlayerInfos friend = new PlayerDataManager.PlayerInfos();
+			friend.m_FacebookID = "10154321000000099";
+			PlayerDataManager.Instance.m_FriendsInfos.Add(friend);
+			Assert.DoesNotContain("[ServerWaitOverlay]", LogIn(session));
+			Assert.True(PlayerDataManager.Instance.GetFriendFromFacebookID("10154321000000025").m_PlayerExist);
 		}
 	}
 
