@@ -524,6 +524,7 @@ public class FacebookManager : Singleton<FacebookManager>
 					this.m_EndCallback(CBRESULT.CB_FAILED, i_Result.Error);
 				}
 				Singleton<FacebookManager>.Instance.m_FacebookImpl.LogOut();
+				base.Finish();
 			}
 			else
 			{
@@ -756,12 +757,12 @@ public class FacebookManager : Singleton<FacebookManager>
 			Dictionary<string, object> dictionary = (Dictionary<string, object>)Json.Deserialize(rawResult);
 			if (this.m_Content == "all")
 			{
-				if (dictionary.ContainsKey("name"))
+				if (dictionary != null && dictionary.ContainsKey("name"))
 				{
 					Singleton<PlayerDataManager>.Instance.m_LeaderBoardInfos[this.m_Index].m_FirstName = dictionary["name"].ToString();
 				}
 			}
-			else if (dictionary.ContainsKey("name"))
+			else if (dictionary != null && dictionary.ContainsKey("name"))
 			{
 				Singleton<PlayerDataManager>.Instance.m_LeaderboardRelayInfos[this.m_Index].m_FirstName = dictionary["name"].ToString();
 			}
