@@ -265,7 +265,7 @@ public class FriendGamePanel : MonoBehaviour
                 for (int i = 0; i < m_GameInfos.m_UsersInfos.Count; i++)
                 {
 
-                    if (m_GameInfos.m_UsersInfos[i].m_Infos.ContainsKey("streak") && m_GameInfos.m_UsersInfos[i].m_Infos["facebookID"] == Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_FacebookID)
+                    if (m_GameInfos.m_UsersInfos[i].m_Infos.ContainsKey("facebookID") && m_GameInfos.m_UsersInfos[i].m_Infos["facebookID"] == Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_FacebookID)
                     {
                         if (m_GameInfos.m_UsersInfos[i].m_Infos.ContainsKey("streak"))
                         {

@@ -104,6 +104,18 @@ public class ScreensTests
 		}
 	}
 
+	// A finished challenge whose challenger's entry carries no facebook id still shows the player's own score.
+	[Fact]
+	public void J15_AFinishedChallengeWithAnEntryWithoutFacebookId_ShowsMyScore()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.Do("wait 4");
+			ServerData.Instance.GetComponent<JeopardyDashGameServices>().UpdateGame(null, 102, "{\"gameType\":2,\"fromfacebookid\":\"10154321000000033\",\"tofacebookid\":\"10154321000000017\",\"isgameover\":1,\"users\":[{\"streak\":\"7\",\"dollarGained\":\"4200\"},{\"facebookID\":\"10154321000000017\",\"streak\":\"2\",\"dollarGained\":\"800\"}],\"event\":{\"eventID\":\"E2\"}}");
+			Assert.Contains("Luis Ortega\n  Challenge for you\n  $800\n  Result", SignIn(session));
+		}
+	}
+
 	[Fact]
 	public void J14_RelayPassesTheStreakToAFriend()
 	{
