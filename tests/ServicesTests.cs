@@ -78,6 +78,21 @@ public class ServicesTests
 		}
 	}
 
+	// The menu's engagement ends while a tutorial's request is still out: the tutorial's callback waits for its own answer.
+	[Fact]
+	public void J24_ATutorialsCallbackWaitsForItsOwnAnswer()
+	{
+		using (GameSession session = AtTheMenu())
+		{
+			bool heldWhenCalled = true;
+			Sony.DeltaEngagements.RequestEngagement("IAM: Main Menu");
+			Sony.DeltaEngagements.RequestTutorial(TutorialType.NOTIFY, () => heldWhenCalled = Sony.DeltaEngagements.IsHoldingForIAM);
+			session.Do("wait 1");
+			Assert.False(heldWhenCalled);
+			Assert.False(PlayerPrefs.HasKey("SeenTut_" + TutorialType.NONE));
+		}
+	}
+
 	[Theory]
 	[InlineData("launchEvent_E2", "[EventDetailsWindow]", "Dollar Dash")]
 	[InlineData("no such link", "[MainMenuWindow]", "Streak Classic")]

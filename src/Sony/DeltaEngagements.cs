@@ -61,7 +61,7 @@ namespace Sony
 			log += "\n > userSwaps: " + Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_SkipAmount;
 			if(DEBUG) {Debug.Log(log);}
 
-			DeltaDNA.Singleton<DDNA>.Instance.RequestEngagement( engage, DisplayEngageResponse, ProcessEngageError );
+			DeltaDNA.Singleton<DDNA>.Instance.RequestEngagement( engage, DisplayEngageResponse, delegate(Exception exc) { ProcessEngageError(exc); ReleaseHold(engage); } );
 		}
 
 		public static void RequestTutorial(TutorialType type, Action onComplete = null)
@@ -95,7 +95,7 @@ namespace Sony
 				yield return new WaitForSeconds(1f);
 			}
 
-			DeltaDNA.Singleton<DDNA>.Instance.RequestEngagement( engage, DisplayEngageResponse, ProcessEngageError );
+			DeltaDNA.Singleton<DDNA>.Instance.RequestEngagement( engage, DisplayEngageResponse, delegate(Exception exc) { ProcessEngageError(exc); ReleaseHold(engage); } );
 		}
 
 		static void DisplayEngageResponse(Engagement engage)
@@ -182,6 +182,11 @@ namespace Sony
 			}
 
 			EnableGameInput(true);
+
+			if(engage.DecisionPoint != "Tutorials")
+			{
+				return;
+			}
 
 			if(onCompleteCallback != null)
 			{
