@@ -168,6 +168,7 @@ public class OutOfLivesPopup : Window
 
             Action cb_fail = () =>
             {
+                ServerManager.Instance.EndLoad();
                 m_InputDisabled = false;
             };
 

@@ -131,6 +131,7 @@ public class OutOfSwapsPopup : Window
 
             Action cb_fail = () =>
             {
+                ServerManager.Instance.EndLoad();
                 m_InputDisabled = false;
             };
 
