@@ -74,7 +74,7 @@ public class ServerData : Singleton<ServerData>
 			{
 				PlayerDataManager.Instance.m_MyPlayerInfos.m_HasLinkedLocalAccountToFacebook = true;
 			}
-			SavePlayer(null);
+			SavePlayer(onCommandComplete);
 		};
 		dynamoPlayerStorage.LoadPlayerByFacebookId(fetchPlayerCallback, PlayerDataManager.Instance.m_MyPlayerInfos.m_FacebookID);
 	}
@@ -385,7 +385,7 @@ public class ServerData : Singleton<ServerData>
 
 	private void TransferGameCallback(bool success, int gameId)
 	{
-		for (int i = 0; i < transferSwrveIds.Count; i++)
+		for (int i = 0; success && i < transferSwrveIds.Count; i++)
 		{
 			GameObject swrveTPObj = new GameObject();
 			swrveTPObj.name = "Swrve Transactional Push";
@@ -486,6 +486,10 @@ public class ServerData : Singleton<ServerData>
 			{
 				dynamoGameServices.RecordGameResult(GameOverCallback, PlayerDataManager.Instance.m_MyPlayerInfos.m_PlayerID, EventManager.Instance.m_CurrentEvent.m_ID, GetScore(eventId), GetTieBreaker(eventId), l_ScoreDirection, l_TieBreakerDirection);
 			}
+		}
+		else
+		{
+			GameOverCallback(true);
 		}
 	}
 	

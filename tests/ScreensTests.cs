@@ -138,6 +138,11 @@ public class ScreensTests
 			Assert.Contains("\"gameType\":1,\"fromfacebookid\":\"10154321000000017\",\"tofacebookid\":\"10154321000000058\"", tomsGames);
 			Assert.Matches("\\{\"playerid\":\"" + Me.m_PlayerID + "\",\"facebookID\":\"10154321000000017\"[^}]*\"streak\":\"1\"", tomsGames);
 			Assert.Contains("[EventChallengePopup]", session.Do("click BtnOk", "wait 2"));
+
+			// A transfer the server refuses sends no push.
+			GameDataManager.Instance.m_CurrentGameInfos.m_GameID = 999;
+			ServerData.Instance.TransferGame("P9D62B3F5", "10154321000000058", new System.Collections.ArrayList { "web:1" }, true, null);
+			Assert.Null(Object.FindObjectOfType<SwrveTransactionalPush>());
 		}
 	}
 
@@ -155,6 +160,9 @@ public class ScreensTests
 			Assert.Equal(swaps + GameConstants.ints["RELAY_SWAPS"], Me.m_SkipAmount);
 			Assert.Equal(new[] { Me.m_FacebookID, "10154321000000058" }, GameDataManager.Instance.m_CurrentGameInfos.m_UsersInfos.Select(u => u.m_Infos["facebookID"]));
 			Assert.Contains("[EventResultPopup]", session.Do("click BtnRelayBack", "wait 1", "click BtnNext", "wait 2"));
+			bool over = false;
+			ServerData.Instance.GameOver(() => over = true);
+			Assert.True(over);
 		}
 	}
 

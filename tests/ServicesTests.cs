@@ -42,6 +42,9 @@ public class ServicesTests
 			Assert.All(players.m_FriendsInfos, f => Assert.NotEmpty(f.m_PlayerID));
 			Assert.All(players.m_FriendsInfos, f => Assert.True(f.m_PlayerExist));
 			Assert.All(players.m_FriendsInfos.Concat(new[] { players.m_MyPlayerInfos }), p => Assert.NotNull(p.m_ProfilePic));
+			bool merged = false;
+			ServerData.Instance.MergeFacebookPlayer(ok => merged = ok);
+			Assert.True(merged);
 
 			// Back on the menu, the social button counts the relay and the challenge waiting for him.
 			Assert.Contains("[HudWindow]\n  2\n", session.Do("back", "wait 1"));
