@@ -29,7 +29,7 @@ public class DefaultFacebookImpl : BaseFacebookImpl
 
     public override void FeedShare(string toId, string link = "", string linkName = "", string linkCaption = "", string linkDescription = "", string picture = "", string mediaSource = "", FacebookDelegate<IShareResult> callback = null)
     {
-        Facebook.Unity.FB.FeedShare(toId, !string.IsNullOrEmpty(link) ? new Uri(link) : null, linkName, linkCaption, linkDescription, !string.IsNullOrEmpty(picture) ? new Uri(picture) : null, string.Empty, callback);
+        Facebook.Unity.FB.FeedShare(toId, !string.IsNullOrEmpty(link) ? new Uri(link) : null, linkName, linkCaption, linkDescription, !string.IsNullOrEmpty(picture) ? new Uri(picture) : null, mediaSource, callback);
     }
 
     public override void Init()

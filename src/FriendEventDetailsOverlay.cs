@@ -74,6 +74,8 @@ public class FriendEventDetailsOverlay : MonoBehaviour
         m_EventTitle.text = m_Event.m_EventTitle;
         m_EventDescription.text = m_Event.m_DescriptionLong;
 
+		m_PlayCost.text = string.Empty;
+		m_PlayCostIcon.SetActive(false);
 		if (m_Event.m_EventRules.m_CostToEnter > 0)
 		{
 			m_PlayCost.text = m_Event.m_EventRules.m_CostToEnter.ToString();
@@ -109,6 +111,10 @@ public class FriendEventDetailsOverlay : MonoBehaviour
         m_VS.text = Singleton<LocalizationManager>.Instance.GetString(LocID.id_Relay_VS);
         m_ButtonLabel.text = Singleton<LocalizationManager>.Instance.GetString(LocID.id_Relay_Continue);
 
+        m_PlayerFrom.texture = null;
+        m_PlayerFromInfo.text = string.Empty;
+        m_PlayerTo.texture = null;
+        m_PlayerToInfo.text = string.Empty;
         PlayerDataManager.PlayerInfos fromPlayer = Singleton<PlayerDataManager>.Instance.GetFriendFromFacebookID(m_GameInfo.m_FromPlayerID);
 
         if (fromPlayer != null)

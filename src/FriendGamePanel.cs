@@ -63,6 +63,10 @@ public class FriendGamePanel : MonoBehaviour
         {
             m_TimeRemaining -= Time.deltaTime;
             m_Target_EventExpiration.text = GetTimeRemainingInHourMinuteSeconds(m_TimeRemaining);
+            if (m_TimeRemaining <= 0)
+            {
+                m_GameInfos.m_IsGameOver = 1;
+            }
         }
         else if (m_TimeRemaining >= 0 && m_GameInfos.m_IsGameOver == 1)
         {

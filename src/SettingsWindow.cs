@@ -346,8 +346,8 @@ public class SettingsWindow : Window
 	        // Stop loading
 	        Singleton<ServerManager>.Instance.EndLoad();
 
-            // Enable ranking button
-	        m_ButtonRanking.disabled = false;
+            // Enable ranking button unless tutorial events remain or the leaderboard is off
+	        m_ButtonRanking.disabled = Singleton<TutorialManager>.Instance.IsThereTutorialEventRemaining() || !Singleton<OptionsManager>.Instance.m_ShowLeaderboard;
 	    }
 	}
 
