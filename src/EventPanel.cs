@@ -193,7 +193,10 @@ public class EventPanel : MonoBehaviour
                 SetEventState(EventManager.Event.EventState.None);
             }
             else
+            {
                 SetEventState(EventManager.Event.EventState.Inactive);
+                Invoke("UpdateEventStatus", 1f); // hidden, so no Update: look again each second
+            }
         }
     }
 
@@ -206,6 +209,7 @@ public class EventPanel : MonoBehaviour
             if(m_EventState != EventManager.Event.EventState.Inactive)
             {
                 gameObject.SetActive(true);
+                m_EventDescription.gameObject.SetActive(true);
             }
 
             switch (m_EventState)
