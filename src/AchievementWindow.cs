@@ -129,6 +129,8 @@ public class AchievementWindow : Window
                     return panel1.m_Event.m_EventTitle.CompareTo(panel2.m_Event.m_EventTitle);
                 case SortBy.DateAsc:
                     return panel1.m_Event.m_StartTime.CompareTo(panel2.m_Event.m_StartTime);
+                case SortBy.DateDesc:
+                    return panel2.m_Event.m_StartTime.CompareTo(panel1.m_Event.m_StartTime);
                 case SortBy.Rank:
                     var panel1Rank = Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.GetRank(panel1.m_Event.m_ID);
                     var panel2Rank = Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.GetRank(panel2.m_Event.m_ID);
