@@ -64,6 +64,8 @@ public class BackGroundWindow : Window
             }
             else
             {
+                m_Line1.SetFloat("Speed", m_SpeedObjectif);
+                m_Line2.SetFloat("Speed", m_SpeedObjectif);
                 m_SpeedTimer = 0;
                 m_ChangeLineSpeed = false;
             }
