@@ -35,7 +35,8 @@ public class BackgroundColorChanger : MonoBehaviour
     {
         if (m_LerpColor && !m_ResetLerp)
         {
-            m_BGImage.color = Color.Lerp(m_CurrentColor, m_ObjectiveColor, (float)GameplayManager.Instance.m_PureStreak / (float)m_CurrentThreshold);
+            int startThreshold = m_CurrentThreshold == m_EndThreshold ? m_MidThreshold : 0;
+            m_BGImage.color = Color.Lerp(m_CurrentColor, m_ObjectiveColor, (float)(GameplayManager.Instance.m_PureStreak - startThreshold) / (float)(m_CurrentThreshold - startThreshold));
             UpdateObjective();
         }
         else if (m_ResetLerp)
@@ -63,6 +64,7 @@ public class BackgroundColorChanger : MonoBehaviour
         }
         else
         {
+            m_CurrentColor = m_MidColor;
             m_ObjectiveColor = m_EndingColor;
             m_CurrentThreshold = m_EndThreshold;
         }
