@@ -75,7 +75,7 @@ public class ScrollRectHelper : MonoBehaviour, IBeginDragHandler, IEndDragHandle
     #region Panel Methods
     public bool ShouldShowPanelAtIndex(int index)
     {
-        float t2 = m_ScrollRect.horizontalNormalizedPosition / m_GapPercentage;
+        float t2 = (m_Direction == Direction.HORIZONTAL ? m_ScrollRect.horizontalNormalizedPosition : m_ScrollRect.verticalNormalizedPosition) / m_GapPercentage;
 
         if (Mathf.Abs(t2 - Mathf.Floor(t2)) < 0.001f)
         {
@@ -92,7 +92,7 @@ public class ScrollRectHelper : MonoBehaviour, IBeginDragHandler, IEndDragHandle
 
     public float PanelDistanceFromMiddle(int index)
     {
-        float t2 = m_ScrollRect.horizontalNormalizedPosition / m_GapPercentage;
+        float t2 = (m_Direction == Direction.HORIZONTAL ? m_ScrollRect.horizontalNormalizedPosition : m_ScrollRect.verticalNormalizedPosition) / m_GapPercentage;
 
         if (Mathf.Abs(t2 - Mathf.Floor(t2)) < 0.001f)
         {
@@ -203,9 +203,10 @@ public class ScrollRectHelper : MonoBehaviour, IBeginDragHandler, IEndDragHandle
     private void UpdatePanel(Vector2 i_Position)
     {
         //Update current panel based on position and total Gapercentage for each panel
+        float f_Position = m_Direction == Direction.HORIZONTAL ? i_Position.x : i_Position.y;
         for (int i = 0; i < m_ItemCount; i++)
         {
-            if (i_Position.x > i * m_GapPercentage - m_GapPercentage * 0.5f && i_Position.x <= i * m_GapPercentage + m_GapPercentage * 0.5f)
+            if (f_Position > i * m_GapPercentage - m_GapPercentage * 0.5f && f_Position <= i * m_GapPercentage + m_GapPercentage * 0.5f)
             {
                 if (i != m_CurrentPanel)
                 {
@@ -262,11 +263,11 @@ public class ScrollRectHelper : MonoBehaviour, IBeginDragHandler, IEndDragHandle
             m_ItemCount = itemCount;
         }
 
-        m_GapPercentage = 1.0f / ((float)m_ItemCount - 1);
+        m_GapPercentage = 1.0f / Mathf.Max(1.0f, (float)m_ItemCount - 1);
         m_ScrollRect.onValueChanged.AddListener(UpdatePanel);
 
         //Get Layout Group
-        HorizontalLayoutGroup m_LayoutGroup = m_Content.GetComponent<HorizontalLayoutGroup>();
+        HorizontalOrVerticalLayoutGroup m_LayoutGroup = m_Content.GetComponent<HorizontalOrVerticalLayoutGroup>();
 
         //Initialize Total Padding
         m_TotalPadding = m_LayoutGroup.padding.left + m_LayoutGroup.padding.right;
@@ -365,7 +366,9 @@ public class ScrollRectHelper : MonoBehaviour, IBeginDragHandler, IEndDragHandle
             if (i_DragResult.magnitude <= 10.0f)
             {
                 //check if click was in left 25%(previous) or right 25%(next) and check if panel is not out of bounds
-                i_ClickDistancePercentage = i_EventData.position.x / m_ScrollRectTransform.rect.width;
+                Vector2 i_LocalPosition;
+                RectTransformUtility.ScreenPointToLocalPointInRectangle(m_ScrollRectTransform, i_EventData.position, i_EventData.pressEventCamera, out i_LocalPosition);
+                i_ClickDistancePercentage = (i_LocalPosition.x - m_ScrollRectTransform.rect.x) / m_ScrollRectTransform.rect.width;
                 if (i_ClickDistancePercentage <= m_ClickPercentage)
                 {
                     m_HasBeenClicked = true;

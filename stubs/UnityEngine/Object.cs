@@ -290,4 +290,14 @@ namespace UnityEngine
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
         public Rect rect { get { return new Rect(-m_SizeDelta.x / 2f, -m_SizeDelta.y / 2f, m_SizeDelta.x, m_SizeDelta.y); } }
     }
+
+    // No screen layout here: a tap's screen point counts from the lower left corner of the rect it lands on (Player.Click).
+    public static class RectTransformUtility
+    {
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = new Vector2(screenPoint.x + rect.rect.x, screenPoint.y + rect.rect.y);
+            return true;
+        }
+    }
 }

@@ -59,6 +59,7 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 pressPosition { get; set; }
         public bool dragging { get; set; }
+        public Camera pressEventCamera { get { return null; } }
     }
 
     public interface IEventSystemHandler { }
