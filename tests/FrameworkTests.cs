@@ -84,6 +84,59 @@ public class FrameworkTests
 		}
 	}
 
+	// An event hidden before its preview shows on the menu once the clock reaches its preview
+	[Fact]
+	public void J1_AnEventHiddenBeforeItsPreviewShowsWhenThePreviewComes()
+	{
+		using (GameSession session = new GameSession(false))
+		{
+			session.Do("wait 3");
+			EventPanel panel = MenuPanels()[0];
+			panel.m_Event.m_PreviewStartTime = DateTime.Now.AddDays(1);
+			panel.m_Event.m_StartTime = DateTime.Now.AddDays(2);
+			session.Do("wait 0.5");
+			Assert.False(panel.gameObject.activeSelf);
+
+			GameplayManager.Instance.m_ServerTimeSpan = TimeSpan.FromDays(1.5);
+			session.Do("wait 1.5");
+			Assert.True(panel.gameObject.activeSelf);
+		}
+	}
+
+	// The background's lines end at the speed asked, also when it is asked with no duration
+	[Fact]
+	public void J1_TheBackgroundLinesEndAtTheSpeedAsked()
+	{
+		using (GameSession session = new GameSession(true))
+		{
+			session.Do("wait 3");
+			BackGroundWindow background = BackGroundWindow.Instance;
+			background.StaticLineSpeed(0.5f);
+			session.Do("wait 1");
+			Assert.Equal(0f, background.m_Line1.GetFloat("Speed"));
+			background.SlowLineSpeed(0f);
+			session.Do("wait 0.1");
+			Assert.Equal(background.m_SlowSpeed, background.m_Line2.GetFloat("Speed"));
+		}
+	}
+
+	// Past the middle threshold the background blends on from the middle color toward the ending one
+	[Fact]
+	public void J4_PastTheMiddleStreakTheBackgroundGoesOnFromTheMiddleColor()
+	{
+		using (GameSession session = new GameSession(true))
+		{
+			session.Do("wait 3");
+			BackgroundColorChanger colors = BackGroundWindow.Instance.GetComponent<BackgroundColorChanger>();
+			BackGroundWindow.Instance.StartColorLerp();
+			session.Do("wait 1.5");
+			GameplayManager.Instance.m_PureStreak = colors.m_MidThreshold + 1;
+			session.Do("wait 0.1");
+			float along = 1f / (colors.m_EndThreshold - colors.m_MidThreshold);
+			Assert.Equal(Color.Lerp(colors.m_MidColor, colors.m_EndingColor, along).ToString(), colors.m_BGImage.color.ToString());
+		}
+	}
+
 	[Fact]
 	public void J28_LosingAndRegainingTheConnectionIsReportedOnceEach()
 	{
@@ -161,6 +214,39 @@ public class FrameworkTests
 			Assert.Contains("[MainMenuWindow]", menu);
 			Assert.DoesNotContain("[EventDetailsWindow]", menu);
 			Assert.Contains("BtnSettings", menu);
+		}
+	}
+
+	// A carousel of one event (as the tutorial menu has) comes to rest on it
+	[Fact]
+	public void J3_ACarouselOfOneEventComesToRest()
+	{
+		using (GameSession session = new GameSession(true))
+		{
+			session.Do("wait 3");
+			ScrollRectHelper carousel = Find<ScrollRectHelper>("EventList");
+			carousel.Setup(1);
+			bool rested = false;
+			carousel.m_OnRepositionComplete += () => rested = true;
+			carousel.SetPanel(0);
+			session.Do("wait 2");
+			Assert.True(rested);
+		}
+	}
+
+	// J17: the filter's date, newest first, puts the completed events in the reverse order of oldest first
+	[Fact]
+	public void J17_TheNewestFirstFilterReversesTheOldestFirstOrder()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.Do("wait 4", "click BtnSocial", "wait 0.5", "click BtnConnect", "wait 3");
+			PlayerDataManager.Instance.GetPlayerInfoForEvent("E1").m_Completed = true;
+			session.Do("click BtnBack", "wait 1", "click BtnLeaderboard", "wait 1", "click BtnFilter", "click BtnSortBy 2");
+			List<AchievementPanel> panels = (WindowManager.Instance.GetWindow(WindowID.ID.AchievementWindow) as AchievementWindow).m_EventPanel;
+			List<AchievementPanel> oldestFirst = panels.ToList();
+			session.Do("click BtnSortBy 3");
+			Assert.Equal(oldestFirst.AsEnumerable().Reverse(), panels);
 		}
 	}
 
