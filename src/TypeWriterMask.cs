@@ -96,9 +96,14 @@ public class TypeWriterMask : MonoBehaviour
         List <string> i_Words = new List<string>(m_Text.Split(' '));
 		string i_Line = string.Empty;
 		m_LineToMask = 0;
+		for (int i = 0; i < m_ListLinesMask.Count; i++)
+		{
+			m_ListLinesMask[i].Disable();
+			m_ListLinesMask[i].m_MaskEnded -= MaskEnded;
+		}
 		while (i_Words.Count > 0)
 		{
-			if (i_Line.Length+i_Words[0].Length+1 <= m_MaxCharacterPerLine)
+			if (i_Line.Length == 0 || i_Line.Length+i_Words[0].Length+1 <= m_MaxCharacterPerLine)
 			{
 				i_Line = i_Line + i_Words[0] + " ";
 				i_Words.RemoveAt(0);
