@@ -78,6 +78,7 @@ public class PlayAnimation : MonoBehaviour {
 	}
 
 	public void PlayOut() {
+		StopAllCoroutines();
 		foreach (AnimInfo anim in m_Anims) {
 			if (anim.m_Anim == null) {
 				continue;

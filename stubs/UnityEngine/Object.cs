@@ -227,6 +227,7 @@ namespace UnityEngine
             return Loop.StartCoroutine(this, routine);
         }
 
+        public void StopAllCoroutines() { Loop.StopCoroutines(this); }
         public void Invoke(string methodName, float time) { Loop.Invoke(this, methodName, time); }
     }
 
