@@ -1,3 +1,4 @@
+using System.Globalization;
 using DaltaZo;
 using TMPro;
 using UnityEngine;
@@ -34,8 +35,8 @@ public class MapWindow : Window
 		{
 			double latitude;
 			double longitude;
-			double.TryParse(user.m_Infos[GameDataManager.TokenLatitude], out latitude);
-			double.TryParse(user.m_Infos[GameDataManager.TokenLongitude], out longitude);
+			double.TryParse(user.m_Infos[GameDataManager.TokenLatitude], NumberStyles.Float, CultureInfo.InvariantCulture, out latitude);
+			double.TryParse(user.m_Infos[GameDataManager.TokenLongitude], NumberStyles.Float, CultureInfo.InvariantCulture, out longitude);
 			AddIcon(user.GetExistingTexture(), user.m_Infos[GameDataManager.TokenCity], latitude, longitude,
 				user.m_Infos[GameDataManager.TokenFacebookID] == i_Panel.m_GameInfos.m_ToFacebookID);
 		}
