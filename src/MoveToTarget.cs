@@ -66,12 +66,12 @@ public class MoveToTarget : MonoBehaviour {
 		if(Time.timeScale != 0)
 		{
 			if (!i_FocusStatus && m_StartToMove) {
-				m_TimeOfSuspension = DateTime.Now.Second;
+				m_TimeOfSuspension = (float)DateTime.Now.TimeOfDay.TotalSeconds;
 			}
 			else if (i_FocusStatus && m_StartToMove) {
-				m_TimeSuspended = DateTime.Now.Second - m_TimeOfSuspension;
+				m_TimeSuspended = (float)DateTime.Now.TimeOfDay.TotalSeconds - m_TimeOfSuspension;
 				if (m_TimeSuspended < 0)
-					m_TimeSuspended += 60;
+					m_TimeSuspended += 86400;
 				m_Timer = Mathf.Clamp(m_Timer + m_TimeSuspended, 0, 100);
 			}
 		}

@@ -165,7 +165,7 @@ public class TextUpdater : MonoBehaviour
         else
             m_Gain = m_StartingValue - m_GotoValue;
 
-        m_RequiredTime = m_MinAnimTime + (m_MaxAnimTime - m_MinAnimTime) * Mathf.Clamp01(0.5f * (Mathf.Log(m_Gain / Mathf.Max(1, m_StartingValue)) / Mathf.Log(m_ScaleAnimTime)) + 0.5f);
+        m_RequiredTime = m_MinAnimTime + (m_MaxAnimTime - m_MinAnimTime) * Mathf.Clamp01(0.5f * (Mathf.Log((float)m_Gain / Mathf.Max(1, m_StartingValue)) / Mathf.Log(m_ScaleAnimTime)) + 0.5f);
 
     }
 }
