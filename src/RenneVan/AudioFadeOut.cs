@@ -74,7 +74,7 @@ namespace RenneVan
 			{
 				t_Time = ( t_TimeMax - t_TimeMin ) / 2.0f + t_TimeMin; 
 				t_Volume = m_Curve.Evaluate( t_Time );
-				if( IsVolumeEqualToVolumeFactor( t_Volume ) )
+				if( IsVolumeEqualToVolumeFactor( t_Volume ) || t_Time == t_TimeMin || t_Time == t_TimeMax )
 				{
 					m_Timer = ( m_FadingTime - t_Time );
 					t_Equal = true;

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
+using EngineRuntime;
+using RenneVan;
+using UnityEngine;
+using Xunit;
+
+// The audio system's events and containers, the asset bundles, the lazy loading of pictures and the managers' singletons.
+public class AudioTests
+{
+	// A copy of an SFX bank event (its clip a blank placeholder: it ends at once unless it loops).
+	static AudioEvent NewSound(bool i_Loop)
+	{
+		GameObject sound = Object.Instantiate(Resources.Load<GameObject>("Audio/SFX").transform.GetChild(0).gameObject);
+		sound.GetComponent<AudioSource>().loop = i_Loop;
+		return sound.GetComponent<AudioEvent>();
+	}
+
+	// A container on an object woken only once i_Setup has set its fields, as a prefab's are.
+	static T NewContainer<T>(System.Action<T> i_Setup) where T : AudioEventBase
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.SetActive(false);
+		T container = go.AddComponent<T>();
+		i_Setup(container);
+		go.SetActive(true);
+		return container;
+	}
+
+	static bool Threw(string i_Type)
+	{
+		return Player.Errors.Exists(e => e.StackTrace != null && e.StackTrace.Contains(i_Type));
+	}
+
+	[Fact]
+	public void AFadeOutWhoseCurveStartsBelowTheVolumeStillStops()
+	{
+		Player.Reset();
+		AudioEvent sound = NewSound(true);
+		sound.gameObject.SetActive(false);
+		sound.gameObject.AddComponent<AudioFadeOut>().m_Curve = AnimationCurve.Linear(0f, 0.5f, 1f, 0f);
+		sound.gameObject.SetActive(true);
+		sound.Play();
+		Thread stop = new Thread(() => sound.Stop()) { IsBackground = true };
+		stop.Start();
+		Assert.True(stop.Join(5000));
+		Player.Run(1.2f);
+		Assert.False(sound.IsPlaying());
+	}
+}
