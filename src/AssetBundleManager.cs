@@ -70,7 +70,7 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
 
             if (!string.IsNullOrEmpty(www.error))
             {
-                yield return false;
+                yield break;
             }
 
             manifest = (UnityEngine.AssetBundleManifest)www.assetBundle.LoadAsset("AssetBundleManifest", typeof(UnityEngine.AssetBundleManifest));
@@ -200,6 +200,7 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
             yield return StartCoroutine(LoadBundleCoroutine(dependencies[i], null, i_Count + 1, KindAsset.None, false, null));
         }
 
+        string requestedName = bundleName;
         bundleName = RemapVariantName(bundleName);
 
         // Now download the assetbundle.
@@ -217,11 +218,12 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
                 {
                     i_MyCallBack(bundleName, null, false, www.error);
                 }
-                yield return false;
+                bundles.Remove(requestedName);
+                yield break;
             }
 
-            bundles[bundleName].m_AssetBundle = www.assetBundle;
-            bundles[bundleName].m_IsLoaded = true;
+            bundles[requestedName].m_AssetBundle = www.assetBundle;
+            bundles[requestedName].m_IsLoaded = true;
 
             switch (i_KindAsset)
             {
@@ -289,6 +291,7 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
             entry.Value.m_AssetBundle.Unload(false);
         }
         bundles.Clear();
+        m_IsUnloadAll = false;
     }
 
     private void OnDisable()

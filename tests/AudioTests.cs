@@ -48,4 +48,24 @@ public class AudioTests
 		Player.Run(1.2f);
 		Assert.False(sound.IsPlaying());
 	}
+
+	[Fact]
+	public void AFailedBundleLoadReportsOnceAndLoadsGoOnAfterUnloadingAll()
+	{
+		Player.Reset();
+		AssetBundleManager bundles = AssetBundleManager.Instance;
+		// No bundle server here: the manifest it would download, empty
+		typeof(AssetBundleManager).GetField("manifest", BindingFlags.NonPublic | BindingFlags.Instance)
+			.SetValue(bundles, System.Activator.CreateInstance(typeof(AssetBundleManifest), true));
+		List<bool> loaded = new List<bool>();
+		bundles.LoadAssetBundle("icons", (name, bundle, isLoaded, error) => loaded.Add(isLoaded));
+		Player.Run(0.5f);
+		Assert.Equal(new[] { false }, loaded);
+
+		bundles.UnLoadAllAssetBundle("icons");
+		Player.Run(0.5f);
+		bundles.LoadAssetBundle("icons", (name, bundle, isLoaded, error) => loaded.Add(isLoaded));
+		Player.Run(0.5f);
+		Assert.Equal(new[] { false, false }, loaded);
+	}
 }
