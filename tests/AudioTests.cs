@@ -34,6 +34,26 @@ public class AudioTests
 	}
 
 	[Fact]
+	public void ABundleBankStartsItsLoadAndIsDestroyedWithoutAController()
+	{
+		using (GameSession session = new GameSession(true))
+		{
+			session.Do("wait 1");
+			GameObject bank = new GameObject("Bank");
+			bank.SetActive(false);
+			AudioHandler handler = bank.AddComponent<AudioHandler>();
+			handler.m_AudioType = AudioHandler.AudioType.Bundle;
+			handler.m_BundleName = "Bank";
+			bank.SetActive(true);
+			session.Do("wait 0.5");
+			Assert.True(Singleton<SoldaNor.BundleManager>.Exists());
+			Object.Destroy(bank);
+			session.Do("wait 0.1");
+			Assert.False(Threw("AudioHandler"));
+		}
+	}
+
+	[Fact]
 	public void AFadeOutWhoseCurveStartsBelowTheVolumeStillStops()
 	{
 		Player.Reset();

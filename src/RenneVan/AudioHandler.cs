@@ -46,7 +46,7 @@ namespace RenneVan
 
 		private void Start()
 		{
-			if( m_RegisterBank )
+			if( m_RegisterBank && m_controller != null )
 				Singleton< AudioManager >.Instance.Register( m_controller.m_BankName, this );
 
 			if( m_AudioType == AudioType.Bundle )
@@ -57,7 +57,7 @@ namespace RenneVan
 
 		private void OnDestroy()
 		{
-			if( Singleton< AudioManager >.Exists() && m_RegisterBank )
+			if( Singleton< AudioManager >.Exists() && m_RegisterBank && m_controller != null )
 				Singleton< AudioManager >.Instance.Unregister( m_controller.m_BankName );
 		}
 
