@@ -68,7 +68,8 @@ public class LazyLoadingManager : Singleton<LazyLoadingManager>
     {
         foreach (var actionCallback in m_AssetLoadedCallback[i_AssetID])
         {
-            actionCallback(i_AssetID, m_AssetsLoaded[i_AssetID]);
+            if (actionCallback != null)
+                actionCallback(i_AssetID, m_AssetsLoaded[i_AssetID]);
         }
         m_AssetLoadedCallback[i_AssetID] = new List<System.Action<string, Texture2D>>();
     }

@@ -34,6 +34,21 @@ public class AudioTests
 	}
 
 	[Fact]
+	public void ALazyLoadWithoutCallbackStillCallsTheOthersWaitingForThatPicture()
+	{
+		using (GameSession session = new GameSession(true))
+		{
+			session.Do("wait 3");
+			List<string> loaded = new List<string>();
+			Transform parent = new GameObject("Icon").transform;
+			LazyLoadingManager.Instance.LoadAsset(parent, "E1", null);
+			LazyLoadingManager.Instance.LoadAsset(parent, "E1", (id, texture) => loaded.Add(id));
+			session.Do("wait 1");
+			Assert.Equal(new[] { "E1" }, loaded);
+		}
+	}
+
+	[Fact]
 	public void ABundleBankStartsItsLoadAndIsDestroyedWithoutAController()
 	{
 		using (GameSession session = new GameSession(true))
