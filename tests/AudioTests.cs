@@ -69,6 +69,25 @@ public class AudioTests
 	}
 
 	[Fact]
+	public void ATrackerWithAnEmptyTrackPlaysPausesAndStops()
+	{
+		Player.Reset();
+		AudioTracker tracker = NewContainer<AudioTracker>(t =>
+		{
+			t.m_BufferInt = new int[16];
+			t.m_BufferInt[0] = 1;
+			t.m_BufferFloat = new float[] { 0f, 1f };
+		});
+		tracker.Play();
+		Player.Run(1.2f);
+		Assert.False(Threw("AudioTracker"));
+		tracker.Pause();
+		tracker.Play();
+		tracker.SetAudioAtTime(0.5f);
+		tracker.Stop();
+	}
+
+	[Fact]
 	public void AFadeOutWhoseCurveStartsBelowTheVolumeStillStops()
 	{
 		Player.Reset();

@@ -151,7 +151,8 @@ namespace RenneVan
             }
             foreach (var l_track in m_ListTrack)
             {
-                l_track.m_ListPlayingAudioData[l_track.m_indexPlaying].m_AudioEvent.Stop();
+                if (l_track.m_ListPlayingAudioData.Count > 0)
+                    l_track.m_ListPlayingAudioData[l_track.m_indexPlaying].m_AudioEvent.Stop();
             }
         }
 
@@ -162,7 +163,8 @@ namespace RenneVan
                 m_Timer.Pause();
                 foreach (var l_track in m_ListTrack)
                 {
-                    l_track.m_ListPlayingAudioData[l_track.m_indexPlaying].m_AudioEvent.Stop();
+                    if (l_track.m_ListPlayingAudioData.Count > 0)
+                        l_track.m_ListPlayingAudioData[l_track.m_indexPlaying].m_AudioEvent.Stop();
                 }
                 m_Timer.UnPause();
 
@@ -186,7 +188,8 @@ namespace RenneVan
                     m_Timer.Pause();
                     foreach (var l_track in m_ListTrack)
                     {
-                        l_track.m_ListPlayingAudioData[l_track.m_indexPlaying].m_AudioEvent.Stop();
+                        if (l_track.m_ListPlayingAudioData.Count > 0)
+                            l_track.m_ListPlayingAudioData[l_track.m_indexPlaying].m_AudioEvent.Stop();
                     }
                 }
             }
@@ -215,7 +218,7 @@ namespace RenneVan
 
         public AudioEvent GetAudioEventfFromTrack(int i_Index)
         {
-            if (i_Index >= m_ListTrack.Count)
+            if (i_Index >= m_ListTrack.Count || m_ListTrack[i_Index].m_ListPlayingAudioData.Count == 0)
             {
                 return null;
             }
@@ -461,7 +464,8 @@ namespace RenneVan
                     }
                     foreach (var track in m_ListTrack)
                     {
-                        track.m_ListPlayingAudioData[track.m_indexPlaying].m_AudioEvent.Stop();
+                        if (track.m_ListPlayingAudioData.Count > 0)
+                            track.m_ListPlayingAudioData[track.m_indexPlaying].m_AudioEvent.Stop();
                     }
                     ResetAllIndexPlaying();
                 }
