@@ -69,6 +69,68 @@ public class AudioTests
 	}
 
 	[Fact]
+	public void AShuffledSoundEndsOnce()
+	{
+		Player.Reset();
+		AudioEvent sound = NewSound(false);
+		AudioRandom random = NewContainer<AudioRandom>(r =>
+		{
+			r.m_RandomType = AudioRandom.RandomType.Shuffle;
+			r.m_AudioEventList.Add(new AudioRandom.AudioEventCollection { m_AudioEvent = sound });
+		});
+		int ended = 0;
+		random.m_AudioEnded += e => ended++;
+		random.Play();
+		Player.Run(0.2f);
+		Assert.Equal(1, ended);
+	}
+
+	[Fact]
+	public void ARandomStartResumedAfterAPauseStartsNoOtherSound()
+	{
+		Player.Reset();
+		AudioEvent sound = NewSound(true);
+		int played = 0;
+		sound.m_AudioPlay += e => played++;
+		AudioRandomStart start = NewContainer<AudioRandomStart>(r =>
+		{
+			r.m_AudioEvent = sound;
+			r.m_StartTime = 1f;
+			r.m_RandomPart = 0f;
+		});
+		start.Play();
+		Player.Run(1.2f);
+		start.Pause();
+		start.Play();
+		Player.Run(1.5f);
+		Assert.Equal(1, played);
+		Assert.True(sound.IsPlaying());
+	}
+
+	[Fact]
+	public void ASequenceStoppedDuringAFadingIntroPlaysItsExtroInOrder()
+	{
+		Player.Reset();
+		AudioEvent intro = NewSound(true);
+		intro.gameObject.AddComponent<AudioFadeOut>();
+		AudioEvent first = NewSound(true);
+		AudioEvent second = NewSound(true);
+		AudioSequence sequence = NewContainer<AudioSequence>(s =>
+		{
+			s.m_SequenceIntro.Add(new AudioSequence.SequenceItem { m_AudioEvent = intro });
+			s.m_SequenceExtro.Add(new AudioSequence.SequenceItem { m_AudioEvent = first });
+			s.m_SequenceExtro.Add(new AudioSequence.SequenceItem { m_AudioEvent = second });
+		});
+		sequence.Play();
+		Player.Run(0.2f);
+		sequence.Stop();
+		Player.Run(1.5f);
+		Assert.False(intro.IsPlaying());
+		Assert.True(first.IsPlaying());
+		Assert.False(second.IsPlaying());
+	}
+
+	[Fact]
 	public void ATrackerWithAnEmptyTrackPlaysPausesAndStops()
 	{
 		Player.Reset();

@@ -71,7 +71,7 @@ namespace RenneVan
                     {
                         m_CurrentPlayedAudio = m_AudioEventList[m_RandomShuttle[m_RandomShuttleIndex++ % m_RandomShuttle.Length]];
 
-                        m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded += CallbackAudioEnded;
+                        m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded -= CallbackAudioEnded;
                         m_CurrentPlayedAudio.m_AudioEvent.Play(i_Transform);
                         m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded += CallbackAudioEnded;
                     }
@@ -130,7 +130,7 @@ namespace RenneVan
                     }
 
                     m_CurrentPlayedAudio = m_AudioEventList[i];
-                    m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded += CallbackAudioEnded;
+                    m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded -= CallbackAudioEnded;
                     m_CurrentPlayedAudio.m_AudioEvent.Play(i_Transform);
                     m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded += CallbackAudioEnded;
                     break;

@@ -43,12 +43,12 @@ namespace RenneVan
                 Paused = false;
                 if(m_AudioEvent != null)
                 {
-                    if (m_AudioEvent.IsPlaying())
+                    if (m_AudioEvent.Paused)
                     {
                         m_AudioEvent.Play();
                     }
                 }
-                enabled = true;
+                enabled = m_AudioEvent == null || !m_AudioEvent.IsPlaying();
             }
             else
             {

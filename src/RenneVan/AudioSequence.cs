@@ -86,6 +86,7 @@ namespace RenneVan
             if (m_CurrentSequenceItem != null)
             {
                 m_CurrentType = SequenceType.NONE;
+                m_CurrentSequenceItem.m_AudioEvent.m_AudioEnded -= SoundEnded;
                 m_CurrentSequenceItem.m_AudioEvent.Stop();
             }
 
