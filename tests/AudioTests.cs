@@ -131,6 +131,23 @@ public class AudioTests
 	}
 
 	[Fact]
+	public void ABlendContainerKeepsTheVolumeSetWhileItPlays()
+	{
+		Player.Reset();
+		AudioEvent sound = NewSound(true);
+		AudioBlendContainer blend = NewContainer<AudioBlendContainer>(b =>
+		{
+			AudioBlendContainer.AudioEventGroup group = new AudioBlendContainer.AudioEventGroup();
+			group.m_BlendAudioEvents.Add(new AudioBlendContainer.BlendAudioEvent { m_AudioEvent = sound, m_EndPower = 100f });
+			b.m_AudioEventGroupList.Add(group);
+		});
+		blend.Play();
+		blend.SetVolume(0.5f);
+		blend.SetPower(50f);
+		Assert.Equal(0.5f, sound.m_MySource.volume);
+	}
+
+	[Fact]
 	public void ATrackerWithAnEmptyTrackPlaysPausesAndStops()
 	{
 		Player.Reset();

@@ -40,6 +40,7 @@ namespace RenneVan
 
         private bool m_ContainAudioSource = false;
         private bool m_IsPlaying;
+        private float m_Volume = 1.0f;
         public float m_BlendPower;
 
         #region MonoBehaviour_Methods
@@ -135,6 +136,7 @@ namespace RenneVan
         override public void SetVolume(float i_Volume)
         {
             base.SetVolume(i_Volume);
+            m_Volume = i_Volume;
 
             for (int g = 0; g < m_AudioEventGroupList.Count; g++)
             {
@@ -188,7 +190,10 @@ namespace RenneVan
                     }
                 }
                 else
+                {
+                    m_Volume = 1.0f;
                     SetPower(m_BlendPower);
+                }
             }
         }
 
@@ -218,7 +223,7 @@ namespace RenneVan
                 {
                     if (IsInRange(m_BlendPower, i_AudioEvent.m_EndCurve[0].time, i_AudioEvent.m_EndCurve[1].time))
                     {
-                        i_AudioEvent.m_AudioEvent.SetVolume(i_AudioEvent.m_EndCurve.Evaluate(m_BlendPower));
+                        i_AudioEvent.m_AudioEvent.SetVolume(i_AudioEvent.m_EndCurve.Evaluate(m_BlendPower) * m_Volume);
                         return;
                     }
                 }
@@ -227,13 +232,13 @@ namespace RenneVan
                 {
                     if (IsInRange(m_BlendPower, i_AudioEvent.m_StartCurve[0].time, i_AudioEvent.m_StartCurve[1].time))
                     {
-                        i_AudioEvent.m_AudioEvent.SetVolume(i_AudioEvent.m_StartCurve.Evaluate(m_BlendPower));
+                        i_AudioEvent.m_AudioEvent.SetVolume(i_AudioEvent.m_StartCurve.Evaluate(m_BlendPower) * m_Volume);
                         return;
                     }
                 }
 
-                // out of curves, volume = 1
-                i_AudioEvent.m_AudioEvent.SetVolume(1);
+                // out of curves, the container's volume
+                i_AudioEvent.m_AudioEvent.SetVolume(m_Volume);
             }
             else
             {
