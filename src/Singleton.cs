@@ -22,7 +22,11 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 					GameObject go = prefab != null ? Instantiate(prefab) : new GameObject(typeof(T).Name);
 					go.name = typeof(T).Name;
 					// Awake stores the instance; a prefab without the component still gets one
-					m_Instance = go.GetComponent<T>() ?? go.AddComponent<T>();
+					m_Instance = go.GetComponent<T>();
+					if (m_Instance == null)
+					{
+						m_Instance = go.AddComponent<T>();
+					}
 				}
 				m_InstanceDestroyed = false;
 			}
