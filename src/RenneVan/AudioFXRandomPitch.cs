@@ -15,6 +15,12 @@ namespace RenneVan
 			enabled = false;
 		}
 
+		private void OnDestroy()
+		{
+			if( m_AudioEvent != null )
+				m_AudioEvent.m_AudioPlay -= PlayEvent;
+		}
+
 		private void PlayEvent( AudioEventBase i_Audio ) 
 		{
 			float t_RandomPitch	= Random.Range( m_RandomPichRangeMin, m_RandomPichRangeMax );

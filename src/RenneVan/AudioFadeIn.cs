@@ -62,7 +62,12 @@ namespace RenneVan
 
 		private void OnDestroy()
 		{
-
+			if( m_AudioEvent != null )
+			{
+				m_AudioEvent.m_AudioPlay				-= PlayEvent;
+				m_AudioEvent.m_AudioStop				-= StopEvent;
+				m_AudioEvent.m_AudioPause				-= PauseEvent;
+			}
 		}
 
 		private void PlayEvent( AudioEventBase i_Audio ) 

@@ -51,7 +51,13 @@ namespace RenneVan
 
 		private void OnDestroy()
 		{
-		
+			if( m_AudioEvent != null )
+			{
+				m_AudioEvent.m_AudioEffectHookStop		-= EffectHookStopEvent;
+				m_AudioEvent.m_AudioPlay				-= PlayEvent;
+				m_AudioEvent.m_AudioPause				-= PauseEvent;
+				m_AudioEvent.m_AudioStop				-= StopEvent;
+			}
 		}
 
 		private void EffectHookStopEvent( AudioEventBase i_Audio  )

@@ -150,13 +150,13 @@ namespace RenneVan
             {
                 Shuffle(m_RandomShuttle, i * m_AudioEventList.Count, m_AudioEventList.Count);
             }
-            for (int i = 0; i < m_ShuttleLoopMax; i++)
+            for (int i = 1; i < m_ShuttleLoopMax && m_AudioEventList.Count > 1; i++)
             {
-                if (m_RandomShuttle[m_AudioEventList.Count - 1] == m_RandomShuttle[m_AudioEventList.Count])
+                if (m_RandomShuttle[i * m_AudioEventList.Count - 1] == m_RandomShuttle[i * m_AudioEventList.Count])
                 {
-                    byte temp = m_RandomShuttle[m_AudioEventList.Count];
-                    m_RandomShuttle[m_AudioEventList.Count] = m_RandomShuttle[m_AudioEventList.Count + 1];
-                    m_RandomShuttle[m_AudioEventList.Count + 1] = temp;
+                    byte temp = m_RandomShuttle[i * m_AudioEventList.Count];
+                    m_RandomShuttle[i * m_AudioEventList.Count] = m_RandomShuttle[i * m_AudioEventList.Count + 1];
+                    m_RandomShuttle[i * m_AudioEventList.Count + 1] = temp;
                 }
             }
             m_RandomShuttleIndex = 0;
