@@ -51,7 +51,13 @@ namespace RenneVan
 
 		private void OnDestroy()
 		{
-		
+			if( m_AudioEvent != null )
+			{
+				m_AudioEvent.m_AudioEffectHookStop		-= EffectHookStopEvent;
+				m_AudioEvent.m_AudioPlay				-= PlayEvent;
+				m_AudioEvent.m_AudioPause				-= PauseEvent;
+				m_AudioEvent.m_AudioStop				-= StopEvent;
+			}
 		}
 
 		private void EffectHookStopEvent( AudioEventBase i_Audio  )
@@ -74,7 +80,7 @@ namespace RenneVan
 			{
 				t_Time = ( t_TimeMax - t_TimeMin ) / 2.0f + t_TimeMin; 
 				t_Volume = m_Curve.Evaluate( t_Time );
-				if( IsVolumeEqualToVolumeFactor( t_Volume ) )
+				if( IsVolumeEqualToVolumeFactor( t_Volume ) || t_Time == t_TimeMin || t_Time == t_TimeMax )
 				{
 					m_Timer = ( m_FadingTime - t_Time );
 					t_Equal = true;

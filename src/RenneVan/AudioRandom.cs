@@ -71,7 +71,7 @@ namespace RenneVan
                     {
                         m_CurrentPlayedAudio = m_AudioEventList[m_RandomShuttle[m_RandomShuttleIndex++ % m_RandomShuttle.Length]];
 
-                        m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded += CallbackAudioEnded;
+                        m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded -= CallbackAudioEnded;
                         m_CurrentPlayedAudio.m_AudioEvent.Play(i_Transform);
                         m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded += CallbackAudioEnded;
                     }
@@ -130,7 +130,7 @@ namespace RenneVan
                     }
 
                     m_CurrentPlayedAudio = m_AudioEventList[i];
-                    m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded += CallbackAudioEnded;
+                    m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded -= CallbackAudioEnded;
                     m_CurrentPlayedAudio.m_AudioEvent.Play(i_Transform);
                     m_CurrentPlayedAudio.m_AudioEvent.m_AudioEnded += CallbackAudioEnded;
                     break;
@@ -150,13 +150,13 @@ namespace RenneVan
             {
                 Shuffle(m_RandomShuttle, i * m_AudioEventList.Count, m_AudioEventList.Count);
             }
-            for (int i = 0; i < m_ShuttleLoopMax; i++)
+            for (int i = 1; i < m_ShuttleLoopMax && m_AudioEventList.Count > 1; i++)
             {
-                if (m_RandomShuttle[m_AudioEventList.Count - 1] == m_RandomShuttle[m_AudioEventList.Count])
+                if (m_RandomShuttle[i * m_AudioEventList.Count - 1] == m_RandomShuttle[i * m_AudioEventList.Count])
                 {
-                    byte temp = m_RandomShuttle[m_AudioEventList.Count];
-                    m_RandomShuttle[m_AudioEventList.Count] = m_RandomShuttle[m_AudioEventList.Count + 1];
-                    m_RandomShuttle[m_AudioEventList.Count + 1] = temp;
+                    byte temp = m_RandomShuttle[i * m_AudioEventList.Count];
+                    m_RandomShuttle[i * m_AudioEventList.Count] = m_RandomShuttle[i * m_AudioEventList.Count + 1];
+                    m_RandomShuttle[i * m_AudioEventList.Count + 1] = temp;
                 }
             }
             m_RandomShuttleIndex = 0;
