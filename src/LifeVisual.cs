@@ -69,8 +69,16 @@ public class LifeVisual : MonoBehaviour
             {
                 PoolManager.Instance.PoolObject(item.transform.parent.gameObject);
             }
-            PoolManager.Instance.PoolObject(m_SaveExtraImage.transform.parent.gameObject);
+            m_SavesImage.Clear();
+            if (m_SaveExtraImage != null)
+            {
+                PoolManager.Instance.PoolObject(m_SaveExtraImage.transform.parent.gameObject);
+            }
         }
+
+        PlayerDataManager.Instance.m_LifeFullCallback -= LifeAdded;
+        PlayerDataManager.Instance.m_LifeAddedCallback -= LifeAdded;
+        PlayerDataManager.Instance.m_LifeConsumedCallback -= LifeConsumed;
     }
 
     private void OnConnectionGain()
@@ -118,7 +126,7 @@ public class LifeVisual : MonoBehaviour
             var obj = PoolManager.Instance.GetObjectForType("LifeIcon", false);
             obj.transform.SetParent(m_Container);
             obj.transform.localScale = Vector3.one;
-            m_SavesImage.Add(obj.GetComponentInChildren<Image>());
+            m_SavesImage.Add(obj.GetComponentInChildren<Image>(true));
             obj.GetComponent<LifeIcon>().InitLife(null);
         }
 
@@ -128,7 +136,7 @@ public class LifeVisual : MonoBehaviour
         newObjExtra.transform.localScale = Vector3.one * 1.5f;
         newObjExtra.GetComponent<LayoutElement>().preferredWidth = 70.0f;
 
-        m_SaveExtraImage = newObjExtra.GetComponentInChildren<Image>();
+        m_SaveExtraImage = newObjExtra.GetComponentInChildren<Image>(true);
         yield return new WaitForEndOfFrame();
         SetupLives();
     }
@@ -192,7 +200,7 @@ public class LifeVisual : MonoBehaviour
                 }
                 else
                 {
-                    m_SavesImage[i].sprite = m_NextLifeSprite;
+                    m_SavesImage[i].sprite = m_EmptyLifeSprite;
                     LifeIcon icon = m_SavesImage[i].transform.parent.gameObject.GetComponent<LifeIcon>();
                     if (icon != null)
                     {

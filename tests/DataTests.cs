@@ -103,6 +103,28 @@ public class DataTests
 		}
 	}
 
+	// The menu's hearts (the maximum and the extra one) stay one set, each life change heard once, across connection losses
+	// and gains, also while a tutorial hides them, and when the connection goes as the menu opens
+	[Fact]
+	public void J18_TheHeartsStayOneSetAcrossConnectionLossAndGain()
+	{
+		using (GameSession session = new GameSession())
+		{
+			while (WindowManager.Instance.GetWindow(WindowID.ID.MainMenuWindow) == null)
+			{
+				session.Do("wait 0.01");
+			}
+			MainMenuWindow menu = WindowManager.Instance.GetWindow(WindowID.ID.MainMenuWindow) as MainMenuWindow;
+			session.Do("network off", "wait 1", "network on", "wait 1", "network off", "wait 1");
+			menu.RemoveButtons();
+			session.Do("network on", "wait 1", "network off", "wait 1", "network on", "wait 1");
+			menu.RestoreButtons();
+			Assert.Empty(Player.Errors);
+			Assert.Equal(LifeManager.Instance.m_MaxLife + 1, menu.GetComponentsInChildren<LifeIcon>().Length);
+			Assert.Single(PlayerDataManager.Instance.m_LifeAddedCallback.GetInvocationList(), d => d.Target is LifeVisual);
+		}
+	}
+
 	[Theory]
 	[InlineData(-10, -5, 5, EventManager.Event.EventState.None, EventManager.Event.EventState.Completed)]
 	[InlineData(-10, 5, 20, EventManager.Event.EventState.Preview, EventManager.Event.EventState.Preview)]

@@ -143,10 +143,10 @@ namespace UnityEngine
             return null;
         }
 
-        public T GetComponentInChildren<T>()
+        public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             List<T> found = new List<T>();
-            Loop.Collect(this, found, true);
+            Loop.Collect(this, found, true, includeInactive);
             return found.Count > 0 ? found[0] : default(T);
         }
 
@@ -175,7 +175,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
 
         // Hooks for the engine's own components (scripts get their messages by name instead).

@@ -250,15 +250,15 @@ namespace EngineRuntime
             t.m_Parent = null;
         }
 
-        // Components of type T on active objects, depth first, the object itself first.
-        internal static bool Collect<T>(GameObject go, List<T> into, bool firstOnly)
+        // Components of type T on active objects (or all, includeInactive), depth first, the object itself first.
+        internal static bool Collect<T>(GameObject go, List<T> into, bool firstOnly, bool includeInactive = false)
         {
-            if (go.m_Destroyed || !go.activeInHierarchy) return false;
+            if (go.m_Destroyed || (!includeInactive && !go.activeInHierarchy)) return false;
             if (typeof(T) == typeof(GameObject)) { into.Add((T)(object)go); if (firstOnly) return true; }
             foreach (Component c in go.m_Components)
                 if (!c.m_Destroyed && c is T t) { into.Add(t); if (firstOnly) return true; }
             foreach (Transform child in go.m_Transform.m_Children)
-                if (Collect(child.m_GameObject, into, firstOnly)) return true;
+                if (Collect(child.m_GameObject, into, firstOnly, includeInactive)) return true;
             return false;
         }
 
