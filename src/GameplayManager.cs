@@ -182,7 +182,10 @@ public class GameplayManager : Singleton<GameplayManager>
         int streak = 0;
         for (int cptUser = 0; cptUser < i_GameInfos.m_UsersInfos.Count; ++cptUser)
         {
-            streak += int.Parse(i_GameInfos.m_UsersInfos[cptUser].m_Infos["streak"]);
+            if (i_GameInfos.m_UsersInfos[cptUser].m_Infos.ContainsKey("streak"))
+            {
+                streak += int.Parse(i_GameInfos.m_UsersInfos[cptUser].m_Infos["streak"]);
+            }
         }
         if (!i_Resuming)
         {

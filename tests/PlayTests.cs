@@ -331,6 +331,18 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void J15_ARelayStartsThoughATeammateHasNoStreakYet()
+	{
+		using (GameSession session = Menu())
+		{
+			session.Do("click BtnSocial", "wait 0.5", "click BtnConnect", "wait 3");
+			GameDataManager.Instance.m_GamesInfos.Find(g => g.m_GameID == 101).m_UsersInfos[1].m_Infos.Remove("streak");
+			string screen = session.Do("click BtnGame 2", "wait 0.5", "click BtnPlay", "wait 2");
+			Assert.Contains("[ShowQuestionWindow]\n  Streak\n  4", screen);
+		}
+	}
+
+	[Fact]
 	public void J20_AnInterstitialShowsWhenTheStreakEndsAfterTheCluesOfItsFrequency()
 	{
 		using (GameSession session = Menu())
