@@ -595,7 +595,7 @@ public class GameDataManager : Singleton<GameDataManager>
 		{
 			tempQuestion = Singleton<ClueManager>.Instance.GetAClueForAnEvent(Singleton<EventManager>.Instance.m_CurrentEvent.m_ID, difficulty);
 			
-			if(--difficulty == -1)
+			if(--difficulty < 0)
 			{
 				break;
 			}
@@ -655,8 +655,11 @@ public class GameDataManager : Singleton<GameDataManager>
 
         if(!found)
         {
-            FillQuestions(m_AvailableQuestions);
-            GetNewQuestion(false, false);
+            if (m_QuestionsAvailable.Count == 0)
+            {
+                FillQuestions(m_AvailableQuestions);
+            }
+            GetRandomQuestion(i_QuestionIndex);
             return;
         }
 	}
@@ -707,6 +710,13 @@ public class GameDataManager : Singleton<GameDataManager>
                 tempQuestionsCopy = new List<Question>();
                 Singleton<DifficultyManager>.Instance.CheckForInvalidDifficulty();
                 int difficulty = Singleton<DifficultyManager>.Instance.GetDifficulty(i_Difficulty);
+                if (difficulty == i_Difficulty || !m_QuestionsAvailable.ContainsKey(difficulty) || m_QuestionsAvailable[difficulty].Count == 0)
+                {
+                    // No other difficulty to take from: the clues already coming may come again
+                    m_IgnoreList.Clear();
+                    difficulty = i_Difficulty;
+                }
+                i_Difficulty = difficulty;
                 for (int i = 0; i < m_QuestionsAvailable[difficulty].Count; ++i)
 				{
                     tempQuestionsCopy.Add(new Question(m_QuestionsAvailable[difficulty][i]));
