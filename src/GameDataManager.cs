@@ -556,7 +556,7 @@ public class GameDataManager : Singleton<GameDataManager>
 
             if(m_CurrentGameInfos.m_GameType == GAME_TYPE.CHALLENGE)
             {
-                if(i_IsSkipOrLife || currentStreak + i >= m_ChallengeQuestions.Count)
+                if(i_IsSkipOrLife || currentStreak >= m_ChallengeQuestions.Count)
                 {
                     m_ComingQuestions.Add(GetClueForDifficulty(currentDifficulty));
                 }

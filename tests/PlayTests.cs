@@ -342,6 +342,20 @@ public class PlayTests
 		}
 	}
 
+	// The coming clues of an incoming challenge whose list holds whole clues are the challenger's, in his order
+	[Fact]
+	public void J16_AChallengeComesWithTheChallengersClues()
+	{
+		using (GameSession session = Menu())
+		{
+			session.Do("click BtnSocial", "wait 0.5", "click BtnConnect", "wait 3");
+			GameDataManager.GameInfos challenge = GameDataManager.Instance.m_GamesInfos.Find(g => g.m_GameID == 102);
+			challenge.m_QuestionAsked = new[] { 1, 11, 21, 30, 3, 13 }.Select(id => ClueManager.Instance.getClueForEvent("E2", id)).ToList();
+			session.Do("click BtnGame", "wait 0.5", "click BtnPlay", "wait 3");
+			Assert.Equal(new[] { 1, 11, 21, 30, 3 }, GameDataManager.Instance.m_ComingQuestions.Select(q => q.m_ID));
+		}
+	}
+
 	[Fact]
 	public void J20_AnInterstitialShowsWhenTheStreakEndsAfterTheCluesOfItsFrequency()
 	{
