@@ -1192,13 +1192,13 @@ public class GameDataManager : Singleton<GameDataManager>
             JSONObject gameTimer = gameDataJson.GetField(TokenGameTimer);
             if(gameTimer != null)
             {
-                tGameInfo.m_GameTimer = float.Parse(gameTimer.Print(false));
+                tGameInfo.m_GameTimer = float.Parse(gameTimer.Print(false), System.Globalization.CultureInfo.InvariantCulture);
             }
 
             JSONObject timeRemaining = gameDataJson.GetField(TokenTimeRemaining);
             if(timeRemaining != null)
             {
-                tGameInfo.m_TimeRemaining = float.Parse(timeRemaining.Print(false));
+                tGameInfo.m_TimeRemaining = float.Parse(timeRemaining.Print(false), System.Globalization.CultureInfo.InvariantCulture);
             }
 
             JSONObject gameTypeJson = gameDataJson.GetField(TokenGameType);
@@ -1319,13 +1319,13 @@ public class GameDataManager : Singleton<GameDataManager>
                 timeRemaining = eventInfosJson.GetField(TokenTimeRemaining);
                 if(timeRemaining != null)
                 {
-                    tGameInfo.m_TimeRemaining = float.Parse(timeRemaining.Print(false));
+                    tGameInfo.m_TimeRemaining = float.Parse(timeRemaining.Print(false), System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 gameTimer = eventInfosJson.GetField(TokenGameTimer);
                 if(gameTimer != null)
                 {
-                    tGameInfo.m_GameTimer = float.Parse(gameTimer.Print(false));
+                    tGameInfo.m_GameTimer = float.Parse(gameTimer.Print(false), System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 JSONObject totalAnswerAmount = eventInfosJson.GetField(TokenTotalAnswerAmount);

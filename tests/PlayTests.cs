@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -330,15 +331,20 @@ public class PlayTests
 		}
 	}
 
+	// On a device whose decimal separator is a comma, too
 	[Fact]
-	public void J15_ARelayStartsThoughATeammateHasNoStreakYet()
+	public void J15_ARelayStartsWithItsStreakAndTimerThoughATeammateHasNoStreakYet()
 	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		using (GameSession session = Menu())
 		{
 			session.Do("click BtnSocial", "wait 0.5", "click BtnConnect", "wait 3");
 			GameDataManager.Instance.m_GamesInfos.Find(g => g.m_GameID == 101).m_UsersInfos[1].m_Infos.Remove("streak");
 			string screen = session.Do("click BtnGame 2", "wait 0.5", "click BtnPlay", "wait 2");
+			CultureInfo.CurrentCulture = culture;
 			Assert.Contains("[ShowQuestionWindow]\n  Streak\n  4", screen);
+			Assert.Equal(41.5f, GameDataManager.Instance.m_CurrentGameInfos.m_GameTimer);
 		}
 	}
 
