@@ -742,7 +742,6 @@ public class HudWindow : Window
         {
             Advertising.RequestInterstitial(AdLocation.QUIT, () =>
             {
-                LeaveGame(onAdClosed);
                 Singleton<WindowManager>.Instance.RemoveWindow(WindowID.ID.InputLockWindow);
             });
             Advertising.ShowInterstitial();

@@ -301,6 +301,22 @@ public class PlayTests
 		}
 	}
 
+	// An ad-free player leaves once when the quit's ad is due: the game is saved, the menu waits for the saved popup
+	[Fact]
+	public void J12_LeavingAnAdFreeGameWhenTheAdIsDueLeavesOnce()
+	{
+		using (GameSession session = Menu())
+		{
+			Play(session);
+			Checkpoint(session);
+			Me.m_SkipAds = true;
+			Me.m_CluesSinceLastAd = GameConstants.ints["ADS_DISPLAY_FREQUENCY"];
+			string screen = session.Do("click BtnResume", "wait 3", "click BtnPause", "wait 1", "click BtnHome", "wait 1", "click BtnConfirm", "wait 1");
+			Assert.Contains("[GameSavedPopup]", screen);
+			Assert.DoesNotContain("[MainMenuWindow]", screen);
+		}
+	}
+
 	[Fact]
 	public void J13_TheMenuOffersTheSavedGameAfterARestartAndResumingRestoresTheStreak()
 	{
