@@ -203,7 +203,8 @@ public class RelayPanel : MonoBehaviour
 
                         OnSendBtn(m_ChallengePanel[i].m_FriendInfos);
                        
-                        Action moveToTheLeftCallback = () => RemovePanel(i);
+                        ChallengePanel movingPanel = m_ChallengePanel[i];
+                        Action moveToTheLeftCallback = () => RemovePanel(m_ChallengePanel.IndexOf(movingPanel));
                       
                         Vector3 targetPos;
                   

@@ -378,6 +378,22 @@ public class PlayTests
 		}
 	}
 
+	// Two friends challenged before the first one's panel has moved out: both leave the list, the others stay
+	[Fact]
+	public void J16_ChallengingTwoFriendsAtOnceTakesBothOffTheList()
+	{
+		using (GameSession session = Menu())
+		{
+			session.Do("click BtnSocial", "wait 0.5", "click BtnConnect", "wait 3", "click BtnBack", "wait 1");
+			Play(session);
+			string friends = session.Do("click " + GameSession.AnswerButton(false), "wait 3", "click BtnEnd", "wait 2", "click BtnChallenge", "wait 1");
+			Assert.Contains("Challenge a Friend\n  Luis Ortega\n  22\n  Challenge\n  Maya Chen", friends);
+			string screen = session.Do("click BtnChallengeFriend 1", "click BtnChallengeFriend 2", "wait 1");
+			Assert.Contains("Challenge a Friend\n  Priya Nair\n  16\n  Challenge\n  Tom Becker\n  0\n  Challenge\n  Friends", screen);
+			Assert.Empty(Player.Errors);
+		}
+	}
+
 	[Fact]
 	public void J20_AnInterstitialShowsWhenTheStreakEndsAfterTheCluesOfItsFrequency()
 	{
