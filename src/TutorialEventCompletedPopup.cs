@@ -127,6 +127,7 @@ public class TutorialEventCompletedPopup : DaltaZo.Window
 		{
 			eventTimerWindow.Reset();
 		}
+		m_ClosingScreen = true;
 		Close(false);
 	}
 
@@ -138,7 +139,6 @@ public class TutorialEventCompletedPopup : DaltaZo.Window
 	#region OnClick Handlers
 	private void OnReviveClicked()
 	{
-		m_ClosingScreen = true;
 		if (Singleton<LifeManager>.Instance.m_MaxLife > 0)
 		{
 			if (Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_LifeAmount >= Singleton<EventManager>.Instance.m_CurrentEvent.m_EventRules.m_CostToSave)

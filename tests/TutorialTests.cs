@@ -89,6 +89,23 @@ public class TutorialTests
 		}
 	}
 
+	// The end-of-event page's popup (as TutorialManager opens it): a revive without enough lives opens the store and leaves it open; its End still closes it
+	[Fact]
+	public void EventCompletedPopupStillEndsAfterAReviveWithoutLives()
+	{
+		using (GameSession session = new GameSession())
+		{
+			UnityEngine.PlayerPrefs.SetInt("SeenTut_" + TutorialType.GAMETYPES, 1);
+			session.Do("wait 5", "click BtnPlay", "wait 1", "click BtnPlay", "wait 3");
+			PlayerDataManager.Instance.m_MyPlayerInfos.m_LifeAmount = 0;
+			PlayerDataManager.Instance.m_MyPlayerInfos.m_LifeTime = GameplayManager.Instance.GetCurrentTime().AddSeconds(LifeManager.Instance.m_LifeTimerSec);
+			WindowManager.Instance.AddWindow(WindowID.ID.TutorialEventCompletedPopup);
+			(WindowManager.Instance.GetWindow(WindowID.ID.TutorialEventCompletedPopup) as TutorialEventCompletedPopup).Setup(false, WindowManager.Instance.GetWindow(WindowID.ID.ShowQuestionWindow) as ShowQuestionWindow);
+			Assert.Contains("[TutorialEventCompletedPopup]", session.Do("wait 1", "click BtnRevive", "wait 1"));
+			Assert.DoesNotContain("[TutorialEventCompletedPopup]", session.Do("click BtnEndEvent", "wait 1"));
+		}
+	}
+
 	[Theory]
 	[InlineData("Wrongs", 2, TutorialManager.TutorialTrigger.Wrongs, 2, 0, 0, true)]
 	[InlineData("Wrongs", 2, TutorialManager.TutorialTrigger.Wrongs, 1, 0, 0, false)]
