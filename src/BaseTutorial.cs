@@ -165,6 +165,8 @@ public class SingleTutorial : BaseTutorial
         {
             if (
                 !Singleton<TutorialManager>.Instance.m_SingleTutorialInfo.m_Ignore &&
+                !Singleton<TutorialManager>.Instance.m_SingleTutorialInfo.IsDone &&
+                Singleton<TutorialManager>.Instance.m_SingleTutorialInfo.ValidateFacebookCondition() &&
                 Singleton<TutorialManager>.Instance.m_SingleTutorialInfo.m_TutorialPrefabInfos.Count > 0 &&
                 Singleton<TutorialManager>.Instance.m_SingleTutorialInfo.m_TutorialPrefabInfos[0].GetTutorialType() == TutorialManager.TutorialType.Delayed &&
                 Singleton<TutorialManager>.Instance.m_SingleTutorialInfo.m_TutorialPrefabInfos[0].TestTrigger(trigger)
