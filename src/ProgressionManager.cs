@@ -36,7 +36,7 @@ public class ProgressionManager : Singleton<ProgressionManager>
 	{
 		++m_GameWonsSinceLevelUp;
 
-		if(m_GameWonsSinceLevelUp >= m_AllRanking[m_CurrentRanking].m_WinToNextRank)
+		if(m_GameWonsSinceLevelUp >= m_AllRanking[m_CurrentRanking].m_WinToNextRank && m_CurrentRanking < m_AllRanking.Count - 1)
 		{
 			++m_CurrentRanking;
 			m_GameWonsSinceLevelUp = 0;
