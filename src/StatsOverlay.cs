@@ -115,7 +115,7 @@ public class StatsOverlay : MonoBehaviour
 					} else {
 						m_StatTwo.text = PlayerDataManager.Instance.m_FriendsInfos [iRankIndex].m_BestSoloGame.ToString ();
 						m_StatTwoTitle.text = LocalizationManager.Instance.GetString(LocID.id_Stats_FriendToBeat);
-						m_StatTwoText.text = GetChallengerName (GameDataManager.Instance.m_CurrentGameInfos.m_FromPlayerID);
+						m_StatTwoText.text = PlayerDataManager.Instance.m_FriendsInfos [iRankIndex].m_FirstName + " " + PlayerDataManager.Instance.m_FriendsInfos [iRankIndex].m_LastName;
 					}
 				}
 
