@@ -599,7 +599,7 @@ public class EventManager : Singleton<EventManager>
 		}
 
 		int hundredths = timeSpan.Milliseconds / 10;
-		if (timeSpan.TotalSeconds <= 60)
+		if (timeSpan.TotalSeconds < 60)
 		{
 			return string.Format("{0:00}.{1:00}", timeSpan.Seconds, hundredths);
 		}

@@ -534,7 +534,7 @@ public class EventResultPopup : DaltaZo.Window
                     if (_popup != null)
                     {
                         _popup.SetComingFrom(EventManager.ComingFrom.EventResultPopup);
-                        _popup.Setup(m_CurrentEvent.m_EventRules.m_CostToEnter, () =>
+                        _popup.Setup(m_CurrentEvent.m_EventRules.m_CostToRetry, () =>
                         {
                             m_ClosingScreen = false;
                             OnClickReplay();

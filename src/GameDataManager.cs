@@ -1556,6 +1556,7 @@ public class GameDataManager : Singleton<GameDataManager>
 				{
 					StreamReader reader = tempFileStream.OpenText();
 					string temString = reader.ReadToEnd();
+					reader.Close();
 					JSONObject tempData = JSONObject.Create(temString, -2, false, false);
 					CreateGameInfos(tempData, true);
 				}

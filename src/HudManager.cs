@@ -215,7 +215,7 @@ public class HudManager : Singleton<HudManager>
     /// </summary>
     public void GetMyPlayerSuccess(bool success = true)
     {
-        HudWindow.GetMyPlayerSuccess(true);
+        HudWindow.GetMyPlayerSuccess(success);
     }
 
     public void SetupEventSpecificality()

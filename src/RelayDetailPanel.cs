@@ -114,6 +114,7 @@ public class RelayDetailPanel : MonoBehaviour
         {
             m_PlayerIcon.texture = www.texture;  
         }
+        www.Dispose();
        
     }
 
