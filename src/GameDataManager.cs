@@ -556,7 +556,7 @@ public class GameDataManager : Singleton<GameDataManager>
 
             if(m_CurrentGameInfos.m_GameType == GAME_TYPE.CHALLENGE)
             {
-                if(i_IsSkipOrLife || currentStreak + i >= m_ChallengeQuestions.Count)
+                if(i_IsSkipOrLife || currentStreak >= m_ChallengeQuestions.Count)
                 {
                     m_ComingQuestions.Add(GetClueForDifficulty(currentDifficulty));
                 }
@@ -595,7 +595,7 @@ public class GameDataManager : Singleton<GameDataManager>
 		{
 			tempQuestion = Singleton<ClueManager>.Instance.GetAClueForAnEvent(Singleton<EventManager>.Instance.m_CurrentEvent.m_ID, difficulty);
 			
-			if(--difficulty == -1)
+			if(--difficulty < 0)
 			{
 				break;
 			}
@@ -655,8 +655,11 @@ public class GameDataManager : Singleton<GameDataManager>
 
         if(!found)
         {
-            FillQuestions(m_AvailableQuestions);
-            GetNewQuestion(false, false);
+            if (m_QuestionsAvailable.Count == 0)
+            {
+                FillQuestions(m_AvailableQuestions);
+            }
+            GetRandomQuestion(i_QuestionIndex);
             return;
         }
 	}
@@ -707,6 +710,13 @@ public class GameDataManager : Singleton<GameDataManager>
                 tempQuestionsCopy = new List<Question>();
                 Singleton<DifficultyManager>.Instance.CheckForInvalidDifficulty();
                 int difficulty = Singleton<DifficultyManager>.Instance.GetDifficulty(i_Difficulty);
+                if (difficulty == i_Difficulty || !m_QuestionsAvailable.ContainsKey(difficulty) || m_QuestionsAvailable[difficulty].Count == 0)
+                {
+                    // No other difficulty to take from: the clues already coming may come again
+                    m_IgnoreList.Clear();
+                    difficulty = i_Difficulty;
+                }
+                i_Difficulty = difficulty;
                 for (int i = 0; i < m_QuestionsAvailable[difficulty].Count; ++i)
 				{
                     tempQuestionsCopy.Add(new Question(m_QuestionsAvailable[difficulty][i]));
@@ -1182,13 +1192,13 @@ public class GameDataManager : Singleton<GameDataManager>
             JSONObject gameTimer = gameDataJson.GetField(TokenGameTimer);
             if(gameTimer != null)
             {
-                tGameInfo.m_GameTimer = float.Parse(gameTimer.Print(false));
+                tGameInfo.m_GameTimer = float.Parse(gameTimer.Print(false), System.Globalization.CultureInfo.InvariantCulture);
             }
 
             JSONObject timeRemaining = gameDataJson.GetField(TokenTimeRemaining);
             if(timeRemaining != null)
             {
-                tGameInfo.m_TimeRemaining = float.Parse(timeRemaining.Print(false));
+                tGameInfo.m_TimeRemaining = float.Parse(timeRemaining.Print(false), System.Globalization.CultureInfo.InvariantCulture);
             }
 
             JSONObject gameTypeJson = gameDataJson.GetField(TokenGameType);
@@ -1309,13 +1319,13 @@ public class GameDataManager : Singleton<GameDataManager>
                 timeRemaining = eventInfosJson.GetField(TokenTimeRemaining);
                 if(timeRemaining != null)
                 {
-                    tGameInfo.m_TimeRemaining = float.Parse(timeRemaining.Print(false));
+                    tGameInfo.m_TimeRemaining = float.Parse(timeRemaining.Print(false), System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 gameTimer = eventInfosJson.GetField(TokenGameTimer);
                 if(gameTimer != null)
                 {
-                    tGameInfo.m_GameTimer = float.Parse(gameTimer.Print(false));
+                    tGameInfo.m_GameTimer = float.Parse(gameTimer.Print(false), System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 JSONObject totalAnswerAmount = eventInfosJson.GetField(TokenTotalAnswerAmount);
@@ -1546,6 +1556,7 @@ public class GameDataManager : Singleton<GameDataManager>
 				{
 					StreamReader reader = tempFileStream.OpenText();
 					string temString = reader.ReadToEnd();
+					reader.Close();
 					JSONObject tempData = JSONObject.Create(temString, -2, false, false);
 					CreateGameInfos(tempData, true);
 				}

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -300,6 +301,22 @@ public class PlayTests
 		}
 	}
 
+	// An ad-free player leaves once when the quit's ad is due: the game is saved, the menu waits for the saved popup
+	[Fact]
+	public void J12_LeavingAnAdFreeGameWhenTheAdIsDueLeavesOnce()
+	{
+		using (GameSession session = Menu())
+		{
+			Play(session);
+			Checkpoint(session);
+			Me.m_SkipAds = true;
+			Me.m_CluesSinceLastAd = GameConstants.ints["ADS_DISPLAY_FREQUENCY"];
+			string screen = session.Do("click BtnResume", "wait 3", "click BtnPause", "wait 1", "click BtnHome", "wait 1", "click BtnConfirm", "wait 1");
+			Assert.Contains("[GameSavedPopup]", screen);
+			Assert.DoesNotContain("[MainMenuWindow]", screen);
+		}
+	}
+
 	[Fact]
 	public void J13_TheMenuOffersTheSavedGameAfterARestartAndResumingRestoresTheStreak()
 	{
@@ -327,6 +344,53 @@ public class PlayTests
 			Assert.False(File.Exists(Path.Combine(folder, "SavedGame", "SavedGame.txt")));
 			Right(session);
 			Assert.Equal(6, Gameplay.m_Streak);
+		}
+	}
+
+	// On a device whose decimal separator is a comma, too
+	[Fact]
+	public void J15_ARelayStartsWithItsStreakAndTimerThoughATeammateHasNoStreakYet()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		using (GameSession session = Menu())
+		{
+			session.Do("click BtnSocial", "wait 0.5", "click BtnConnect", "wait 3");
+			GameDataManager.Instance.m_GamesInfos.Find(g => g.m_GameID == 101).m_UsersInfos[1].m_Infos.Remove("streak");
+			string screen = session.Do("click BtnGame 2", "wait 0.5", "click BtnPlay", "wait 2");
+			CultureInfo.CurrentCulture = culture;
+			Assert.Contains("[ShowQuestionWindow]\n  Streak\n  4", screen);
+			Assert.Equal(41.5f, GameDataManager.Instance.m_CurrentGameInfos.m_GameTimer);
+		}
+	}
+
+	// The coming clues of an incoming challenge whose list holds whole clues are the challenger's, in his order
+	[Fact]
+	public void J16_AChallengeComesWithTheChallengersClues()
+	{
+		using (GameSession session = Menu())
+		{
+			session.Do("click BtnSocial", "wait 0.5", "click BtnConnect", "wait 3");
+			GameDataManager.GameInfos challenge = GameDataManager.Instance.m_GamesInfos.Find(g => g.m_GameID == 102);
+			challenge.m_QuestionAsked = new[] { 1, 11, 21, 30, 3, 13 }.Select(id => ClueManager.Instance.getClueForEvent("E2", id)).ToList();
+			session.Do("click BtnGame", "wait 0.5", "click BtnPlay", "wait 3");
+			Assert.Equal(new[] { 1, 11, 21, 30, 3 }, GameDataManager.Instance.m_ComingQuestions.Select(q => q.m_ID));
+		}
+	}
+
+	// Two friends challenged before the first one's panel has moved out: both leave the list, the others stay
+	[Fact]
+	public void J16_ChallengingTwoFriendsAtOnceTakesBothOffTheList()
+	{
+		using (GameSession session = Menu())
+		{
+			session.Do("click BtnSocial", "wait 0.5", "click BtnConnect", "wait 3", "click BtnBack", "wait 1");
+			Play(session);
+			string friends = session.Do("click " + GameSession.AnswerButton(false), "wait 3", "click BtnEnd", "wait 2", "click BtnChallenge", "wait 1");
+			Assert.Contains("Challenge a Friend\n  Luis Ortega\n  22\n  Challenge\n  Maya Chen", friends);
+			string screen = session.Do("click BtnChallengeFriend 1", "click BtnChallengeFriend 2", "wait 1");
+			Assert.Contains("Challenge a Friend\n  Priya Nair\n  16\n  Challenge\n  Tom Becker\n  0\n  Challenge\n  Friends", screen);
+			Assert.Empty(Player.Errors);
 		}
 	}
 
