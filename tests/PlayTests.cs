@@ -353,14 +353,20 @@ public class PlayTests
 	{
 		CultureInfo culture = CultureInfo.CurrentCulture;
 		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-		using (GameSession session = Menu())
+		try
 		{
-			session.Do("click BtnSocial", "wait 0.5", "click BtnConnect", "wait 3");
-			GameDataManager.Instance.m_GamesInfos.Find(g => g.m_GameID == 101).m_UsersInfos[1].m_Infos.Remove("streak");
-			string screen = session.Do("click BtnGame 2", "wait 0.5", "click BtnPlay", "wait 2");
+			using (GameSession session = Menu())
+			{
+				session.Do("click BtnSocial", "wait 0.5", "click BtnConnect", "wait 3");
+				GameDataManager.Instance.m_GamesInfos.Find(g => g.m_GameID == 101).m_UsersInfos[1].m_Infos.Remove("streak");
+				string screen = session.Do("click BtnGame 2", "wait 0.5", "click BtnPlay", "wait 2");
+				Assert.Contains("[ShowQuestionWindow]\n  Streak\n  4", screen);
+				Assert.Equal(41.5f, GameDataManager.Instance.m_CurrentGameInfos.m_GameTimer);
+			}
+		}
+		finally
+		{
 			CultureInfo.CurrentCulture = culture;
-			Assert.Contains("[ShowQuestionWindow]\n  Streak\n  4", screen);
-			Assert.Equal(41.5f, GameDataManager.Instance.m_CurrentGameInfos.m_GameTimer);
 		}
 	}
 
