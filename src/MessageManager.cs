@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Named messages over the MessageCallback delegates (001_02_MessageCenter.cs): listeners of one name share one signature.
+/// Named messages over the MessageCallback delegates (MessageCallback.cs): listeners of one name share one signature.
 /// </summary>
 public static class MessageManager
 {
