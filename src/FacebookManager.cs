@@ -388,7 +388,7 @@ public class FacebookManager : Singleton<FacebookManager>
 
 		private void LoginCallback(ILoginResult i_Result)
 		{
-			bool flag = false;
+			bool loggedIn = false;
 			if (this.m_EndCallback != null)
 			{
 				if (i_Result == null)
@@ -409,7 +409,7 @@ public class FacebookManager : Singleton<FacebookManager>
 				}
 				else
 				{
-					flag = true;
+					loggedIn = true;
 					Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_FacebookLogCount++;
 					if (Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_FacebookLogCount <= 1)
 					{
@@ -420,7 +420,7 @@ public class FacebookManager : Singleton<FacebookManager>
 				}
 			}
 			base.Finish();
-			if (!flag)
+			if (!loggedIn)
 			{
 				Singleton<FacebookManager>.Instance.ClearAllOperations();
 			}
@@ -597,16 +597,16 @@ public class FacebookManager : Singleton<FacebookManager>
 						PlayerDataManager.PlayerInfos playerInfos = new PlayerDataManager.PlayerInfos();
 						Dictionary<string, object> info = (Dictionary<string, object>)list[i];
 						playerInfos.SetFBInfos(info);
-						bool flag = false;
+						bool alreadyListed = false;
 						for (int j = 0; j < Singleton<PlayerDataManager>.Instance.m_FriendsInfos.Count; j++)
 						{
 							if (Singleton<PlayerDataManager>.Instance.m_FriendsInfos[j].m_FacebookID == playerInfos.m_FacebookID)
 							{
-								flag = true;
+								alreadyListed = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!alreadyListed)
 						{
 							Singleton<PlayerDataManager>.Instance.m_FriendsInfos.Add(playerInfos);
 						}

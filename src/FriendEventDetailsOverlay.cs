@@ -163,17 +163,17 @@ public class FriendEventDetailsOverlay : MonoBehaviour
     void CreateNode(int index, GameDataManager.GameInfos.UsersInfos userInfo)
     {
         GameObject relayDetailPanel = Instantiate(Resources.Load<GameObject>("Panel/Panel_RelayDetail"));
-        RectTransform t = relayDetailPanel.GetComponent<RectTransform>();
-        RelayDetailPanel rdp = relayDetailPanel.GetComponent<RelayDetailPanel>();
+        RectTransform panelRect = relayDetailPanel.GetComponent<RectTransform>();
+        RelayDetailPanel panel = relayDetailPanel.GetComponent<RelayDetailPanel>();
 
-        t.SetParent(m_Grid.transform);
-        t.localScale = Vector3.one;
-        t.localRotation = Quaternion.identity;
-        t.localPosition = Vector3.zero;
+        panelRect.SetParent(m_Grid.transform);
+        panelRect.localScale = Vector3.one;
+        panelRect.localRotation = Quaternion.identity;
+        panelRect.localPosition = Vector3.zero;
 
-        rdp.Setup(index, userInfo, m_GameInfo, m_ScrollRectHelper);
+        panel.Setup(index, userInfo, m_GameInfo, m_ScrollRectHelper);
 
-        m_RelayDetailPanel.Add(rdp);
+        m_RelayDetailPanel.Add(panel);
     }
 
     IEnumerator UpdateScrollRectHelper()

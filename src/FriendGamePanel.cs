@@ -408,8 +408,8 @@ public class FriendGamePanel : MonoBehaviour
 
     string CheckChallengeResult()
     {
-        EventManager.Event tempEvent = Singleton<EventManager>.Instance.GetEventFromID(m_GameInfos.m_Event.m_ID);
-        if (tempEvent.GetScoringField() == EventManager.ScoreOrTieBreaker.streak)
+        EventManager.Event gameEvent = Singleton<EventManager>.Instance.GetEventFromID(m_GameInfos.m_Event.m_ID);
+        if (gameEvent.GetScoringField() == EventManager.ScoreOrTieBreaker.streak)
         {
             if (m_UserStreak > m_ChallengerStreak)
                 return Singleton<LocalizationManager>.Instance.GetString(LocID.id_Friends_Won);
@@ -418,7 +418,7 @@ public class FriendGamePanel : MonoBehaviour
             else
                 return Singleton<LocalizationManager>.Instance.GetString(LocID.id_Friends_Tie);
         }
-        else if (tempEvent.GetScoringField() == EventManager.ScoreOrTieBreaker.dollar)
+        else if (gameEvent.GetScoringField() == EventManager.ScoreOrTieBreaker.dollar)
         {
             if (m_UserDollar > m_ChallengerDollar)
                 return Singleton<LocalizationManager>.Instance.GetString(LocID.id_Friends_Won);

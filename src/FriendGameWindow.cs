@@ -93,10 +93,10 @@ public class FriendGameWindow : DaltaZo.Window
 	{
 		for (int i = 0; i < m_GameInfos.Count; i++)
 		{
-			EventManager.Event		temp					= Singleton<EventManager>.Instance.GetEventFromID(m_GameInfos[i].m_Event.m_ID);
-			int						eventTimeRemaining		= (int)Singleton<EventManager>.Instance.GetTimeBeforeEndOfEventInSeconds(temp);
-			int						remainingTime			= (eventTimeRemaining > m_GameInfos[i].m_SecondsRemaining || temp.GetEventType() == EventManager.Event.EventType.persistent
-					|| temp.GetEventType() == EventManager.Event.EventType.permanent) ? m_GameInfos[i].m_SecondsRemaining : eventTimeRemaining;
+			EventManager.Event		gameEvent				= Singleton<EventManager>.Instance.GetEventFromID(m_GameInfos[i].m_Event.m_ID);
+			int						eventTimeRemaining		= (int)Singleton<EventManager>.Instance.GetTimeBeforeEndOfEventInSeconds(gameEvent);
+			int						remainingTime			= (eventTimeRemaining > m_GameInfos[i].m_SecondsRemaining || gameEvent.GetEventType() == EventManager.Event.EventType.persistent
+					|| gameEvent.GetEventType() == EventManager.Event.EventType.permanent) ? m_GameInfos[i].m_SecondsRemaining : eventTimeRemaining;
 
 			if (m_GameInfos[i].m_IsGameOver == System.Convert.ToByte(true))
 			{

@@ -48,11 +48,11 @@ public class GetMyPlayerInfosCommand : BaseCommand
 	
 	public override void HandleResult(WWW www)
 	{
-		JSONObject obj = JSONObject.Create(www.text);
+		JSONObject response = JSONObject.Create(www.text);
 		// If there is a no error
-		if(!HasError(ref obj) && string.IsNullOrEmpty(www.error))
+		if(!HasError(ref response) && string.IsNullOrEmpty(www.error))
 		{
-			PlayerDataManager.Instance.m_MyPlayerInfos.SetSavedInfos(obj);
+			PlayerDataManager.Instance.m_MyPlayerInfos.SetSavedInfos(response);
 		}
 		else if(string.IsNullOrEmpty(www.error) == false)
 		{

@@ -106,29 +106,29 @@ public class LeaderboardWindow : Window
 
         for (int indexPlayer = 0; indexPlayer < leaderboardSize; indexPlayer++)
         {
-            GameObject obj = Singleton<PoolManager>.Instance.GetObjectForType(m_LeaderboardPrefab.name, false);
-            RectTransform padding = obj.GetComponent<RectTransform>();
-            LeaderboardPanel lb = obj.GetComponent<LeaderboardPanel>();
+            GameObject panelObject = Singleton<PoolManager>.Instance.GetObjectForType(m_LeaderboardPrefab.name, false);
+            RectTransform panelRect = panelObject.GetComponent<RectTransform>();
+            LeaderboardPanel panel = panelObject.GetComponent<LeaderboardPanel>();
 
-            padding.SetParent(m_Grid.transform);
-            padding.localScale = Vector3.one;
-            padding.localRotation = Quaternion.identity;
-            padding.localPosition = Vector3.zero;
+            panelRect.SetParent(m_Grid.transform);
+            panelRect.localScale = Vector3.one;
+            panelRect.localRotation = Quaternion.identity;
+            panelRect.localPosition = Vector3.zero;
 
             if (m_LeaderBoardType == LEADERBOARD_TYPE.Friends)
             {
-                lb.SetAllPlayerInfos(m_Event, PlayerDataManager.Instance.m_LeaderBoardFriendsInfos[indexPlayer], indexPlayer + 1);
+                panel.SetAllPlayerInfos(m_Event, PlayerDataManager.Instance.m_LeaderBoardFriendsInfos[indexPlayer], indexPlayer + 1);
             }
             else if (m_LeaderBoardType == LEADERBOARD_TYPE.All)
             {
-                lb.SetAllPlayerInfos(m_Event, PlayerDataManager.Instance.m_LeaderBoardInfos[indexPlayer], indexPlayer + 1);
+                panel.SetAllPlayerInfos(m_Event, PlayerDataManager.Instance.m_LeaderBoardInfos[indexPlayer], indexPlayer + 1);
             }
             else if (m_LeaderBoardType == LEADERBOARD_TYPE.Team)
             {
-                lb.SetAllPlayerInfos(m_Event, PlayerDataManager.Instance.m_LeaderboardRelayInfos[indexPlayer], indexPlayer + 1);
+                panel.SetAllPlayerInfos(m_Event, PlayerDataManager.Instance.m_LeaderboardRelayInfos[indexPlayer], indexPlayer + 1);
             }
 
-            m_LeaderboardPanel.Add(lb);
+            m_LeaderboardPanel.Add(panel);
         }
     }
 

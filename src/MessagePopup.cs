@@ -8,8 +8,8 @@ public class MessagePopup : Window
     public Text                         m_MessageLabel;
 
     // Implement here callbacks for ending popup
-    public delegate void                m_CallbackEnd();
-    public m_CallbackEnd                callbackEnd;
+    public delegate void                EndCallback();
+    public EndCallback                  callbackEnd;
 
     #region Load Callback
 

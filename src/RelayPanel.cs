@@ -124,17 +124,17 @@ public class RelayPanel : MonoBehaviour
             {
                 GameObject panel = PoolManager.Instance.GetObjectForType(m_ChallengePrefab.name, false);
                 RectTransform rect = panel.GetComponent<RectTransform>();
-                ChallengePanel _challengePanel = panel.GetComponent<ChallengePanel>();
-                _challengePanel.m_SelectCallback += FriendClickedReceived;
+                ChallengePanel challengePanel = panel.GetComponent<ChallengePanel>();
+                challengePanel.m_SelectCallback += FriendClickedReceived;
 
                 rect.SetParent(m_Grid.transform);
                 rect.localScale = Vector3.one;
                 rect.localRotation = Quaternion.identity;
                 rect.localPosition = Vector3.zero;
                
-                _challengePanel.SetupPanel(m_GameTypeToSend == GameDataManager.GAME_TYPE.CHALLENGE);
-                _challengePanel.SetPlayerInfos(m_Friends[i], i);   
-                m_ChallengePanel.Add(_challengePanel);
+                challengePanel.SetupPanel(m_GameTypeToSend == GameDataManager.GAME_TYPE.CHALLENGE);
+                challengePanel.SetPlayerInfos(m_Friends[i], i);   
+                m_ChallengePanel.Add(challengePanel);
             }         
         }
         switch (m_GameTypeToSend)
@@ -410,19 +410,19 @@ public class RelayPanel : MonoBehaviour
             GameDataManager.Instance.m_CurrentGameInfos.m_UsersInfos.Add(userInfo);
         }
 
-        GameDataManager.GameInfos.UsersInfos userInfo2 = new GameDataManager.GameInfos.UsersInfos();
-        userInfo2.m_Infos.Add("playerid", i_FriendInfo.m_PlayerID);
-        userInfo2.m_Infos.Add("facebookID", i_FriendInfo.m_FacebookID);
-        userInfo2.m_Infos.Add("city", i_FriendInfo.m_City);
-        userInfo2.m_Infos.Add("firstName", i_FriendInfo.m_FirstName);
-        userInfo2.m_Infos.Add("flastName", i_FriendInfo.m_LastName);
-        userInfo2.m_Infos.Add("latitude", i_FriendInfo.m_Latitude.ToString());
-        userInfo2.m_Infos.Add("longitude", i_FriendInfo.m_Longitude.ToString());
-        userInfo2.m_Infos.Add("pictureLink", i_FriendInfo.m_PicLink);
-        userInfo2.m_Infos.Add("streak", "0");
-        userInfo2.m_Infos.Add("dollarGained", "0");
-        userInfo2.m_Infos.Add("gameTimer", "0");
+        GameDataManager.GameInfos.UsersInfos friendUserInfo = new GameDataManager.GameInfos.UsersInfos();
+        friendUserInfo.m_Infos.Add("playerid", i_FriendInfo.m_PlayerID);
+        friendUserInfo.m_Infos.Add("facebookID", i_FriendInfo.m_FacebookID);
+        friendUserInfo.m_Infos.Add("city", i_FriendInfo.m_City);
+        friendUserInfo.m_Infos.Add("firstName", i_FriendInfo.m_FirstName);
+        friendUserInfo.m_Infos.Add("flastName", i_FriendInfo.m_LastName);
+        friendUserInfo.m_Infos.Add("latitude", i_FriendInfo.m_Latitude.ToString());
+        friendUserInfo.m_Infos.Add("longitude", i_FriendInfo.m_Longitude.ToString());
+        friendUserInfo.m_Infos.Add("pictureLink", i_FriendInfo.m_PicLink);
+        friendUserInfo.m_Infos.Add("streak", "0");
+        friendUserInfo.m_Infos.Add("dollarGained", "0");
+        friendUserInfo.m_Infos.Add("gameTimer", "0");
 
-        GameDataManager.Instance.m_CurrentGameInfos.m_UsersInfos.Add(userInfo2);
+        GameDataManager.Instance.m_CurrentGameInfos.m_UsersInfos.Add(friendUserInfo);
     }
 }

@@ -279,16 +279,16 @@ public class ServerData : Singleton<ServerData>
 		// If there is a no error
 		if(success)
 		{
-			JSONObject obj = JSONObject.Create(response);
+			JSONObject games = JSONObject.Create(response);
 			if(GameDataManager.Instance.m_GamesInfos == null)
 			{
 				GameDataManager.Instance.m_GamesInfos = new List<GameDataManager.GameInfos>();
 			}
 			
-			if (obj != null)
+			if (games != null)
 			{
 				// For each game returned
-				List<JSONObject> list = obj.list;
+				List<JSONObject> list = games.list;
 				for(int i=0; i<list.Count; i++)
 				{
 					GameDataManager.Instance.CreateGameInfos(list[i], false);

@@ -211,10 +211,10 @@ namespace Sony
 			}
 			else
 			{
-				Window iwlw = Singleton<WindowManager>.Instance.GetWindow(WindowID.ID.InputLockWindow);
-				if(iwlw != null)
+				Window inputLockWindow = Singleton<WindowManager>.Instance.GetWindow(WindowID.ID.InputLockWindow);
+				if(inputLockWindow != null)
 				{
-					iwlw.Close ();
+					inputLockWindow.Close ();
 				}
 				Singleton<HudManager>.Instance.DDNARestoreButtons();
 			}
