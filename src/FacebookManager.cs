@@ -276,7 +276,7 @@ public class FacebookManager : Singleton<FacebookManager>
 		{
 			if (success && fetchedPlayerData != null)
 			{
-				Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.SetSavedInfos(JSONObject.Create(fetchedPlayerData, -2, false, false));
+				Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.SetSavedInfos(JSONObject.Create(fetchedPlayerData));
 			}
 			this.LoadSuccess();
 		};
@@ -669,7 +669,7 @@ public class FacebookManager : Singleton<FacebookManager>
 									if (fetchedPlayerData != null && fetchedPlayerData.Contains(Singleton<PlayerDataManager>.Instance.m_FriendsInfos[k].m_FacebookID))
 									{
 										Singleton<PlayerDataManager>.Instance.m_FriendsInfos[k].m_PlayerExist = true;
-										Singleton<PlayerDataManager>.Instance.m_FriendsInfos[k].SetSavedInfos(JSONObject.Create(fetchedPlayerData, -2, false, false));
+										Singleton<PlayerDataManager>.Instance.m_FriendsInfos[k].SetSavedInfos(JSONObject.Create(fetchedPlayerData));
 										break;
 									}
 									Singleton<PlayerDataManager>.Instance.m_FriendsInfos[index].m_PlayerExist = false;
@@ -680,7 +680,7 @@ public class FacebookManager : Singleton<FacebookManager>
 								for (int l = 0; l < Singleton<PlayerDataManager>.Instance.m_FriendsInfos.Count; l++)
 								{
 									Singleton<PlayerDataManager>.Instance.m_FriendsInfos[l].m_PlayerExist = true;
-									Singleton<PlayerDataManager>.Instance.m_FriendsInfos[l].SetSavedInfos(JSONObject.Create(fetchedPlayerData, -2, false, false));
+									Singleton<PlayerDataManager>.Instance.m_FriendsInfos[l].SetSavedInfos(JSONObject.Create(fetchedPlayerData));
 								}
 							}
 						}

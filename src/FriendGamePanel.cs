@@ -189,8 +189,7 @@ public class FriendGamePanel : MonoBehaviour
 
                 if (m_GameInfos.m_UsersInfos[i].m_Infos.ContainsKey("streak"))
                 {
-                    bool result = int.TryParse(m_GameInfos.m_UsersInfos[i].m_Infos["streak"], out m_UserStreak);
-                    if (result)
+                    if (int.TryParse(m_GameInfos.m_UsersInfos[i].m_Infos["streak"], out m_UserStreak))
                     {
                         streak += m_UserStreak;
                     }

@@ -98,7 +98,7 @@ public class FriendGameWindow : DaltaZo.Window
 			int						remainingTime			= (eventTimeRemaining > m_GameInfos[i].m_SecondsRemaining || gameEvent.GetEventType() == EventManager.Event.EventType.persistent
 					|| gameEvent.GetEventType() == EventManager.Event.EventType.permanent) ? m_GameInfos[i].m_SecondsRemaining : eventTimeRemaining;
 
-			if (m_GameInfos[i].m_IsGameOver == System.Convert.ToByte(true))
+			if (m_GameInfos[i].m_IsGameOver == 1)
 			{
 				m_CompletedGames.Add(m_GameInfos[i]);
 			}

@@ -33,8 +33,7 @@ public class MapIcon : MonoBehaviour
 
     public Vector2 GetPosition()
     {
-        var pos = transform.localPosition;
-        return new Vector2(pos.x, transform.localPosition.y);
+        return new Vector2(transform.localPosition.x, transform.localPosition.y);
     }
 
 }

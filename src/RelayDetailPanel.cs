@@ -48,7 +48,7 @@ public class RelayDetailPanel : MonoBehaviour
 
 	void PanelDistanceFromMiddle(float distance)
     {
-        float value = 1.0f - ((float)distance / 1.0f);
+        float value = 1.0f - (distance / 1.0f);
         m_TextCanvasGroup.alpha = Mathf.Clamp(value, TEXT_ALPHA_MIN, TEXT_ALPHA_MAX);
         m_IconCanvasGroup.alpha = Mathf.Clamp(value, ICON_ALPHA_MIN, ICON_ALPHA_MAX);
     }

@@ -160,7 +160,6 @@ public class RelayPanel : MonoBehaviour
             popupClosedView = () => OnBackButtonClicked();
         
         var popupRelay = WindowManager.Instance.GetWindow(WindowID.ID.ConfirmationPopup) as ConfirmationPopup;
-        Action positiveAction = popupClosedView;
 
         popupRelay.Setup(
               LocalizationManager.Instance.GetString(LocID.id_Relay_NoConnection_Title),
@@ -169,7 +168,7 @@ public class RelayPanel : MonoBehaviour
               string.Empty,
               false,
               false,
-              positiveAction);
+              popupClosedView);
     }
 
     private void InviteFriendsCallback(FacebookManager.CBRESULT ao_FbResult, string i_Error)

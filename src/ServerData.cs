@@ -105,8 +105,7 @@ public class ServerData : Singleton<ServerData>
 		int score = eventInfos.m_EventScore;
 		int tieBreaker = eventInfos.m_EventTieBreaker;
 		
-		System.Action<bool, string, bool> onCommandComplete = GetLeaderboardSurroundingCallback;
-		dynamoGameServices.GetLeaderboardSurrounding(onCommandComplete, score, tieBreaker, currentEvent.m_ID, l_ScoreDirection, l_TieBreakerDirection, showLeaderBoardWindow, 10);
+		dynamoGameServices.GetLeaderboardSurrounding(GetLeaderboardSurroundingCallback, score, tieBreaker, currentEvent.m_ID, l_ScoreDirection, l_TieBreakerDirection, showLeaderBoardWindow, 10);
 	}
 
 	private void GetLeaderboardSurroundingCallback(bool success, string info, bool showLeaderBoardWindow)
@@ -371,7 +370,7 @@ public class ServerData : Singleton<ServerData>
 
 		string gameData = GameDataManager.Instance.GetCurrentGameData(gameType, fromFacebookID, toFacebookId, 0, false).Print(false);
 
-		int newStreak = GameplayManager.Instance.m_Streak - (int)GameDataManager.Instance.m_CurrentGameInfos.m_CurrentStreak;
+		int newStreak = GameplayManager.Instance.m_Streak - GameDataManager.Instance.m_CurrentGameInfos.m_CurrentStreak;
 
 		int gameTime = GameplayManager.Instance.GetGameTime();
 
