@@ -240,7 +240,7 @@ public class ShopPanel : MonoBehaviour
 				m_Deals[deal].SetActive(deal == (int)m_ShopData.m_BannerColor-BANNERCOLOR_OFFSET);
 			}
 
-			if ((int)m_ShopData.m_BannerColor == 0)
+			if (m_ShopData.m_BannerColor == ShopManager.DealBannerColor.none)
 			{
 				m_DealGroups[(int)DealGroup.Deal].SetActive(false);
 				m_DealGroups[(int)DealGroup.NoDeal].SetActive(true);

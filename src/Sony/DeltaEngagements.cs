@@ -66,7 +66,7 @@ namespace Sony
 
 		public static void RequestTutorial(TutorialType type, Action onComplete = null)
 		{
-			if(Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_TutorialGroup == 2)
+			if(Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_TutorialGroup == (int)TutorialVersion.StandardButSkippable)
 			{
 				if(onComplete != null)
 				{
