@@ -5,8 +5,6 @@ using UnityEngine;
 
 public class DefaultFacebookImpl : BaseFacebookImpl
 {
-    // Methods
-
     public override void ActivateApp()
     {
         Facebook.Unity.FB.ActivateApp();
