@@ -224,11 +224,11 @@ public class EventButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
 
     void PlaySoundEvent(MouseEvent _event)
     {
-        foreach(SoundDelegate a in m_SoundsOnClick)
+        foreach(SoundDelegate sound in m_SoundsOnClick)
         {
-            if(a.m_MouseEvent == _event)
+            if(sound.m_MouseEvent == _event)
             {
-                AudioManager.Instance.Play(a.m_SoundEvent);
+                AudioManager.Instance.Play(sound.m_SoundEvent);
             }
         }
     }
@@ -261,29 +261,29 @@ public class EventButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
             m_MainObj = _obj;
             m_ChangeColor = true;
 
-            Graphic component = m_MainObj.GetComponent<Graphic>();
-            if (component != null)
+            Graphic graphic = m_MainObj.GetComponent<Graphic>();
+            if (graphic != null)
             {
-                Color a = component.color;
+                Color color = graphic.color;
                 m_Colors = new Color[]
                 {
-                    a,
-                    a,
-                    a,
-                    a
+                    color,
+                    color,
+                    color,
+                    color
                 };
             }
 
-            Image component2 = m_MainObj.GetComponent<Image>();
-            if (component2 != null)
+            Image image = m_MainObj.GetComponent<Image>();
+            if (image != null)
             {
-                Sprite a2 = component2.sprite;
+                Sprite sprite = image.sprite;
                 m_Sprites = new Sprite[]
                 {
-                    a2,
-                    a2,
-                    a2,
-                    a2
+                    sprite,
+                    sprite,
+                    sprite,
+                    sprite
                 };
             }
             m_PunchValues = new float[]
