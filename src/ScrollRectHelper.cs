@@ -75,36 +75,36 @@ public class ScrollRectHelper : MonoBehaviour, IBeginDragHandler, IEndDragHandle
     #region Panel Methods
     public bool ShouldShowPanelAtIndex(int index)
     {
-        float t2 = (m_Direction == Direction.HORIZONTAL ? m_ScrollRect.horizontalNormalizedPosition : m_ScrollRect.verticalNormalizedPosition) / m_GapPercentage;
+        float panelPosition = (m_Direction == Direction.HORIZONTAL ? m_ScrollRect.horizontalNormalizedPosition : m_ScrollRect.verticalNormalizedPosition) / m_GapPercentage;
 
-        if (Mathf.Abs(t2 - Mathf.Floor(t2)) < 0.001f)
+        if (Mathf.Abs(panelPosition - Mathf.Floor(panelPosition)) < 0.001f)
         {
-            t2 = Mathf.Floor(t2);
+            panelPosition = Mathf.Floor(panelPosition);
         }
 
-        if (Mathf.Abs(t2 - Mathf.Ceil(t2)) < 0.001f)
+        if (Mathf.Abs(panelPosition - Mathf.Ceil(panelPosition)) < 0.001f)
         {
-            t2 = Mathf.Ceil(t2);
+            panelPosition = Mathf.Ceil(panelPosition);
         }
 
-        return index == Mathf.Ceil(t2) || index == Mathf.Floor(t2);
+        return index == Mathf.Ceil(panelPosition) || index == Mathf.Floor(panelPosition);
     }
 
     public float PanelDistanceFromMiddle(int index)
     {
-        float t2 = (m_Direction == Direction.HORIZONTAL ? m_ScrollRect.horizontalNormalizedPosition : m_ScrollRect.verticalNormalizedPosition) / m_GapPercentage;
+        float panelPosition = (m_Direction == Direction.HORIZONTAL ? m_ScrollRect.horizontalNormalizedPosition : m_ScrollRect.verticalNormalizedPosition) / m_GapPercentage;
 
-        if (Mathf.Abs(t2 - Mathf.Floor(t2)) < 0.001f)
+        if (Mathf.Abs(panelPosition - Mathf.Floor(panelPosition)) < 0.001f)
         {
-            t2 = Mathf.Floor(t2);
+            panelPosition = Mathf.Floor(panelPosition);
         }
 
-        if (Mathf.Abs(t2 - Mathf.Ceil(t2)) < 0.001f)
+        if (Mathf.Abs(panelPosition - Mathf.Ceil(panelPosition)) < 0.001f)
         {
-            t2 = Mathf.Ceil(t2);
+            panelPosition = Mathf.Ceil(panelPosition);
         }
 
-        return Mathf.Abs(t2 - index);
+        return Mathf.Abs(panelPosition - index);
     }
 
     #endregion
@@ -237,7 +237,7 @@ public class ScrollRectHelper : MonoBehaviour, IBeginDragHandler, IEndDragHandle
             m_StartReposition = true;
         }
         //set target percentage to go to
-        m_TargetScrollPosition = (float)i_Panel * m_GapPercentage;
+        m_TargetScrollPosition = i_Panel * m_GapPercentage;
     }
     private void ResetDelay()
     {
@@ -267,13 +267,13 @@ public class ScrollRectHelper : MonoBehaviour, IBeginDragHandler, IEndDragHandle
         m_ScrollRect.onValueChanged.AddListener(UpdatePanel);
 
         //Get Layout Group
-        HorizontalOrVerticalLayoutGroup m_LayoutGroup = m_Content.GetComponent<HorizontalOrVerticalLayoutGroup>();
+        HorizontalOrVerticalLayoutGroup layoutGroup = m_Content.GetComponent<HorizontalOrVerticalLayoutGroup>();
 
         //Initialize Total Padding
-        m_TotalPadding = m_LayoutGroup.padding.left + m_LayoutGroup.padding.right;
+        m_TotalPadding = layoutGroup.padding.left + layoutGroup.padding.right;
 
         //Initialize Spacing
-        m_Spacing = m_LayoutGroup.spacing;
+        m_Spacing = layoutGroup.spacing;
 
         //Get Item Width (All the same so only first)
         if (m_Content.childCount > 0)
