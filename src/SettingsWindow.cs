@@ -115,9 +115,9 @@ public class SettingsWindow : Window
         RefreshSound();
 
         // Analytics
-        string a = "SettingsSound_" + (!Singleton<GameplayManager>.Instance.SfxMuted ? Singleton<LocalizationManager>.Instance.GetString(LocID.id_Settings_On) : Singleton<LocalizationManager>.Instance.GetString(LocID.id_Settings_Off));
-        Singleton<SonyGames>.Instance.SwrveNamedEvent(a);
-        Sony.Analytics.DDNA_UI_Event(a);
+        string eventName = "SettingsSound_" + (!Singleton<GameplayManager>.Instance.SfxMuted ? Singleton<LocalizationManager>.Instance.GetString(LocID.id_Settings_On) : Singleton<LocalizationManager>.Instance.GetString(LocID.id_Settings_Off));
+        Singleton<SonyGames>.Instance.SwrveNamedEvent(eventName);
+        Sony.Analytics.DDNA_UI_Event(eventName);
     }
 
     /// <summary>
@@ -177,9 +177,9 @@ public class SettingsWindow : Window
         RefreshMusic();
 
         // Analytics
-        string a = "SettingsBGM_" + (!Singleton<GameplayManager>.Instance.MusicMuted ? Singleton<LocalizationManager>.Instance.GetString(LocID.id_Settings_On) : Singleton<LocalizationManager>.Instance.GetString(LocID.id_Settings_Off));
-        Singleton<SonyGames>.Instance.SwrveNamedEvent(a);
-        Sony.Analytics.DDNA_UI_Event(a);
+        string eventName = "SettingsBGM_" + (!Singleton<GameplayManager>.Instance.MusicMuted ? Singleton<LocalizationManager>.Instance.GetString(LocID.id_Settings_On) : Singleton<LocalizationManager>.Instance.GetString(LocID.id_Settings_Off));
+        Singleton<SonyGames>.Instance.SwrveNamedEvent(eventName);
+        Sony.Analytics.DDNA_UI_Event(eventName);
     }
 
     private void RefreshMusic()
