@@ -44,7 +44,7 @@ public class EventDetailsWindow : Window
 	private void Start()
 	{
 		m_LeaderboardBtn.disabled = !Singleton<OptionsManager>.Instance.m_ShowLeaderboard;
-		((Component)m_LeaderboardBtn).gameObject.SetActive(Singleton<OptionsManager>.Instance.m_ShowLeaderboard);
+		m_LeaderboardBtn.gameObject.SetActive(Singleton<OptionsManager>.Instance.m_ShowLeaderboard);
 
 		Singleton<ApplicationManager>.Instance.m_ConnectionCallback	+= OnConnect;
 		Singleton<ApplicationManager>.Instance.m_DisconnectionCallback	+= OnDisconnect;
@@ -207,7 +207,7 @@ public class EventDetailsWindow : Window
 
 			if (Singleton<EventManager>.Instance.m_CurrentEvent.m_EventRules.m_CostToEnter > Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_LifeAmount)
 			{
-				Action a = () => {
+				Action openOutOfLivesPopup = () => {
 					Singleton<WindowManager>.Instance.AddWindow(WindowID.ID.OutOfLivesPopup, null);
 					OutOfLivesPopup popup = Singleton<WindowManager>.Instance.GetWindow(WindowID.ID.OutOfLivesPopup) as OutOfLivesPopup;
 					if (popup != null)
@@ -219,9 +219,9 @@ public class EventDetailsWindow : Window
 				};
 
 				if (!PlayerPrefs.HasKey("SeenTut_" + TutorialType.OUTOFLIVES.ToString()) && Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_TutorialGroup != (int)TutorialGroup.FIRST_VISIT)
-					Sony.DeltaEngagements.RequestTutorial(TutorialType.OUTOFLIVES, a);
+					Sony.DeltaEngagements.RequestTutorial(TutorialType.OUTOFLIVES, openOutOfLivesPopup);
 				else
-					a();
+					openOutOfLivesPopup();
 
 				Close(false);
 			}
