@@ -36,7 +36,7 @@ public class BackgroundColorChanger : MonoBehaviour
         if (m_LerpColor && !m_ResetLerp)
         {
             int startThreshold = m_CurrentThreshold == m_EndThreshold ? m_MidThreshold : 0;
-            m_BGImage.color = Color.Lerp(m_CurrentColor, m_ObjectiveColor, (float)(GameplayManager.Instance.m_PureStreak - startThreshold) / (float)(m_CurrentThreshold - startThreshold));
+            m_BGImage.color = Color.Lerp(m_CurrentColor, m_ObjectiveColor, (float)(GameplayManager.Instance.m_PureStreak - startThreshold) / (m_CurrentThreshold - startThreshold));
             UpdateObjective();
         }
         else if (m_ResetLerp)
