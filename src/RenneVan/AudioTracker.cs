@@ -395,8 +395,7 @@ namespace RenneVan
                 }
 
                 float l_StartSegmentClip = 0;
-                float l_EndSegmentClip = 0;
-                float l_StartSegmentTrack2 = 0;
+                float l_EndSegmentTrack = 0;
 
                 int l_TypeLinkRight;
                 foreach (var l_track in m_ListTrack)
@@ -406,7 +405,7 @@ namespace RenneVan
                         l_AudioEvent = l_track.m_ListRefSegment[j].m_RefAudioBuffer.m_AudioEvent;
                         l_StartSegmentClip = l_track.m_ListRefSegment[j].m_RefSegment.m_StartAudioClip;
                         l_StartSegmentTrack = l_track.m_ListRefSegment[j].m_StartTrack;
-                        l_StartSegmentTrack2 = l_StartSegmentTrack + (l_track.m_ListRefSegment[j].m_RefSegment.m_EndAudioClip - l_StartSegmentClip);
+                        l_EndSegmentTrack = l_StartSegmentTrack + (l_track.m_ListRefSegment[j].m_RefSegment.m_EndAudioClip - l_StartSegmentClip);
                         if (l_track.m_ListRefSegment[j].m_IsLinkRight)
                         {
                             if (l_AudioEvent == l_track.m_ListRefSegment[j + 1].m_RefAudioBuffer.m_AudioEvent)
@@ -422,7 +421,7 @@ namespace RenneVan
                         {
                             l_TypeLinkRight = 0;
                         }
-                        l_track.m_ListPlayingAudioData.Add(new PlayingAudioData(l_AudioEvent, l_StartSegmentClip, l_StartSegmentTrack, l_StartSegmentTrack2, l_TypeLinkRight));
+                        l_track.m_ListPlayingAudioData.Add(new PlayingAudioData(l_AudioEvent, l_StartSegmentClip, l_StartSegmentTrack, l_EndSegmentTrack, l_TypeLinkRight));
                     }
                 }
 
