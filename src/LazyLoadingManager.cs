@@ -93,13 +93,13 @@ public class LazyLoadingManager : Singleton<LazyLoadingManager>
 
     private GameObject CreateLazyLoadingAsset(Transform i_Parent)
     {
-        var baseQuestionButton = Resources.Load<GameObject>("LazyLoader");
-        var buttonLoader = GameObject.Instantiate<GameObject>(baseQuestionButton);
-        buttonLoader.transform.SetParent(i_Parent);
-        buttonLoader.transform.localScale = Vector3.one;
-        buttonLoader.transform.localPosition = Vector3.zero;
-        buttonLoader.SetActive(true);
+        var loaderPrefab = Resources.Load<GameObject>("LazyLoader");
+        var loader = GameObject.Instantiate<GameObject>(loaderPrefab);
+        loader.transform.SetParent(i_Parent);
+        loader.transform.localScale = Vector3.one;
+        loader.transform.localPosition = Vector3.zero;
+        loader.SetActive(true);
 
-        return buttonLoader;
+        return loader;
     }
 }
