@@ -118,15 +118,15 @@ namespace RenneVan
         {
             return false;
         }
-        public void GetParamMinMaxValues(ModifiableAudioParameter m_Param)
+        public void GetParamMinMaxValues(ModifiableAudioParameter i_Param)
         {
-            var parts = m_Param.m_Name.Split('_');
+            var parts = i_Param.m_Name.Split('_');
             float[] minMax;
 
             if (m_ParameterTypes.TryGetValue(parts[0], out minMax))
             {
-                m_Param.m_MinValue = minMax[0];
-                m_Param.m_MaxValue = minMax[1];
+                i_Param.m_MinValue = minMax[0];
+                i_Param.m_MaxValue = minMax[1];
             }  
         }
     }
