@@ -5,9 +5,6 @@ using UnityEngine;
 
 public class AudioParamControl : MonoBehaviour
 {
-    public AudioParamControl()
-    {
-    }
 }
 
 namespace RenneVan
