@@ -31,7 +31,7 @@ namespace RenneVan
 
 				if( m_Resource != null )
 				{
-					m_controller = GameObject.Instantiate( m_Resource ) as AudioController;
+					m_controller = GameObject.Instantiate( m_Resource );
 					m_controller.transform.parent = transform;
 					m_RessourcesLoaded = true;
 				}
