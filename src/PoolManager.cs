@@ -23,7 +23,7 @@ public class PoolManager : Singleton<PoolManager>
 	public GameObject GetObjectForType(string i_Type, bool i_OnlyPooled = false)
 	{
 		GameObject go = null;
-		List<GameObject> free = List(m_Free, i_Type);
+		List<GameObject> free = ListOf(m_Free, i_Type);
 		free.RemoveAll(o => o == null);
 		if (free.Count > 0)
 		{
@@ -48,7 +48,7 @@ public class PoolManager : Singleton<PoolManager>
 		{
 			return null;
 		}
-		List(m_InUse, i_Type).Add(go);
+		ListOf(m_InUse, i_Type).Add(go);
 		go.SetActive(true);
 		go.SendMessage("PoolOnStart", SendMessageOptions.DontRequireReceiver);
 		return go;
@@ -79,7 +79,7 @@ public class PoolManager : Singleton<PoolManager>
 		}
 		i_Object.SetActive(false);
 		i_Object.transform.SetParent(transform, false);
-		List(m_Free, type).Add(i_Object);
+		ListOf(m_Free, type).Add(i_Object);
 	}
 
 	// Makes i_Count free copies of a loaded object under that name.
@@ -91,7 +91,7 @@ public class PoolManager : Singleton<PoolManager>
 			GameObject go = Instantiate(i_Prefab);
 			go.SetActive(false);
 			go.transform.SetParent(i_Parent != null ? i_Parent : transform, false);
-			List(m_Free, i_Name).Add(go);
+			ListOf(m_Free, i_Name).Add(go);
 		}
 	}
 
@@ -100,7 +100,7 @@ public class PoolManager : Singleton<PoolManager>
 		if (m_PrefabsByName.ContainsKey(i_Name) && m_PrefabsByName[i_Name] == i_Prefab)
 		{
 			m_PrefabsByName.Remove(i_Name);
-			foreach (GameObject go in List(m_Free, i_Name))
+			foreach (GameObject go in ListOf(m_Free, i_Name))
 			{
 				Destroy(go);
 			}
@@ -128,7 +128,7 @@ public class PoolManager : Singleton<PoolManager>
 		return inUse.ToArray();
 	}
 
-	private static List<GameObject> List(Dictionary<string, List<GameObject>> i_Lists, string i_Type)
+	private static List<GameObject> ListOf(Dictionary<string, List<GameObject>> i_Lists, string i_Type)
 	{
 		List<GameObject> list;
 		if (!i_Lists.TryGetValue(i_Type, out list))
