@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Text;
 
 /// <summary>
-/// A JSON node with the v1.4-era JSONObject API (Defective Studios), written from its callers.
+/// A JSON node with the v1.4-era JSONObject API (Defective Studios).
 /// Strings are kept raw: nothing is escaped on Print and nothing is unescaped on parse; the game escapes quotes itself
 /// (GameDataManager.EscapeClues / PlaceQuotes). Numbers print as invariant-culture text that int.Parse / float.Parse read back.
 /// </summary>
