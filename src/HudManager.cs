@@ -235,7 +235,7 @@ public class HudManager : Singleton<HudManager>
 
     public void DisableSwapBtn(bool i_Activate)
     {
-        Singleton<HudManager>.Instance.EnableButton(HudManager.ButtonId.BTN_BOT_START, !i_Activate && Singleton<EventManager>.Instance.m_CurrentEvent.m_EventRules.m_AllowSwap);
+        Singleton<HudManager>.Instance.EnableButton(HudManager.ButtonId.Swap, !i_Activate && Singleton<EventManager>.Instance.m_CurrentEvent.m_EventRules.m_AllowSwap);
     }
 
     IEnumerator ReloadMainMenuAsync()

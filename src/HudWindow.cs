@@ -417,11 +417,11 @@ public class HudWindow : Window
                 m_BtnShop.disabled = !enabled || Application.internetReachability == NetworkReachability.NotReachable;
                 break;
 
-            case HudManager.ButtonId.BTN_TOP_START:
+            case HudManager.ButtonId.Social:
                 m_BtnSocial.disabled = !enabled || Application.internetReachability == NetworkReachability.NotReachable;
                 break;
 
-            case HudManager.ButtonId.BTN_BOT_START:
+            case HudManager.ButtonId.Swap:
                 m_BtnSwap.disabled = !enabled || !Singleton<EventManager>.Instance.m_CurrentEvent.m_EventRules.m_AllowSwap;
                 break;
         }
@@ -558,10 +558,10 @@ public class HudWindow : Window
                 case HudManager.ButtonId.Shop:
                     m_BtnShop.transform.parent.gameObject.SetActive(m_ButtonsShown[i]);
                     break;
-                case HudManager.ButtonId.BTN_TOP_START:
+                case HudManager.ButtonId.Social:
                     m_BtnSocial.transform.parent.gameObject.SetActive(m_ButtonsShown[i]);
                     break;
-                case HudManager.ButtonId.BTN_BOT_START:
+                case HudManager.ButtonId.Swap:
                     m_BtnSwap.transform.parent.gameObject.SetActive(m_ButtonsShown[i]);
                     break;
             }
@@ -839,7 +839,7 @@ public class HudWindow : Window
            Singleton<EventManager>.Instance.m_CurrentEvent.m_EventRules.m_AllowPause)
         {
             Singleton<HudManager>.Instance.ShowButton(HudManager.ButtonId.Pause, false);
-            Singleton<HudManager>.Instance.ShowButton(HudManager.ButtonId.BTN_BOT_START, false);
+            Singleton<HudManager>.Instance.ShowButton(HudManager.ButtonId.Swap, false);
 
             RemoveButtons();
 

@@ -224,7 +224,7 @@ public class ResumeSavePopup : Window
 
     public void ShowButtons(bool show)
     {
-        HudManager.Instance.ShowButton(HudManager.ButtonId.BTN_TOP_START, show);
+        HudManager.Instance.ShowButton(HudManager.ButtonId.Social, show);
         HudManager.Instance.ShowButton(HudManager.ButtonId.Leaderboard, show);
         HudManager.Instance.ShowButton(HudManager.ButtonId.Shop, show);
         HudManager.Instance.ShowButton(HudManager.ButtonId.Setting, show);
