@@ -23,8 +23,8 @@ public class EventChallengePopup : DaltaZo.Window
     [SerializeField] private TextMeshProUGUI m_NextBtnTxt;
 
     private List<PlayerDataManager.PlayerInfos> m_Friends = new List<PlayerDataManager.PlayerInfos>();
-    bool m_MusicWasActive;
-    bool m_SFXWasActive;
+    bool m_MusicWasMuted;
+    bool m_SFXWasMuted;
 
     bool m_PassingToFriend;
     bool m_ClosingScreen;
@@ -503,8 +503,8 @@ public class EventChallengePopup : DaltaZo.Window
                     Singleton<FacebookManager>.Instance.InitFacebook();
                 }
 
-                m_MusicWasActive = Singleton<GameplayManager>.Instance.MusicMuted;
-                m_SFXWasActive = Singleton<GameplayManager>.Instance.SfxMuted;
+                m_MusicWasMuted = Singleton<GameplayManager>.Instance.MusicMuted;
+                m_SFXWasMuted = Singleton<GameplayManager>.Instance.SfxMuted;
                 Singleton<GameplayManager>.Instance.MusicMuted = true;
                 Singleton<GameplayManager>.Instance.SfxMuted = true;
                 Singleton<FacebookManager>.Instance.LoginSequence("fbLogin_challenge", OnLoginSequenceCompleted, FacebookManager.ComingFrom.Challenge);
@@ -521,8 +521,8 @@ public class EventChallengePopup : DaltaZo.Window
     {
         m_NewBestBanner.gameObject.SetActive(m_NewBestBannerWasOn);
         m_FxStars.gameObject.SetActive(m_StarFXWasOn);
-        Singleton<GameplayManager>.Instance.MusicMuted = m_MusicWasActive;
-        Singleton<GameplayManager>.Instance.SfxMuted = m_SFXWasActive;
+        Singleton<GameplayManager>.Instance.MusicMuted = m_MusicWasMuted;
+        Singleton<GameplayManager>.Instance.SfxMuted = m_SFXWasMuted;
 
         if (connected)
         {

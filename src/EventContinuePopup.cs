@@ -51,8 +51,8 @@ public class EventContinuePopup : DaltaZo.Window
     float m_CountDownTotalTime = 10f;
     float m_CountDownTimer;
     bool m_PassingToFriend = false;
-    bool m_MusicWasActive = false;
-    bool m_SFXWasActive = false;
+    bool m_MusicWasMuted = false;
+    bool m_SFXWasMuted = false;
     bool m_LostFocus = false;
 
     protected override void Awake()
@@ -326,8 +326,8 @@ public class EventContinuePopup : DaltaZo.Window
     void OnLoginSequenceCompleted(bool connected)
     {
         m_LostFocus = false;
-        Singleton<GameplayManager>.Instance.MusicMuted = m_MusicWasActive;
-        Singleton<GameplayManager>.Instance.SfxMuted = m_SFXWasActive;
+        Singleton<GameplayManager>.Instance.MusicMuted = m_MusicWasMuted;
+        Singleton<GameplayManager>.Instance.SfxMuted = m_SFXWasMuted;
 
         if (connected)
         {
@@ -424,8 +424,8 @@ public class EventContinuePopup : DaltaZo.Window
                     {
                         Singleton<FacebookManager>.Instance.InitFacebook();
                     }
-                    m_MusicWasActive = Singleton<GameplayManager>.Instance.MusicMuted;
-                    m_SFXWasActive = Singleton<GameplayManager>.Instance.SfxMuted;
+                    m_MusicWasMuted = Singleton<GameplayManager>.Instance.MusicMuted;
+                    m_SFXWasMuted = Singleton<GameplayManager>.Instance.SfxMuted;
                     Singleton<GameplayManager>.Instance.MusicMuted = true;
                     Singleton<GameplayManager>.Instance.SfxMuted = true;
                     m_LostFocus = true;

@@ -60,8 +60,8 @@ public class EventResultPopup : DaltaZo.Window
     private List<LeaderboardPanel> m_LeaderboardPanel = new List<LeaderboardPanel>();
     private bool m_ClosingScreen = false;
     private bool m_GoingHome = false;
-    private bool m_MusicWasActive = false;
-    private bool m_SFXWasActive = false;
+    private bool m_MusicWasMuted = false;
+    private bool m_SFXWasMuted = false;
 
     private EventManager.Event m_CurrentEvent;
 
@@ -586,10 +586,10 @@ public class EventResultPopup : DaltaZo.Window
 	
     public void ConnectFacebook()
     {
-        m_MusicWasActive = Singleton<GameplayManager>.Instance.MusicMuted;
+        m_MusicWasMuted = Singleton<GameplayManager>.Instance.MusicMuted;
         Singleton<GameplayManager>.Instance.MusicMuted = true;
 
-        m_SFXWasActive = Singleton<GameplayManager>.Instance.SfxMuted;
+        m_SFXWasMuted = Singleton<GameplayManager>.Instance.SfxMuted;
         Singleton<GameplayManager>.Instance.SfxMuted = true;
 
         Singleton<FacebookManager>.Instance.LoginSequence("fbLogin_leaderboard", OnLoginSequenceCompleted, FacebookManager.ComingFrom.Leaderboard);
@@ -597,8 +597,8 @@ public class EventResultPopup : DaltaZo.Window
 	
 	void OnLoginSequenceCompleted(bool connected)
 	{
-        Singleton<GameplayManager>.Instance.MusicMuted = m_MusicWasActive;
-        Singleton<GameplayManager>.Instance.SfxMuted = m_SFXWasActive;
+        Singleton<GameplayManager>.Instance.MusicMuted = m_MusicWasMuted;
+        Singleton<GameplayManager>.Instance.SfxMuted = m_SFXWasMuted;
 
         if (connected)
         {

@@ -89,8 +89,8 @@ public class HudWindow : Window
     private List<bool> m_ButtonsShown = new List<bool>();
     private bool m_ButtonsDisabled = true;
 
-    private bool m_MusicWasActive;
-    private bool m_SFXWasActive;
+    private bool m_MusicWasMuted;
+    private bool m_SFXWasMuted;
     private bool m_ConnectFromFriendGame = false; //see if we have to reconnect to facebook after a connection lost
     private bool m_StartSwapTutorial = false;
 
@@ -1119,8 +1119,8 @@ public class HudWindow : Window
     /// </summary>
     public void ConnectFacebook()
     {
-        m_MusicWasActive = Singleton<GameplayManager>.Instance.MusicMuted;
-        m_SFXWasActive = Singleton<GameplayManager>.Instance.SfxMuted;
+        m_MusicWasMuted = Singleton<GameplayManager>.Instance.MusicMuted;
+        m_SFXWasMuted = Singleton<GameplayManager>.Instance.SfxMuted;
         Singleton<GameplayManager>.Instance.MusicMuted = true;
         Singleton<GameplayManager>.Instance.SfxMuted = true;
 
@@ -1135,8 +1135,8 @@ public class HudWindow : Window
     private void OnLoginSequenceCompleted(bool connected)
     {
 
-        Singleton<GameplayManager>.Instance.MusicMuted = m_MusicWasActive;
-        Singleton<GameplayManager>.Instance.SfxMuted = m_SFXWasActive;
+        Singleton<GameplayManager>.Instance.MusicMuted = m_MusicWasMuted;
+        Singleton<GameplayManager>.Instance.SfxMuted = m_SFXWasMuted;
 
         if (connected)
         {

@@ -20,8 +20,8 @@ public class OutOfLivesPopup : Window
     private WindowID.ID m_NextWindow;
     private bool m_InputDisabled;
 
-    private bool m_MusicWasActive;
-    private bool m_SFXWasActive;
+    private bool m_MusicWasMuted;
+    private bool m_SFXWasMuted;
 
     string purchaseOption = string.Empty;
 
@@ -124,8 +124,8 @@ public class OutOfLivesPopup : Window
         {
             m_InputDisabled = true;
 
-            m_MusicWasActive = GameplayManager.Instance.MusicMuted;
-            m_SFXWasActive = GameplayManager.Instance.SfxMuted;
+            m_MusicWasMuted = GameplayManager.Instance.MusicMuted;
+            m_SFXWasMuted = GameplayManager.Instance.SfxMuted;
 
             GameplayManager.Instance.MusicMuted = true;
             GameplayManager.Instance.SfxMuted = true;
@@ -136,8 +136,8 @@ public class OutOfLivesPopup : Window
 
     void OnLoginSequenceCompleted(bool connected)
     {
-        GameplayManager.Instance.MusicMuted = m_MusicWasActive;
-        GameplayManager.Instance.SfxMuted = m_SFXWasActive;
+        GameplayManager.Instance.MusicMuted = m_MusicWasMuted;
+        GameplayManager.Instance.SfxMuted = m_SFXWasMuted;
 
         m_InputDisabled = false;
 

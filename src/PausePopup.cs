@@ -43,8 +43,8 @@ public class PausePopup : Window
     [SerializeField]
     private EventButton                 m_RelayBtn;
     
-    bool m_MusicWasActive;
-    bool m_SFXWasActive;
+    bool m_MusicWasMuted;
+    bool m_SFXWasMuted;
 
     public PausePopup() { }
 
@@ -232,8 +232,8 @@ public class PausePopup : Window
                     FacebookManager.Instance.InitFacebook();
                 }
 
-                m_MusicWasActive = GameplayManager.Instance.MusicMuted;
-                m_SFXWasActive = GameplayManager.Instance.SfxMuted;
+                m_MusicWasMuted = GameplayManager.Instance.MusicMuted;
+                m_SFXWasMuted = GameplayManager.Instance.SfxMuted;
 
                 GameplayManager.Instance.MusicMuted = true;
                 GameplayManager.Instance.SfxMuted = true;
@@ -281,8 +281,8 @@ public class PausePopup : Window
 
     void OnLoginSequenceCompleted(bool connected)
     {
-        GameplayManager.Instance.MusicMuted = m_MusicWasActive;
-        GameplayManager.Instance.SfxMuted = m_SFXWasActive;
+        GameplayManager.Instance.MusicMuted = m_MusicWasMuted;
+        GameplayManager.Instance.SfxMuted = m_SFXWasMuted;
 
         if (connected)
         {

@@ -43,8 +43,8 @@ public class TutorialEventResultPopup : DaltaZo.Window
 	ShowQuestionWindow m_ShowQuestionWindow;
 	BackGroundWindow m_BackgroundWindow;
 
-	bool m_MusicWasActive = false;
-	bool m_SFXWasActive = false;
+	bool m_MusicWasMuted = false;
+	bool m_SFXWasMuted = false;
 	bool m_PassingToFriend = false;
 	bool m_GameIsEnded = false;
 
@@ -408,8 +408,8 @@ public class TutorialEventResultPopup : DaltaZo.Window
 			{
 				Singleton<FacebookManager>.Instance.InitFacebook();
 			}
-			m_MusicWasActive = Singleton<GameplayManager>.Instance.MusicMuted;
-			m_SFXWasActive = Singleton<GameplayManager>.Instance.SfxMuted;
+			m_MusicWasMuted = Singleton<GameplayManager>.Instance.MusicMuted;
+			m_SFXWasMuted = Singleton<GameplayManager>.Instance.SfxMuted;
 			Singleton<GameplayManager>.Instance.MusicMuted = true;
 			Singleton<GameplayManager>.Instance.SfxMuted = true;
 			Singleton<FacebookManager>.Instance.LoginSequence("fbLogin_challenge", OnLoginSequenceCompleted, FacebookManager.ComingFrom.Relays);
@@ -430,8 +430,8 @@ public class TutorialEventResultPopup : DaltaZo.Window
 
 	private void OnLoginSequenceCompleted(bool connected)
 	{
-		Singleton<GameplayManager>.Instance.MusicMuted = m_MusicWasActive;
-		Singleton<GameplayManager>.Instance.SfxMuted = m_SFXWasActive;
+		Singleton<GameplayManager>.Instance.MusicMuted = m_MusicWasMuted;
+		Singleton<GameplayManager>.Instance.SfxMuted = m_SFXWasMuted;
 		if (connected)
 		{
 			Singleton<ServerManager>.Instance.EndLoad();
