@@ -218,8 +218,8 @@ public class GameDataManager : Singleton<GameDataManager>
         DravatroSerialization.DravatroSerializer<List<bool>, bool>.Read(ao_InputStream, ref m_QuestionIsAnswered);
 		if(Singleton<SaveGameManager>.Instance.GetCurrentFileVersion() < 4)
 		{
-			bool i_toRemove = false;
-			DravatroSerialization.DravatroSerializer<bool>.Read(ao_InputStream, ref i_toRemove);
+			bool removedFlag = false;
+			DravatroSerialization.DravatroSerializer<bool>.Read(ao_InputStream, ref removedFlag);
 		}
     }
 
@@ -1162,22 +1162,22 @@ public class GameDataManager : Singleton<GameDataManager>
 	public void CreateGameInfos(JSONObject i_Json, bool i_IsSavedGame = false)
 	{
 		GameInfos tGameInfo = new GameInfos();
-		JSONObject totalTimeToAnswerJson = i_Json.GetField("gameid");
-		if (totalTimeToAnswerJson != null)
+		JSONObject fieldJson = i_Json.GetField("gameid");
+		if (fieldJson != null)
 		{
-			tGameInfo.m_GameID = int.Parse(totalTimeToAnswerJson.Print(false));
+			tGameInfo.m_GameID = int.Parse(fieldJson.Print(false));
 		}
 
-		totalTimeToAnswerJson = i_Json.GetField("totalTimeToAnswer");
-		if (totalTimeToAnswerJson != null)
+		fieldJson = i_Json.GetField("totalTimeToAnswer");
+		if (fieldJson != null)
 		{
-			tGameInfo.m_TotalTimePlayed = int.Parse(totalTimeToAnswerJson.Print(false));
+			tGameInfo.m_TotalTimePlayed = int.Parse(fieldJson.Print(false));
 		}
 
-		totalTimeToAnswerJson = i_Json.GetField("secondsremaining");
-		if (totalTimeToAnswerJson != null)
+		fieldJson = i_Json.GetField("secondsremaining");
+		if (fieldJson != null)
 		{
-			tGameInfo.m_SecondsRemaining = int.Parse(totalTimeToAnswerJson.Print(false));
+			tGameInfo.m_SecondsRemaining = int.Parse(fieldJson.Print(false));
 		}
 		
 		JSONObject gameDataJson = i_Json.GetField("gamedata");
@@ -1353,10 +1353,10 @@ public class GameDataManager : Singleton<GameDataManager>
 					GameInfos.UsersInfos user = new GameInfos.UsersInfos();
 					
 					JSONObject userData = usersList[i];
-					JSONObject user_FacebookIDCityJson = userData.GetField(TokenFacebookID);
-					if (user_FacebookIDCityJson != null)
+					JSONObject user_FacebookIDJson = userData.GetField(TokenFacebookID);
+					if (user_FacebookIDJson != null)
 					{
-						user.m_Infos.Add(TokenFacebookID, user_FacebookIDCityJson.str);
+						user.m_Infos.Add(TokenFacebookID, user_FacebookIDJson.str);
 					}
 					
 					JSONObject user_CityJson = userData.GetField(TokenCity);
@@ -1555,16 +1555,15 @@ public class GameDataManager : Singleton<GameDataManager>
 				if(tempFileStream != null)
 				{
 					StreamReader reader = tempFileStream.OpenText();
-					string temString = reader.ReadToEnd();
+					string tempString = reader.ReadToEnd();
 					reader.Close();
-					JSONObject tempData = JSONObject.Create(temString, -2, false, false);
+					JSONObject tempData = JSONObject.Create(tempString, -2, false, false);
 					CreateGameInfos(tempData, true);
 				}
 			}
 		}
-		catch(Exception e)
+		catch(Exception)
 		{
-			Exception eee = e;
 		}
 	}
 
