@@ -115,9 +115,9 @@ public class EventChallengePopup : DaltaZo.Window
                         break;
                 }
 
-                bool challengerWins = Singleton<GameDataManager>.Instance.CheckChallengeResult(Singleton<EventManager>.Instance.m_CurrentEvent);
+                bool playerWins = Singleton<GameDataManager>.Instance.CheckChallengeResult(Singleton<EventManager>.Instance.m_CurrentEvent);
 
-                if (challengerWins)
+                if (playerWins)
                 {
                     m_FxStars.SetActive(true);
                     m_StarFXWasOn = true;
@@ -312,11 +312,11 @@ public class EventChallengePopup : DaltaZo.Window
             m_RelayPanel.Refresh();
         }
 
-        RectTransform RelayPanelRect = m_RelayPanel.GetComponent<RectTransform>();
-        RelayPanelRect.SetParent(m_Parent);
-        RelayPanelRect.anchoredPosition = Vector2.zero;
-        RelayPanelRect.sizeDelta = Vector2.zero;
-        RelayPanelRect.localScale = Vector3.one;
+        RectTransform relayPanelRect = m_RelayPanel.GetComponent<RectTransform>();
+        relayPanelRect.SetParent(m_Parent);
+        relayPanelRect.anchoredPosition = Vector2.zero;
+        relayPanelRect.sizeDelta = Vector2.zero;
+        relayPanelRect.localScale = Vector3.one;
         m_RelayPanel.gameObject.SetActive(false);
     }
 
@@ -325,7 +325,7 @@ public class EventChallengePopup : DaltaZo.Window
         Close(false);
 
         //Open next window
-        if (Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_TutorialGroup != 2)
+        if (Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_TutorialGroup != (int)Sony.DeltaEngagements.TutorialVersion.StandardButSkippable)
         {
             if (Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_EventCompleted == 2)
             {
@@ -389,18 +389,18 @@ public class EventChallengePopup : DaltaZo.Window
 
                 bool isDescending = Singleton<EventManager>.Instance.m_CurrentEvent.m_EventRules.GetGoalDirection() == EventManager.Direction.DESC;
 
-                int gainedEvent = Singleton<EventManager>.Instance.GetEventScoreOrTieBreaker(Singleton<EventManager>.Instance.m_CurrentEvent.m_EventRules.m_ScoringField);
-                int gainedIteBreaker = Singleton<EventManager>.Instance.GetEventScoreOrTieBreaker(Singleton<EventManager>.Instance.m_CurrentEvent.m_EventRules.m_TieBreakers);
-                int currentEvent = eventData.m_EventScore;
+                int gainedScore = Singleton<EventManager>.Instance.GetEventScoreOrTieBreaker(Singleton<EventManager>.Instance.m_CurrentEvent.m_EventRules.m_ScoringField);
+                int gainedTieBreaker = Singleton<EventManager>.Instance.GetEventScoreOrTieBreaker(Singleton<EventManager>.Instance.m_CurrentEvent.m_EventRules.m_TieBreakers);
+                int currentScore = eventData.m_EventScore;
 
-                if (currentEvent == 0)
+                if (currentScore == 0)
                 {
-                    currentEvent = isDescending ? 0 : 9999;
+                    currentScore = isDescending ? 0 : 9999;
                 }
 
-                if (gainedEvent > 0)
+                if (gainedScore > 0)
                 {
-                    if (isDescending == false && gainedEvent < currentEvent || isDescending && gainedEvent > currentEvent)
+                    if (isDescending == false && gainedScore < currentScore || isDescending && gainedScore > currentScore)
                     {
                         replaceValue = true;
                     }
@@ -413,25 +413,25 @@ public class EventChallengePopup : DaltaZo.Window
 
                 if (Singleton<EventManager>.Instance.m_CurrentEvent.m_GoldTarget <= eventData.m_SumOfStreak)
                 {
-                    eventData.m_Medal = 3;
+                    eventData.m_Medal = (int)EventManager.Medal.Gold;
                 }
                 else if (Singleton<EventManager>.Instance.m_CurrentEvent.m_SilverTarget <= eventData.m_SumOfStreak)
                 {
-                    eventData.m_Medal = 2;
+                    eventData.m_Medal = (int)EventManager.Medal.Silver;
                 }
                 else if (Singleton<EventManager>.Instance.m_CurrentEvent.m_BronzeTarget <= eventData.m_SumOfStreak)
                 {
-                    eventData.m_Medal = 1;
+                    eventData.m_Medal = (int)EventManager.Medal.Bronze;
                 }
                 else
                 {
-                    eventData.m_Medal = 0;
+                    eventData.m_Medal = (int)EventManager.Medal.None;
                 }
 
                 if (replaceValue)
                 {
-                    eventData.m_EventScore = gainedEvent;
-                    eventData.m_EventTieBreaker = gainedIteBreaker;
+                    eventData.m_EventScore = gainedScore;
+                    eventData.m_EventTieBreaker = gainedTieBreaker;
                 }
 
 
