@@ -164,9 +164,9 @@ public class EventContinuePopup : DaltaZo.Window
             if (showQuestionWin != null)
                 showQuestionWin.StreakViewLoseOut();
 
-            EventTimerWindow GetEventTimerWindow = Singleton<DaltaZo.WindowManager>.Instance.GetWindow(DaltaZo.WindowID.ID.EventTimerWindow) as EventTimerWindow;
-            if (GetEventTimerWindow != null)
-                GetEventTimerWindow.ShowEventTimer(false);
+            EventTimerWindow eventTimerWindow = Singleton<DaltaZo.WindowManager>.Instance.GetWindow(DaltaZo.WindowID.ID.EventTimerWindow) as EventTimerWindow;
+            if (eventTimerWindow != null)
+                eventTimerWindow.ShowEventTimer(false);
         }
         m_Animator.SetTrigger(trigger);
     }
@@ -174,7 +174,7 @@ public class EventContinuePopup : DaltaZo.Window
     void InitRelayPanel()
     {
         GameObject relayPanelAsset = Resources.Load<GameObject>("Panel/RelayPanel");
-        GameObject relayPanelGO = Instantiate(relayPanelAsset) as GameObject;
+        GameObject relayPanelGO = Instantiate(relayPanelAsset);
         m_RelayPanel = relayPanelGO.GetComponent<RelayPanel>();
         m_RelayPanel.m_BackCallback += OnBackFromRelay;
         m_RelayPanel.m_ContinueCallback += OnClickContinue;
@@ -315,9 +315,9 @@ public class EventContinuePopup : DaltaZo.Window
                 showQuestionWin.SaveLife();
             }
 
-            EventTimerWindow GetEventTimerWindow = Singleton<DaltaZo.WindowManager>.Instance.GetWindow(DaltaZo.WindowID.ID.EventTimerWindow) as EventTimerWindow;
-            if (GetEventTimerWindow != null)
-                GetEventTimerWindow.Reset();
+            EventTimerWindow eventTimerWindow = Singleton<DaltaZo.WindowManager>.Instance.GetWindow(DaltaZo.WindowID.ID.EventTimerWindow) as EventTimerWindow;
+            if (eventTimerWindow != null)
+                eventTimerWindow.Reset();
 
             CloseWindow(false, "OUT_Revive");
         });
@@ -390,7 +390,7 @@ public class EventContinuePopup : DaltaZo.Window
                             });
                         }
                     };
-                    if (!PlayerPrefs.HasKey("SeenTut_" + TutorialType.OUTOFLIVES.ToString()) && Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_TutorialGroup != 2)
+                    if (!PlayerPrefs.HasKey("SeenTut_" + TutorialType.OUTOFLIVES.ToString()) && Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_TutorialGroup != (int)Sony.DeltaEngagements.TutorialVersion.StandardButSkippable)
                     {
                         Sony.DeltaEngagements.RequestTutorial(TutorialType.OUTOFLIVES, outOfLivesAction);
                     }
