@@ -72,7 +72,7 @@ public class EventResultPopup : DaltaZo.Window
     private float m_BronzePercent = 1f;
     
     private bool m_BronzeReached;
-    private float m_Silverercent = 1f;
+    private float m_SilverPercent = 1f;
     
     private bool m_SilverReached;
     
@@ -208,7 +208,7 @@ public class EventResultPopup : DaltaZo.Window
                 
                 float percent             = 1 - (pos.x / m_FarLeftPosition);
                 float percentBronze       = m_BronzePercent;
-                float percentSilver       = m_Silverercent;
+                float percentSilver       = m_SilverPercent;
                 float percentGold         = 1;
                 
                 // management of the score
@@ -285,20 +285,20 @@ public class EventResultPopup : DaltaZo.Window
 
         int playerScore = Singleton<EventManager>.Instance.GetEventPlayerClues(m_CurrentEvent.m_ID);
         
-        m_TargetPosition = Mathf.Abs(Mathf.Min(((float) playerScore / (float) m_CurrentEvent.m_GoldTarget), 1) * m_FarLeftPosition) + m_FarLeftPosition;
+        m_TargetPosition = Mathf.Abs(Mathf.Min((float) playerScore / m_CurrentEvent.m_GoldTarget, 1) * m_FarLeftPosition) + m_FarLeftPosition;
         
         m_EndAnimPosition = GetPosition(playerScore);
 
-        m_BronzePercent = (((float) m_CurrentEvent.m_BronzeTarget) / ((float) m_CurrentEvent.m_GoldTarget));
+        m_BronzePercent = (float) m_CurrentEvent.m_BronzeTarget / m_CurrentEvent.m_GoldTarget;
         m_BronzeGO.transform.position = GetPosition(m_CurrentEvent.m_BronzeTarget);
         
-        m_Silverercent = (((float) m_CurrentEvent.m_SilverTarget) / ((float) m_CurrentEvent.m_GoldTarget));
+        m_SilverPercent = (float) m_CurrentEvent.m_SilverTarget / m_CurrentEvent.m_GoldTarget;
         m_SilverGO.transform.position = GetPosition(m_CurrentEvent.m_SilverTarget);
     }
 
     private Vector3 GetPosition(int position)
     {
-        return m_BarLeftSideGO.transform.position + (m_GoldGO.transform.position - m_BarLeftSideGO.transform.position) * Mathf.Clamp01(((float) position / (float) m_CurrentEvent.m_GoldTarget));
+        return m_BarLeftSideGO.transform.position + (m_GoldGO.transform.position - m_BarLeftSideGO.transform.position) * Mathf.Clamp01((float) position / m_CurrentEvent.m_GoldTarget);
     }
     
     public void CloseWindow(string trigger = "OUT")
