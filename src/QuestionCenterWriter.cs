@@ -64,31 +64,31 @@ public class QuestionCenterWriter : MonoBehaviour
 	private void Initialize()
 	{
         Reset();
-        List<string> i_Words = new List<string>(m_Text.Split(' '));
-		string i_Line = string.Empty;
+        List<string> words = new List<string>(m_Text.Split(' '));
+		string line = string.Empty;
 		m_ActiveLines = 0;
         bool b_Reset = false;
-		while (i_Words.Count > 0)
+		while (words.Count > 0)
 		{
-			if (i_Line.Length+i_Words[0].Length+1 <= m_CharacterPerLine)
+			if (line.Length+words[0].Length+1 <= m_CharacterPerLine)
 			{
-				i_Line = i_Line + i_Words[0] + " ";
-				i_Words.RemoveAt(0);
+				line = line + words[0] + " ";
+				words.RemoveAt(0);
 			}
 			else
 			{
-				AddLine(i_Line);
-				i_Line = string.Empty;
+				AddLine(line);
+				line = string.Empty;
                 if (m_ActiveLines >= m_ListLines.Count)
                 {
-                    i_Words.Clear();
+                    words.Clear();
                     b_Reset = true;
                 }
             }
 		}
-		if (i_Line.Length > 0)
+		if (line.Length > 0)
 		{
-			AddLine(i_Line);
+			AddLine(line);
 		}
 
 		m_RectTransform.anchoredPosition = new Vector2(0, (m_ListLines.Count- m_ActiveLines) * -22);
