@@ -1055,14 +1055,14 @@ public class HudWindow : Window
         {
             try
             {
-                int oldAmount = int.Parse(sectionStrings[0].ToString());
-                string bannerColorString = sectionStrings[1].ToString();
-                string bannerTextString = sectionStrings[2].ToString();
+                int oldAmount = int.Parse(sectionStrings[0]);
+                string bannerColorString = sectionStrings[1];
+                string bannerTextString = sectionStrings[2];
 
                 //fill bannerTextString with the rest of the strings
                 for (int i = 3; i < sectionStrings.Length; i++)
                 {
-                    bannerTextString += split + sectionStrings[i].ToString();
+                    bannerTextString += split + sectionStrings[i];
                 }
                 Singleton<ShopManager>.Instance.m_ShopItems[shopDataIndex].m_OldAmount = oldAmount;
                 Singleton<ShopManager>.Instance.m_ShopItems[shopDataIndex].m_BannerColor = (ShopManager.DealBannerColor)Enum.Parse(typeof(ShopManager.DealBannerColor), bannerColorString);
