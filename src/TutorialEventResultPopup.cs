@@ -616,14 +616,12 @@ public class TutorialEventResultPopup : DaltaZo.Window
 			ConfirmationPopup confirm =
 				Singleton<DaltaZo.WindowManager>.Instance.GetWindow(DaltaZo.WindowID.ID.ConfirmationPopup) as ConfirmationPopup;
 
-			System.Action cancel = ConfirmQuit;
-
 			confirm.Setup(
 				Singleton<LocalizationManager>.Instance.GetString(LocID.id_ConfirmationPopup_QuitTitle),
 				Singleton<LocalizationManager>.Instance.GetString(LocID.id_ConfirmationPopup_QuitMessage),
 				Singleton<LocalizationManager>.Instance.GetString(LocID.id_ConfirmationPopup_QuitConfirm),
 				string.Empty,
-				false, true, cancel);
+				false, true, ConfirmQuit);
 		}
 		return true;
 	}
