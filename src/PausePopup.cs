@@ -46,8 +46,6 @@ public class PausePopup : Window
     bool m_MusicWasMuted;
     bool m_SFXWasMuted;
 
-    public PausePopup() { }
-
     #region MonoBehaviour
 
     protected override void Awake()
