@@ -123,11 +123,11 @@ public class LifeVisual : MonoBehaviour
         //Create the lives backgrounds
         for (int i = 0; i < LifeManager.Instance.m_MaxLife; i++)
         {
-            var obj = PoolManager.Instance.GetObjectForType("LifeIcon", false);
-            obj.transform.SetParent(m_Container);
-            obj.transform.localScale = Vector3.one;
-            m_SavesImage.Add(obj.GetComponentInChildren<Image>(true));
-            obj.GetComponent<LifeIcon>().InitLife(null);
+            var newObj = PoolManager.Instance.GetObjectForType("LifeIcon", false);
+            newObj.transform.SetParent(m_Container);
+            newObj.transform.localScale = Vector3.one;
+            m_SavesImage.Add(newObj.GetComponentInChildren<Image>(true));
+            newObj.GetComponent<LifeIcon>().InitLife(null);
         }
 
         //Create the extra images to the right in case the user has more than the maximum
