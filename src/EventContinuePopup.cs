@@ -51,8 +51,8 @@ public class EventContinuePopup : DaltaZo.Window
     float m_CountDownTotalTime = 10f;
     float m_CountDownTimer;
     bool m_PassingToFriend = false;
-    bool m_MusicWasActive = false;
-    bool m_SFXWasActive = false;
+    bool m_MusicWasMuted = false;
+    bool m_SFXWasMuted = false;
     bool m_LostFocus = false;
 
     protected override void Awake()
@@ -164,9 +164,9 @@ public class EventContinuePopup : DaltaZo.Window
             if (showQuestionWin != null)
                 showQuestionWin.StreakViewLoseOut();
 
-            EventTimerWindow GetEventTimerWindow = Singleton<DaltaZo.WindowManager>.Instance.GetWindow(DaltaZo.WindowID.ID.EventTimerWindow) as EventTimerWindow;
-            if (GetEventTimerWindow != null)
-                GetEventTimerWindow.ShowEventTimer(false);
+            EventTimerWindow eventTimerWindow = Singleton<DaltaZo.WindowManager>.Instance.GetWindow(DaltaZo.WindowID.ID.EventTimerWindow) as EventTimerWindow;
+            if (eventTimerWindow != null)
+                eventTimerWindow.ShowEventTimer(false);
         }
         m_Animator.SetTrigger(trigger);
     }
@@ -174,7 +174,7 @@ public class EventContinuePopup : DaltaZo.Window
     void InitRelayPanel()
     {
         GameObject relayPanelAsset = Resources.Load<GameObject>("Panel/RelayPanel");
-        GameObject relayPanelGO = Instantiate(relayPanelAsset) as GameObject;
+        GameObject relayPanelGO = Instantiate(relayPanelAsset);
         m_RelayPanel = relayPanelGO.GetComponent<RelayPanel>();
         m_RelayPanel.m_BackCallback += OnBackFromRelay;
         m_RelayPanel.m_ContinueCallback += OnClickContinue;
@@ -315,9 +315,9 @@ public class EventContinuePopup : DaltaZo.Window
                 showQuestionWin.SaveLife();
             }
 
-            EventTimerWindow GetEventTimerWindow = Singleton<DaltaZo.WindowManager>.Instance.GetWindow(DaltaZo.WindowID.ID.EventTimerWindow) as EventTimerWindow;
-            if (GetEventTimerWindow != null)
-                GetEventTimerWindow.Reset();
+            EventTimerWindow eventTimerWindow = Singleton<DaltaZo.WindowManager>.Instance.GetWindow(DaltaZo.WindowID.ID.EventTimerWindow) as EventTimerWindow;
+            if (eventTimerWindow != null)
+                eventTimerWindow.Reset();
 
             CloseWindow(false, "OUT_Revive");
         });
@@ -326,8 +326,8 @@ public class EventContinuePopup : DaltaZo.Window
     void OnLoginSequenceCompleted(bool connected)
     {
         m_LostFocus = false;
-        Singleton<GameplayManager>.Instance.MusicMuted = m_MusicWasActive;
-        Singleton<GameplayManager>.Instance.SfxMuted = m_SFXWasActive;
+        Singleton<GameplayManager>.Instance.MusicMuted = m_MusicWasMuted;
+        Singleton<GameplayManager>.Instance.SfxMuted = m_SFXWasMuted;
 
         if (connected)
         {
@@ -390,7 +390,7 @@ public class EventContinuePopup : DaltaZo.Window
                             });
                         }
                     };
-                    if (!PlayerPrefs.HasKey("SeenTut_" + TutorialType.OUTOFLIVES.ToString()) && Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_TutorialGroup != 2)
+                    if (!PlayerPrefs.HasKey("SeenTut_" + TutorialType.OUTOFLIVES.ToString()) && Singleton<PlayerDataManager>.Instance.m_MyPlayerInfos.m_TutorialGroup != (int)Sony.DeltaEngagements.TutorialVersion.StandardButSkippable)
                     {
                         Sony.DeltaEngagements.RequestTutorial(TutorialType.OUTOFLIVES, outOfLivesAction);
                     }
@@ -424,8 +424,8 @@ public class EventContinuePopup : DaltaZo.Window
                     {
                         Singleton<FacebookManager>.Instance.InitFacebook();
                     }
-                    m_MusicWasActive = Singleton<GameplayManager>.Instance.MusicMuted;
-                    m_SFXWasActive = Singleton<GameplayManager>.Instance.SfxMuted;
+                    m_MusicWasMuted = Singleton<GameplayManager>.Instance.MusicMuted;
+                    m_SFXWasMuted = Singleton<GameplayManager>.Instance.SfxMuted;
                     Singleton<GameplayManager>.Instance.MusicMuted = true;
                     Singleton<GameplayManager>.Instance.SfxMuted = true;
                     m_LostFocus = true;

@@ -89,8 +89,8 @@ public class HudWindow : Window
     private List<bool> m_ButtonsShown = new List<bool>();
     private bool m_ButtonsDisabled = true;
 
-    private bool m_MusicWasActive;
-    private bool m_SFXWasActive;
+    private bool m_MusicWasMuted;
+    private bool m_SFXWasMuted;
     private bool m_ConnectFromFriendGame = false; //see if we have to reconnect to facebook after a connection lost
     private bool m_StartSwapTutorial = false;
 
@@ -417,11 +417,11 @@ public class HudWindow : Window
                 m_BtnShop.disabled = !enabled || Application.internetReachability == NetworkReachability.NotReachable;
                 break;
 
-            case HudManager.ButtonId.BTN_TOP_START:
+            case HudManager.ButtonId.Social:
                 m_BtnSocial.disabled = !enabled || Application.internetReachability == NetworkReachability.NotReachable;
                 break;
 
-            case HudManager.ButtonId.BTN_BOT_START:
+            case HudManager.ButtonId.Swap:
                 m_BtnSwap.disabled = !enabled || !Singleton<EventManager>.Instance.m_CurrentEvent.m_EventRules.m_AllowSwap;
                 break;
         }
@@ -558,10 +558,10 @@ public class HudWindow : Window
                 case HudManager.ButtonId.Shop:
                     m_BtnShop.transform.parent.gameObject.SetActive(m_ButtonsShown[i]);
                     break;
-                case HudManager.ButtonId.BTN_TOP_START:
+                case HudManager.ButtonId.Social:
                     m_BtnSocial.transform.parent.gameObject.SetActive(m_ButtonsShown[i]);
                     break;
-                case HudManager.ButtonId.BTN_BOT_START:
+                case HudManager.ButtonId.Swap:
                     m_BtnSwap.transform.parent.gameObject.SetActive(m_ButtonsShown[i]);
                     break;
             }
@@ -839,7 +839,7 @@ public class HudWindow : Window
            Singleton<EventManager>.Instance.m_CurrentEvent.m_EventRules.m_AllowPause)
         {
             Singleton<HudManager>.Instance.ShowButton(HudManager.ButtonId.Pause, false);
-            Singleton<HudManager>.Instance.ShowButton(HudManager.ButtonId.BTN_BOT_START, false);
+            Singleton<HudManager>.Instance.ShowButton(HudManager.ButtonId.Swap, false);
 
             RemoveButtons();
 
@@ -1055,14 +1055,14 @@ public class HudWindow : Window
         {
             try
             {
-                int oldAmount = int.Parse(sectionStrings[0].ToString());
-                string bannerColorString = sectionStrings[1].ToString();
-                string bannerTextString = sectionStrings[2].ToString();
+                int oldAmount = int.Parse(sectionStrings[0]);
+                string bannerColorString = sectionStrings[1];
+                string bannerTextString = sectionStrings[2];
 
                 //fill bannerTextString with the rest of the strings
                 for (int i = 3; i < sectionStrings.Length; i++)
                 {
-                    bannerTextString += split + sectionStrings[i].ToString();
+                    bannerTextString += split + sectionStrings[i];
                 }
                 Singleton<ShopManager>.Instance.m_ShopItems[shopDataIndex].m_OldAmount = oldAmount;
                 Singleton<ShopManager>.Instance.m_ShopItems[shopDataIndex].m_BannerColor = (ShopManager.DealBannerColor)Enum.Parse(typeof(ShopManager.DealBannerColor), bannerColorString);
@@ -1119,8 +1119,8 @@ public class HudWindow : Window
     /// </summary>
     public void ConnectFacebook()
     {
-        m_MusicWasActive = Singleton<GameplayManager>.Instance.MusicMuted;
-        m_SFXWasActive = Singleton<GameplayManager>.Instance.SfxMuted;
+        m_MusicWasMuted = Singleton<GameplayManager>.Instance.MusicMuted;
+        m_SFXWasMuted = Singleton<GameplayManager>.Instance.SfxMuted;
         Singleton<GameplayManager>.Instance.MusicMuted = true;
         Singleton<GameplayManager>.Instance.SfxMuted = true;
 
@@ -1135,8 +1135,8 @@ public class HudWindow : Window
     private void OnLoginSequenceCompleted(bool connected)
     {
 
-        Singleton<GameplayManager>.Instance.MusicMuted = m_MusicWasActive;
-        Singleton<GameplayManager>.Instance.SfxMuted = m_SFXWasActive;
+        Singleton<GameplayManager>.Instance.MusicMuted = m_MusicWasMuted;
+        Singleton<GameplayManager>.Instance.SfxMuted = m_SFXWasMuted;
 
         if (connected)
         {

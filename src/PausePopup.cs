@@ -43,10 +43,8 @@ public class PausePopup : Window
     [SerializeField]
     private EventButton                 m_RelayBtn;
     
-    bool m_MusicWasActive;
-    bool m_SFXWasActive;
-
-    public PausePopup() { }
+    bool m_MusicWasMuted;
+    bool m_SFXWasMuted;
 
     #region MonoBehaviour
 
@@ -232,8 +230,8 @@ public class PausePopup : Window
                     FacebookManager.Instance.InitFacebook();
                 }
 
-                m_MusicWasActive = GameplayManager.Instance.MusicMuted;
-                m_SFXWasActive = GameplayManager.Instance.SfxMuted;
+                m_MusicWasMuted = GameplayManager.Instance.MusicMuted;
+                m_SFXWasMuted = GameplayManager.Instance.SfxMuted;
 
                 GameplayManager.Instance.MusicMuted = true;
                 GameplayManager.Instance.SfxMuted = true;
@@ -281,8 +279,8 @@ public class PausePopup : Window
 
     void OnLoginSequenceCompleted(bool connected)
     {
-        GameplayManager.Instance.MusicMuted = m_MusicWasActive;
-        GameplayManager.Instance.SfxMuted = m_SFXWasActive;
+        GameplayManager.Instance.MusicMuted = m_MusicWasMuted;
+        GameplayManager.Instance.SfxMuted = m_SFXWasMuted;
 
         if (connected)
         {
