@@ -118,7 +118,7 @@ public class EventDetailsWindow : Window
 
 	public void ShowButtons (bool show)
 	{
-		Singleton<HudManager>.Instance.ShowButton(HudManager.ButtonId.BTN_TOP_START, show);
+		Singleton<HudManager>.Instance.ShowButton(HudManager.ButtonId.Social, show);
 		Singleton<HudManager>.Instance.ShowButton(HudManager.ButtonId.Leaderboard, show);
 		Singleton<HudManager>.Instance.ShowButton(HudManager.ButtonId.Shop, show);
 		Singleton<HudManager>.Instance.ShowButton(HudManager.ButtonId.Setting, show);

@@ -302,7 +302,7 @@ public class MainMenuWindow : Window
 
 	void Show(bool show)
 	{
-		HudManager.Instance.ShowButton(HudManager.ButtonId.BTN_TOP_START, show);
+		HudManager.Instance.ShowButton(HudManager.ButtonId.Social, show);
 		HudManager.Instance.ShowButton(HudManager.ButtonId.Leaderboard, show);
 		HudManager.Instance.ShowButton(HudManager.ButtonId.Shop, show);
 		HudManager.Instance.ShowButton(HudManager.ButtonId.Setting, show);

@@ -71,7 +71,7 @@ public class ShopWindow : Window
 	/// <param name="show">If set to <c>true</c> show.</param>
 	public void ShowButtons(bool show)
 	{
-        Singleton<HudManager>.Instance.ShowButton(HudManager.ButtonId.BTN_BOT_START, show);
+        Singleton<HudManager>.Instance.ShowButton(HudManager.ButtonId.Swap, show);
         Singleton<HudManager>.Instance.ShowButton(HudManager.ButtonId.Setting, show);
 		Singleton<HudManager>.Instance.DisableSwapBtn(show);
 
