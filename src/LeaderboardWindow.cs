@@ -39,8 +39,8 @@ public class LeaderboardWindow : Window
     private EventManager.Event m_Event;
     public System.Action m_OnBackCallback;
 
-    private bool m_MusicWasActive;
-    private bool m_SFXWasActive;
+    private bool m_MusicWasMuted;
+    private bool m_SFXWasMuted;
 
 	private bool m_LeavingScreen;
 
@@ -203,17 +203,17 @@ public class LeaderboardWindow : Window
 
     public void ConnectFacebook()
     {
-        m_MusicWasActive = GameplayManager.Instance.MusicMuted;
+        m_MusicWasMuted = GameplayManager.Instance.MusicMuted;
         GameplayManager.Instance.MusicMuted = true;
-        m_SFXWasActive = GameplayManager.Instance.SfxMuted;
+        m_SFXWasMuted = GameplayManager.Instance.SfxMuted;
         GameplayManager.Instance.SfxMuted = true;
         FacebookManager.Instance.LoginSequence("fbLogin_leaderboard", OnLoginSequenceCompleted, FacebookManager.ComingFrom.Leaderboard);
     }
 
     void OnLoginSequenceCompleted(bool connected)
     {
-        GameplayManager.Instance.MusicMuted = m_MusicWasActive;
-        GameplayManager.Instance.SfxMuted = m_SFXWasActive;
+        GameplayManager.Instance.MusicMuted = m_MusicWasMuted;
+        GameplayManager.Instance.SfxMuted = m_SFXWasMuted;
 
         if (connected)
         {

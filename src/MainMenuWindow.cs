@@ -163,10 +163,10 @@ public class MainMenuWindow : Window
 
 	void RequestEngagements()
 	{
-		if (PlayerDataManager.Instance.m_MyPlayerInfos.m_TutorialGroup != 2)
+		if (PlayerDataManager.Instance.m_MyPlayerInfos.m_TutorialGroup != (int)DeltaEngagements.TutorialVersion.StandardButSkippable)
 		{
 			int completedEvents = PlayerDataManager.Instance.m_MyPlayerInfos.m_EventCompleted;
-			if (completedEvents == 0 && PlayerDataManager.Instance.m_MyPlayerInfos.m_TutorialGroup == 0)
+			if (completedEvents == 0 && PlayerDataManager.Instance.m_MyPlayerInfos.m_TutorialGroup == (int)TutorialManager.TutorialABTestingType.NoTutorial)
 			{
 				DeltaEngagements.RequestTutorial(TutorialType.FIRSTLAUNCH);
 			}

@@ -313,14 +313,14 @@ public class SettingsWindow : Window
 
     // Variables that will be used to later restore the original user settings for SFX and music. 
     // These are bypassed when the facebook login is active so we don't loop each other's sounds.
-    private bool m_MusicWasActive;
-	private bool m_SFXWasActive;
+    private bool m_MusicWasMuted;
+	private bool m_SFXWasMuted;
 
 	public void OnConnectFacebook()
 	{
 	    // Disable the user volumes when the login flow starts.
-	    m_MusicWasActive = Singleton<GameplayManager>.Instance.MusicMuted;
-		m_SFXWasActive = Singleton<GameplayManager>.Instance.SfxMuted;
+	    m_MusicWasMuted = Singleton<GameplayManager>.Instance.MusicMuted;
+		m_SFXWasMuted = Singleton<GameplayManager>.Instance.SfxMuted;
 		Singleton<GameplayManager>.Instance.MusicMuted = true;
 		Singleton<GameplayManager>.Instance.SfxMuted = true;
         Singleton<FacebookManager>.Instance.LoginSequence("fbLogin_settings", OnLoginSequenceCompleted, FacebookManager.ComingFrom.Profile);
@@ -333,8 +333,8 @@ public class SettingsWindow : Window
 	private void OnLoginSequenceCompleted(bool connected)
 	{
 	    // Restore the user volumes
-        Singleton<GameplayManager>.Instance.MusicMuted = m_MusicWasActive;
-		Singleton<GameplayManager>.Instance.SfxMuted = m_SFXWasActive;
+        Singleton<GameplayManager>.Instance.MusicMuted = m_MusicWasMuted;
+		Singleton<GameplayManager>.Instance.SfxMuted = m_SFXWasMuted;
 
 	    // If the user logged in successfully
 	    if (connected)
