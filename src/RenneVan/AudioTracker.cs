@@ -45,6 +45,13 @@ namespace RenneVan
             public List<PlayingAudioData> m_ListPlayingAudioData;
 
             public int m_indexPlaying;
+
+            // Stops the audio this track is playing; a track with no segment plays nothing.
+            public void StopPlaying()
+            {
+                if (m_ListPlayingAudioData.Count > 0)
+                    m_ListPlayingAudioData[m_indexPlaying].m_AudioEvent.Stop();
+            }
         }
 
         class RefSegment
@@ -151,8 +158,7 @@ namespace RenneVan
             }
             foreach (var l_track in m_ListTrack)
             {
-                if (l_track.m_ListPlayingAudioData.Count > 0)
-                    l_track.m_ListPlayingAudioData[l_track.m_indexPlaying].m_AudioEvent.Stop();
+                l_track.StopPlaying();
             }
         }
 
@@ -163,8 +169,7 @@ namespace RenneVan
                 m_Timer.Pause();
                 foreach (var l_track in m_ListTrack)
                 {
-                    if (l_track.m_ListPlayingAudioData.Count > 0)
-                        l_track.m_ListPlayingAudioData[l_track.m_indexPlaying].m_AudioEvent.Stop();
+                    l_track.StopPlaying();
                 }
                 m_Timer.UnPause();
 
@@ -188,8 +193,7 @@ namespace RenneVan
                     m_Timer.Pause();
                     foreach (var l_track in m_ListTrack)
                     {
-                        if (l_track.m_ListPlayingAudioData.Count > 0)
-                            l_track.m_ListPlayingAudioData[l_track.m_indexPlaying].m_AudioEvent.Stop();
+                        l_track.StopPlaying();
                     }
                 }
             }
@@ -463,8 +467,7 @@ namespace RenneVan
                     }
                     foreach (var track in m_ListTrack)
                     {
-                        if (track.m_ListPlayingAudioData.Count > 0)
-                            track.m_ListPlayingAudioData[track.m_indexPlaying].m_AudioEvent.Stop();
+                        track.StopPlaying();
                     }
                     ResetAllIndexPlaying();
                 }
